@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Treasure;
 using UnityEngine;
 using UnityEngine.U2D;
 

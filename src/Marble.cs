@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using TransformExt;
 
 /// <summary>
 /// Draggable marble that is either placed normally or handed to the marble machine when released

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TransformExt;
 
 public class Mouse : Element
 {

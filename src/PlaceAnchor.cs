@@ -1,5 +1,4 @@
 using UnityEngine;
-using ExtensionMethods;
 using UnityEngine.Events;
 
 public class PlaceAnchor : MonoBehaviour

@@ -1,0 +1,75 @@
+// Stand-in for UnityEngine's Vector2 (maths), written for this project: only what src calls.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Vector2 : IEquatable<Vector2>
+	{
+		public float x;
+		public float y;
+
+		public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+		public static Vector2 zero => new Vector2(0f, 0f);
+		public static Vector2 down => new Vector2(0f, -1f);
+		public static Vector2 one => new Vector2(1f, 1f);
+
+		public float sqrMagnitude => x * x + y * y;
+		public float magnitude => (float)Math.Sqrt(x * x + y * y);
+		public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
+
+		public void Set(float newX, float newY) { x = newX; y = newY; }
+
+		public void Normalize()
+		{
+			float m = magnitude;
+			if (m > 1e-5f) { x /= m; y /= m; } else { x = 0f; y = 0f; }
+		}
+
+		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
+		public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
+		public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
+		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
+		public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
+
+		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
+		{
+			Vector2 d = target - current;
+			float dist = d.magnitude;
+			if (dist <= maxDistanceDelta || dist == 0f) return target;
+			return current + d / dist * maxDistanceDelta;
+		}
+
+		public static float Angle(Vector2 from, Vector2 to)
+		{
+			double denom = Math.Sqrt((double)from.sqrMagnitude * to.sqrMagnitude);
+			if (denom < 1e-15) return 0f;
+			double c = Math.Clamp(Dot(from, to) / denom, -1.0, 1.0);
+			return (float)(Math.Acos(c) * 180.0 / Math.PI);
+		}
+
+		public static Vector2 ClampMagnitude(Vector2 v, float maxLength)
+		{
+			if (v.sqrMagnitude > maxLength * maxLength) return v.normalized * maxLength;
+			return v;
+		}
+
+		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+		public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
+		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
+		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+
+		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
+
+		public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
+		public override bool Equals(object other) => other is Vector2 v && Equals(v);
+		public override int GetHashCode() => HashCode.Combine(x, y);
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
+	}
+}

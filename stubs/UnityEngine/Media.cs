@@ -1,0 +1,223 @@
+// Stand-in for UnityEngine's sound (AudioClip, AudioSource, UnityEngine.Audio), ParticleSystem, PlayableDirector and Input,
+// written for this project: blank clips with a length, sources that play for that long on game time, particles that live
+// their lifetime, and an input that the start or a test feeds with touches.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Audio;
+
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+		[EngineData] public float lengthValue = 1f;
+		public float length { get { return lengthValue; } }
+		public int samples { get { return (int)(lengthValue * frequency); } }
+		public int frequency { get; private set; } = 44100;
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { name = name, lengthValue = (float)lengthSamples / frequency, frequency = frequency };
+		}
+	}
+
+	public class AudioSource : Behaviour
+	{
+		[EngineData] public AudioClip clipValue;
+		[EngineData] public bool loopValue, playOnAwakeValue = true, muteValue;
+		[EngineData] public float volumeValue = 1f, pitchValue = 1f;
+		[EngineData] public AudioMixerGroup outputValue;
+		float startedAt = -1f;
+		bool paused;
+		/// <summary>Every clip started anywhere, in order: the stand-in's loudspeaker.</summary>
+		public static readonly List<string> Played = new List<string>();
+		static AudioSource() { Engine.OnReset += () => Played.Clear(); }
+
+		public AudioClip clip { get { return clipValue; } set { clipValue = value; } }
+		public bool loop { get { return loopValue; } set { loopValue = value; } }
+		public bool playOnAwake { get { return playOnAwakeValue; } set { playOnAwakeValue = value; } }
+		public bool mute { get { return muteValue; } set { muteValue = value; } }
+		public float volume { get { return volumeValue; } set { volumeValue = Mathf.Clamp01(value); } }
+		public float pitch { get { return pitchValue; } set { pitchValue = value; } }
+		public AudioMixerGroup outputAudioMixerGroup { get { return outputValue; } set { outputValue = value; } }
+		public float time { get { return isPlaying ? Time.time - startedAt : 0f; } set { if (isPlaying) startedAt = Time.time - value; } }
+		public bool isPlaying
+		{
+			get
+			{
+				if (startedAt < 0 || paused || clipValue == null || !isActiveAndEnabled) return false;
+				return loopValue || Time.time - startedAt < clipValue.length;
+			}
+		}
+		public void Play() { if (clipValue == null) return; startedAt = Time.time; paused = false; Played.Add(clipValue.name); }
+		public void PlayDelayed(float delay) { Play(); startedAt += delay; }
+		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { if (oneShot != null) Played.Add(oneShot.name); }
+		public void Stop() { startedAt = -1f; }
+		public void Pause() { paused = true; }
+		public void UnPause() { paused = false; }
+		void OnEnable() { if (playOnAwakeValue) Play(); }
+	}
+
+	public class ParticleSystem : Component
+	{
+		public struct Particle
+		{
+			public float remainingLifetime { get; set; }
+			public float startLifetime { get; set; }
+			public Vector3 position { get; set; }
+		}
+		public struct MainModule
+		{
+			readonly ParticleSystem system;
+			internal MainModule(ParticleSystem s) { system = s; }
+			public int maxParticles { get { return system.maxParticlesValue; } set { system.maxParticlesValue = value; } }
+			public float duration { get { return system.durationValue; } set { system.durationValue = value; } }
+			public bool loop { get { return system.loopValue; } set { system.loopValue = value; } }
+			public MinMaxGradient startColor { get { return system.startColorValue; } set { system.startColorValue = value; } }
+			public MinMaxCurve startLifetime { get { return system.lifetimeValue; } set { system.lifetimeValue = value.constant; } }
+		}
+		public struct MinMaxGradient
+		{
+			public Color color;
+			public MinMaxGradient(Color color) { this.color = color; }
+			public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
+		}
+		public struct MinMaxCurve
+		{
+			public float constant;
+			public MinMaxCurve(float constant) { this.constant = constant; }
+			public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
+		}
+
+		[EngineData] public int maxParticlesValue = 10, burstValue = 5;
+		[EngineData] public float durationValue = 1f, lifetimeValue = 1f;
+		[EngineData] public bool loopValue, playOnAwakeValue;
+		[EngineData] public MinMaxGradient startColorValue = new MinMaxGradient(Color.white);
+		readonly List<Particle> particles = new List<Particle>();
+		float playingSince = -1f;
+		static readonly List<ParticleSystem> live = new List<ParticleSystem>();
+		static ParticleSystem() { Engine.perFrame.Add(() => { foreach (var p in live.ToList()) p.Tick(); }); }
+
+		public MainModule main { get { return new MainModule(this); } }
+		public float duration { get { return durationValue; } }
+		public int particleCount { get { return particles.Count; } }
+		public bool isPlaying { get { return playingSince >= 0 && (loopValue || Time.time - playingSince < durationValue || particles.Count > 0); } }
+		public bool isStopped { get { return !isPlaying; } }
+		public bool isEmitting { get { return playingSince >= 0; } }
+		public void Play(bool withChildren = true)
+		{
+			playingSince = Time.time;
+			Emit(Mathf.Min(burstValue, maxParticlesValue));
+			if (!live.Contains(this)) live.Add(this);
+			if (withChildren) foreach (var child in GetComponentsInChildren<ParticleSystem>()) if (child != this) child.Play(false);
+		}
+		public void Emit(int count)
+		{
+			for (int i = 0; i < count && particles.Count < maxParticlesValue; i++)
+				particles.Add(new Particle { startLifetime = lifetimeValue, remainingLifetime = lifetimeValue, position = transform.position });
+		}
+		public void Stop(bool withChildren = true) { playingSince = -1f; if (withChildren) foreach (var child in GetComponentsInChildren<ParticleSystem>()) if (child != this) child.Stop(false); }
+		public void Clear(bool withChildren = true) { particles.Clear(); }
+		public void Pause() { }
+		public int GetParticles(Particle[] buffer)
+		{
+			int n = Math.Min(buffer.Length, particles.Count);
+			for (int i = 0; i < buffer.Length; i++) buffer[i] = i < n ? particles[i] : default(Particle);
+			return n;
+		}
+		void Tick()
+		{
+			if (destroyed) { live.Remove(this); return; }
+			for (int i = particles.Count - 1; i >= 0; i--)
+			{
+				var p = particles[i];
+				p.remainingLifetime -= Time.deltaTime;
+				if (p.remainingLifetime <= 0) particles.RemoveAt(i); else particles[i] = p;
+			}
+			if (playingSince >= 0 && loopValue && particles.Count == 0) Emit(Mathf.Min(burstValue, maxParticlesValue));
+			if (playingSince >= 0 && !loopValue && Time.time - playingSince >= durationValue && particles.Count == 0) { playingSince = -1f; live.Remove(this); }
+		}
+	}
+
+	public enum KeyCode { None = 0, Escape = 27, Space = 32, A = 97, G = 103, H = 104 }
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public TouchPhase phase { get; set; }
+		public int tapCount { get; set; }
+	}
+
+	/// <summary>The input of one finger (or the mouse): the start and the tests feed it, one state per frame.</summary>
+	public static class Input
+	{
+		static readonly Queue<(Vector2 pos, bool down)> feed = new Queue<(Vector2, bool)>();
+		static readonly HashSet<KeyCode> keysFed = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
+		static bool pressed, wasPressed;
+		static Vector2 position, lastPosition;
+		static Input() { Engine.OnReset += () => { feed.Clear(); pressed = wasPressed = false; keysFed.Clear(); keysDown.Clear(); }; }
+
+		/// <summary>Queues the finger's state for a coming frame: at that screen point, touching or not.</summary>
+		public static void Feed(Vector2 screenPosition, bool down) { feed.Enqueue((screenPosition, down)); }
+		public static void FeedKey(KeyCode key) { keysFed.Add(key); }
+		public static bool HasPendingInput { get { return feed.Count > 0; } }
+
+		internal static void BeginFrame()
+		{
+			wasPressed = pressed;
+			lastPosition = position;
+			if (feed.Count > 0) { var f = feed.Dequeue(); position = f.pos; pressed = f.down; }
+			keysDown.Clear();
+			keysDown.UnionWith(keysFed);
+			keysFed.Clear();
+		}
+
+		public static Vector3 mousePosition { get { return position; } }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && pressed && !wasPressed; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && !pressed && wasPressed; }
+		public static bool GetMouseButton(int button) { return button == 0 && pressed; }
+		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+		public static bool touchSupported { get { return true; } }
+		public static bool multiTouchEnabled { get; set; }
+		public static int touchCount { get { return pressed || wasPressed ? 1 : 0; } }
+		public static Touch GetTouch(int index)
+		{
+			var phase = pressed && !wasPressed ? TouchPhase.Began : !pressed ? TouchPhase.Ended : position != lastPosition ? TouchPhase.Moved : TouchPhase.Stationary;
+			return new Touch { fingerId = 0, position = position, deltaPosition = position - lastPosition, phase = phase, tapCount = 1 };
+		}
+		public static Touch[] touches { get { return touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) }; } }
+	}
+}
+
+namespace UnityEngine.Audio
+{
+	public class AudioMixerGroup : Object
+	{
+		[EngineData] public AudioMixer audioMixerValue;
+		public AudioMixer audioMixer { get { return audioMixerValue; } }
+	}
+	public class AudioMixer : Object
+	{
+		readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
+		public bool SetFloat(string name, float value) { parameters[name] = value; return true; }
+		public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
+		public bool ClearFloat(string name) { return parameters.Remove(name); }
+	}
+}
+
+namespace UnityEngine.Playables
+{
+	public enum PlayState { Paused, Playing }
+	public class PlayableDirector : Behaviour
+	{
+		[EngineData] public double durationValue = 1.0;
+		float startedAt = -1f;
+		public double duration { get { return durationValue; } }
+		public double time { get { return startedAt < 0 ? 0 : Math.Min(durationValue, Time.time - startedAt); } set { startedAt = Time.time - (float)value; } }
+		public PlayState state { get { return startedAt >= 0 && Time.time - startedAt < durationValue ? PlayState.Playing : PlayState.Paused; } }
+		public void Play() { startedAt = Time.time; }
+		public void Stop() { startedAt = -1f; }
+		public void Pause() { }
+	}
+}
