@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Scripting;
 
 /// <summary>
 /// Places a dropped character in the bed, switches the scene to night, starts the dream after a

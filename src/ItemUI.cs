@@ -1,5 +1,4 @@
 using System;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -226,7 +225,7 @@ public class ItemUI : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
     public void CheckForCompleteTutorial(ItemConfig.CompletTutorial.CompleteOnEvent eventType, GameObject createdObj)
     {
         //if we have tutorial type set and the trigger event is the same as the requested event then set the item used
-        if (ItemConfig.completesTutorial != null && ItemConfig.completesTutorial.tutorialType != TutorialType.NONE && eventType == ItemConfig.completesTutorial.triggerEvent)
+        if (ItemConfig.completesTutorial != null && ItemConfig.completesTutorial.tutorialType != TutorialConfig.TutorialType.Nothing && eventType == ItemConfig.completesTutorial.triggerEvent)
         {
             SetTutorialUsed(createdObj);
         }

@@ -50,7 +50,7 @@ public class Level : MonoBehaviour {
 		return false;
 	}
 	
-	public void PlaceItem(Item item) {
+	public void PlaceItem(PLaceableItem item) {
 		item.transform.SetParent(ObjectContainer.transform);
 	}
 	

@@ -409,6 +409,7 @@ public class Seed : PLaceableItem, IWaterable, IMowing
         Singleton<AudioEffectManager>.Instance.PlayMiscAudio("outside_lawnmower_delete", true);
     }
     private int lastIndex = -1;
+    private bool playGrowSoundOnlyInLastPhase = true;
 
     public void OnDeleteFinish()
     {

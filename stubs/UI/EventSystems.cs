@@ -45,6 +45,8 @@ namespace UnityEngine.EventSystems
 		}
 
 		public GameObject currentSelectedGameObject { get { return selected; } }
+		public bool IsPointerOverGameObject() { return UIInput.Raycast(Input.mousePosition) != null; }
+		public bool IsPointerOverGameObject(int pointerId) { return IsPointerOverGameObject(); }
 		public void SetSelectedGameObject(GameObject selected) { this.selected = selected; }
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { this.selected = selected; }
 

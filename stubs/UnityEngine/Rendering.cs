@@ -147,7 +147,8 @@ namespace UnityEngine
 		}
 		public float orthographicSize { get { return orthographicSizeValue; } set { orthographicSizeValue = value; } }
 		public bool orthographic { get { return orthographicValue; } set { orthographicValue = value; } }
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
+		float aspectValue = -1f;
+		public float aspect { get { return aspectValue > 0 ? aspectValue : (float)Screen.width / Screen.height; } set { aspectValue = value; } }
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
 		public DepthTextureMode depthTextureMode { get; set; }

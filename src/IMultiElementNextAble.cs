@@ -1,0 +1,7 @@
+/// <summary>
+/// A slot or its context that switches to its next variant.
+/// </summary>
+public interface IMultiElementNextAble
+{
+    void NextVariant();
+}
