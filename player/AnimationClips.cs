@@ -1,0 +1,48 @@
+using UnityEngine;
+
+namespace Player
+{
+	/// <summary>
+	/// Stands in for what an animation clip does at its end: its event function is sent to the animator's object (as Unity
+	/// calls a clip's event), and a clip that animates the object's active flag switches it off.
+	/// </summary>
+	public class ClipEvent : StateMachineBehaviour
+	{
+		public string Message;
+		public object Argument;
+		public bool Deactivate;
+		bool done;
+
+		public static ClipEvent Of(string message, object argument = null)
+		{
+			var e = CreateInstance<ClipEvent>();
+			e.Message = message;
+			e.Argument = argument;
+			return e;
+		}
+
+		public static ClipEvent HideAtEnd()
+		{
+			var e = CreateInstance<ClipEvent>();
+			e.Deactivate = true;
+			return e;
+		}
+
+		public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { done = false; }
+
+		public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+			if (stateInfo.normalizedTime >= 1f) Fire(animator);
+		}
+
+		public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { Fire(animator); }
+
+		void Fire(Animator animator)
+		{
+			if (done) return;
+			done = true;
+			if (Message != null) animator.gameObject.SendMessage(Message, Argument);
+			if (Deactivate) animator.gameObject.SetActive(false);
+		}
+	}
+}

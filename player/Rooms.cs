@@ -1,0 +1,113 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Player
+{
+	/// <summary>
+	/// The rooms: scene 1 "Outside", the world of outdoor areas side by side, and scene 2 "House", the floors stacked one
+	/// above the other. Each area or floor is a Level with its zones, spawn points, door and path.
+	/// </summary>
+	public static partial class Scenes
+	{
+		public const float AreaWidth = 20f;
+		public const float FloorHeight = 12f;
+
+		static void BuildOutside()
+		{
+			var world = New("World", null, typeof(World)).GetComponent<World>();
+			var garden = BuildLevel("Garden", world.transform, Vector3.zero, LevelPosition.OUTSIDE, Character.CharacterNames.Freddy);
+			var toHouse = Door("HouseDoor", garden, new Vector3(7f, -1f, 0f), LevelPosition.INSIDE);
+			world.Worlds.Add(garden);
+			var meadow = BuildLevel("Meadow", world.transform, new Vector3(AreaWidth, 0f, 0f), LevelPosition.OUTSIDE, Character.CharacterNames.Citty);
+			world.Worlds.Add(meadow);
+			foreach (var area in world.Worlds)
+			{
+				AddItems(area);
+				AddCharacterProps(area);
+				PlantGarden(area);
+			}
+		}
+
+		static void BuildHouse()
+		{
+			var house = New("House", null, typeof(House)).GetComponent<House>();
+			string[] floors = { "Kitchen", "LivingRoom", "Bathroom", "Bedroom" };
+			for (int i = 0; i < floors.Length; i++)
+			{
+				var floor = BuildLevel(floors[i], house.transform, new Vector3(0f, i * FloorHeight, 0f), LevelPosition.INSIDE, Character.CharacterNames.Freddy);
+				floor.CanUp = i < floors.Length - 1;
+				floor.CanDown = i > 0;
+				if (floor.CanUp) FloorButton("ButtonUp", floor, new Vector3(8f, 3f, 0f), true);
+				if (floor.CanDown) FloorButton("ButtonDown", floor, new Vector3(8f, -3f, 0f), false);
+				house.Floors.Add(floor);
+			}
+			Door("GardenDoor", house.Floors[0], new Vector3(-8f, -1f, 0f), LevelPosition.OUTSIDE);
+			foreach (var floor in house.Floors)
+			{
+				AddItems(floor);
+				AddCharacterProps(floor);
+				Furnish(floor);
+			}
+		}
+
+		/// <summary>A level: config, ground to place things on, spawn points, the visitor's door and gift place, and the walking path.</summary>
+		static Level BuildLevel(string name, Transform parent, Vector3 position, LevelPosition where, Character.CharacterNames mainCharacter)
+		{
+			var go = New(name, parent, typeof(Level));
+			go.transform.localPosition = position;
+			var level = go.GetComponent<Level>();
+			level.Config = ScriptableObject.CreateInstance<LevelConfig>();
+			level.Config.name = name + "Config";
+			level.Config.HouseID = 1;
+			level.Config.LevelPosition = where;
+			level.Config.MainVolumne = 0.5f;
+			level.MainCharacter = mainCharacter;
+			level.CharacterBaseScale = 1f;
+			level.CharacterSpawn = New("CharacterSpawn", go.transform).transform;
+			level.CharacterSpawn.localPosition = new Vector3(-2f, -2f, 0f);
+			level.NoGoZones = New("NoGoZones", go.transform);
+			level.PlaceableZones = New("PlaceableZones", go.transform);
+			var ground = New("Ground", level.PlaceableZones.transform, typeof(BoxCollider2D));
+			ground.transform.localPosition = new Vector3(0f, -2.5f, 0f);
+			ground.GetComponent<BoxCollider2D>().size = new Vector2(18f, 3f);
+			level.PlaceableZones.AddComponent<PlaceableArea>();
+			level.ObjectContainer = New("Objects", go.transform);
+			level.Door = NewSprite("Door", go.transform, new Vector3(-6f, 0f, 0f), typeof(BoxCollider2D), typeof(TreeDoor)).GetComponent<TreeDoor>();
+			var doorAnimator = level.Door.GetComponent<Animator>();
+			doorAnimator.AddState("Closed", loop: true);
+			doorAnimator.AddState("Open", loop: true);
+			doorAnimator.AddTransition("Closed", "Open", boolName: "open", boolValue: true);
+			doorAnimator.AddTransition("Open", "Closed", boolName: "open", boolValue: false);
+			level.VisitorSpawn = New("VisitorSpawn", go.transform).transform;
+			level.VisitorSpawn.localPosition = new Vector3(-6f, -2f, 0f);
+			level.VisitorGiftPlace = New("VisitorGiftPlace", go.transform).transform;
+			level.VisitorGiftPlace.localPosition = new Vector3(-4f, -2.5f, 0f);
+			var path = New("MoveablePath", go.transform, typeof(PathCreator), typeof(FindNearestPointOnPath));
+			path.GetComponent<PathCreator>().points = new List<Vector3> { new Vector3(-7f, -2f, 0f), new Vector3(-3f, -2.5f, 0f), new Vector3(1f, -2f, 0f), new Vector3(5f, -2.5f, 0f), new Vector3(8f, -2f, 0f) };
+			level.MoveablePath = path.GetComponent<PathCreator>();
+			return level;
+		}
+
+		/// <summary>A door to the other room: a tap, or the level's character dropped on it, loads that room.</summary>
+		static GameObject Door(string name, Level level, Vector3 localPosition, LevelPosition target)
+		{
+			var door = NewSprite(name, level.transform, localPosition, typeof(BoxCollider2D), typeof(Interaction), typeof(LoadLevel));
+			door.GetComponent<BoxCollider2D>().size = new Vector2(2f, 3f);
+			var load = door.GetComponent<LoadLevel>();
+			load.HouseID = 1;
+			load.Position = target;
+			door.GetComponent<Interaction>().Click.AddPersistentListener(load, "Load");
+			return door;
+		}
+
+		/// <summary>A floor button: a tap, or the character dropped on it, goes one floor up or down.</summary>
+		static void FloorButton(string name, Level floor, Vector3 localPosition, bool up)
+		{
+			var button = NewSprite(name, floor.transform, localPosition, typeof(BoxCollider2D), typeof(Interaction), typeof(LoadLevel));
+			var load = button.GetComponent<LoadLevel>();
+			load.Up = up;
+			button.GetComponent<Interaction>().Click.AddPersistentListener(load, "Click");
+			button.GetComponent<Interaction>().Drop.AddPersistentListener(load, "CharacterDrop");
+		}
+	}
+}
