@@ -85,6 +85,8 @@ namespace Player
 			var start = screen.GetComponent<UIStartScreen>();
 			start.Set("playBtnSound", Clip("play"));
 			start.Set("playableDirectorIntro", screen.GetComponent<PlayableDirector>());
+			// the intro timeline: the promotion button pops in 2 s before its end, or at once when the intro is skipped
+			screen.GetComponent<PlayableDirector>().durationValue = 4.0;
 			var animator = screen.GetComponent<Animator>();
 			animator.AddState("Idle");
 			animator.AddState("PopIn", length: 0.5f, nextState: "Idle");

@@ -12,6 +12,17 @@ namespace Player
 		public const float AreaWidth = 20f;
 		public const float FloorHeight = 12f;
 
+		/// <summary>The level's confirmation particle and the shared "ParticleStars" of PrefabReferenceMisc.</summary>
+		static ParticleSystem confirmationParticle;
+
+		/// <summary>The rooms' own assets: the confirmation stars, kept by key for PrefabReference (Resources).</summary>
+		static void RegisterRoomAssets()
+		{
+			var stars = Prefab(PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, typeof(ParticleSystem));
+			confirmationParticle = stars.GetComponent<ParticleSystem>();
+			Resources.Register(PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, stars);
+		}
+
 		static void BuildOutside()
 		{
 			var world = New("World", null, typeof(World)).GetComponent<World>();
@@ -20,6 +31,8 @@ namespace Player
 			world.Worlds.Add(garden);
 			var meadow = BuildLevel("Meadow", world.transform, new Vector3(AreaWidth, 0f, 0f), LevelPosition.OUTSIDE, Character.CharacterNames.Citty);
 			world.Worlds.Add(meadow);
+			// the sign at the meadow's left edge that the lock overlay's "back to Freddy" button is put on
+			New("SignToFreddy", meadow.transform, typeof(PlaceMarker)).Set("group", PlaceMarker.GroupID.FREDDY_SIGN).transform.localPosition = new Vector3(-8f, 1f, 0f);
 			foreach (var area in world.Worlds)
 			{
 				AddItems(area);
@@ -42,6 +55,8 @@ namespace Player
 				house.Floors.Add(floor);
 			}
 			Door("GardenDoor", house.Floors[0], new Vector3(-8f, -1f, 0f), LevelPosition.OUTSIDE);
+			BuildKitchen(house.Floors[0]);
+			BuildBathroomAnchor(house.Floors[2]);
 			foreach (var floor in house.Floors)
 			{
 				AddItems(floor);
@@ -61,6 +76,7 @@ namespace Player
 			level.Config.HouseID = 1;
 			level.Config.LevelPosition = where;
 			level.Config.MainVolumne = 0.5f;
+			level.Config.ConfirmationParticle = confirmationParticle;
 			level.MainCharacter = mainCharacter;
 			level.CharacterBaseScale = 1f;
 			level.CharacterSpawn = New("CharacterSpawn", go.transform).transform;
@@ -78,7 +94,8 @@ namespace Player
 			doorAnimator.AddState("Open", loop: true);
 			doorAnimator.AddTransition("Closed", "Open", boolName: "open", boolValue: true);
 			doorAnimator.AddTransition("Open", "Closed", boolName: "open", boolValue: false);
-			level.VisitorSpawn = New("VisitorSpawn", go.transform).transform;
+			level.VisitorSpawn = New("VisitorSpawn", go.transform, typeof(Animator), typeof(SortingComponent), typeof(AnimationEvent)).transform;
+			VisitorAnimator(level);
 			level.VisitorSpawn.localPosition = new Vector3(-6f, -2f, 0f);
 			level.VisitorGiftPlace = New("VisitorGiftPlace", go.transform).transform;
 			level.VisitorGiftPlace.localPosition = new Vector3(-4f, -2.5f, 0f);
@@ -108,6 +125,68 @@ namespace Player
 			load.Up = up;
 			button.GetComponent<Interaction>().Click.AddPersistentListener(load, "Click");
 			button.GetComponent<Interaction>().Drop.AddPersistentListener(load, "CharacterDrop");
+		}
+
+		/// <summary>
+		/// The visitor's way in, as the clip on VisitorSpawn plays it: "In" walks through the door (the visitor follows the spawn),
+		/// at the door the visitor and gift come to the front and the door closes, then the visitor joins the level and puts the gift down.
+		/// </summary>
+		static void VisitorAnimator(Level level)
+		{
+			var events = level.VisitorSpawn.GetComponent<AnimationEvent>();
+			events.Events.Add(new AnimatorTrigger());
+			events.Events[0].AddPersistentListener(level, "SetUpdateVisitorsPosition", true);
+			events.Events.Add(new AnimatorTrigger());
+			events.Events[1].AddPersistentListener(level, "VisitorOnDoor");
+			events.Events.Add(new AnimatorTrigger());
+			events.Events[2].AddPersistentListener(level, "SetUpdateVisitorsPosition", false);
+			events.Events[2].AddPersistentListener(level, "ReparentVisitor");
+			var animator = level.VisitorSpawn.GetComponent<Animator>();
+			animator.AddState("Empty", loop: true);
+			animator.AddState("WalkIn", 0, 1.5f, false, "Enter", Events(new[] { 0 }, new[] { 1 }));
+			animator.AddState("Enter", 0, 1f, false, "Empty", Events(new int[0], new[] { 2 }));
+			animator.AddTransition("Any", "WalkIn", trigger: "In");
+		}
+
+		static AnimatorEvent Events(int[] enter, int[] exit)
+		{
+			var e = ScriptableObject.CreateInstance<AnimatorEvent>();
+			e.CallEnterEventID = new List<int>(enter);
+			e.CallExitEventID = new List<int>(exit);
+			return e;
+		}
+
+		/// <summary>The kitchen's wall: its colour and wallpaper are kept (the kitchen's table comes with the food, InGame.cs).</summary>
+		static void BuildKitchen(Level kitchen)
+		{
+			var wall = NewSprite("Wall", kitchen.transform, new Vector3(0f, 2f, 0f), typeof(Wallpaper), typeof(SaveableWall));
+			wall.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
+		}
+		}
+
+		/// <summary>
+		/// The bath's anchor (group "Badezimmer", id 1, where a bath additive dropped in the bathroom goes); once something is
+		/// anchored there it is stepped to the tub's edge and then into the water.
+		/// </summary>
+		static void BuildBathroomAnchor(Level bathroom)
+		{
+			var anchor = New("BathAnchor", bathroom.transform, typeof(SortingComponent), typeof(PlaceAnchor)).GetComponent<PlaceAnchor>();
+			anchor.transform.localPosition = new Vector3(2f, 0f, 0f);
+			anchor.achorGroupName = "Badezimmer";
+			anchor.anchorID = 1;
+			anchor.sortingComponent = anchor.GetComponent<SortingComponent>();
+			var edge = New("TubEdge", bathroom.transform);
+			edge.transform.localPosition = new Vector3(2.5f, -0.5f, 0f);
+			var water = New("TubWater", bathroom.transform);
+			water.transform.localPosition = new Vector3(3f, -1f, 0f);
+			var steps = anchor.gameObject.AddComponent<HelperSwitchAnchors>();
+			steps.anchorToListenTo = anchor;
+			steps.sortingComponentToUpdate = anchor.sortingComponent;
+			steps.places = new[]
+			{
+				new HelperSwitchAnchors.PlaceSetup { place = edge.transform, delay = 0.5f },
+				new HelperSwitchAnchors.PlaceSetup { place = water.transform, delay = 1f },
+			};
 		}
 	}
 }

@@ -36,7 +36,7 @@ public class SaveReferenceManager : MonoBehaviour
 
         else if (config == null)
         {
-            result = GetReferenceFor(type).fallbackPrefab;
+            result = GetReferenceFor(type) != null ? GetReferenceFor(type).fallbackPrefab : null;
         }
 
         else 
