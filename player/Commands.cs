@@ -111,15 +111,23 @@ namespace Player
 			var path = target.transform.GetPath();
 			if (IsUi(target))
 			{
-				var from = (Vector2)target.transform.position;
+				// one finger: the UI gets the drag, and Input the same touch, so that an item the bar creates under the
+				// finger (handed to the InputHandler) goes on with it
+				var from = UIInput.ScreenPoint(target);
 				var to = ScreenPoint(worldTarget);
 				UIInput.BeginDrag(target, from);
+				Input.Feed(from, true);
+				Engine.Step();
 				for (int i = 1; i <= DragSteps; i++)
 				{
-					UIInput.Drag(target, Vector2.Lerp(from, to, (float)i / DragSteps));
+					var p = Vector2.Lerp(from, to, (float)i / DragSteps);
+					UIInput.Drag(target, p);
+					Input.Feed(p, true);
 					Engine.Step();
 				}
 				UIInput.EndDrag(target, to);
+				Input.Feed(to, false);
+				while (Input.HasPendingInput) Engine.Step();
 				Engine.Step();
 			}
 			else
