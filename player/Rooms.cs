@@ -162,7 +162,6 @@ namespace Player
 			var wall = NewSprite("Wall", kitchen.transform, new Vector3(0f, 2f, 0f), typeof(Wallpaper), typeof(SaveableWall));
 			wall.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
 		}
-		}
 
 		/// <summary>
 		/// The bath's anchor (group "Badezimmer", id 1, where a bath additive dropped in the bathroom goes); once something is
