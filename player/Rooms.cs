@@ -29,10 +29,14 @@ namespace Player
 			var garden = BuildLevel("Garden", world.transform, Vector3.zero, LevelPosition.OUTSIDE, Character.CharacterNames.Freddy);
 			var toHouse = Door("HouseDoor", garden, new Vector3(7f, -1f, 0f), LevelPosition.INSIDE);
 			world.Worlds.Add(garden);
+			// the signpost at the garden's right edge scrolls to the meadow
+			var toMeadow = NewSprite("SignToMeadow", garden.transform, new Vector3(9f, 1f, 0f), typeof(BoxCollider2D), typeof(Interaction));
+			toMeadow.GetComponent<Interaction>().Click.AddPersistentListener(world, "ShowArea", 1);
 			var meadow = BuildLevel("Meadow", world.transform, new Vector3(AreaWidth, 0f, 0f), LevelPosition.OUTSIDE, Character.CharacterNames.Citty);
 			world.Worlds.Add(meadow);
 			// the sign at the meadow's left edge that the lock overlay's "back to Freddy" button is put on
-			New("SignToFreddy", meadow.transform, typeof(PlaceMarker)).Set("group", PlaceMarker.GroupID.FREDDY_SIGN).transform.localPosition = new Vector3(-8f, 1f, 0f);
+			var sign = NewSprite("SignToFreddy", meadow.transform, new Vector3(-8f, 1f, 0f), typeof(PlaceMarker));
+			sign.GetComponent<PlaceMarker>().Set("group", PlaceMarker.GroupID.FREDDY_SIGN);
 			foreach (var area in world.Worlds)
 			{
 				AddItems(area);
@@ -55,7 +59,6 @@ namespace Player
 				house.Floors.Add(floor);
 			}
 			Door("GardenDoor", house.Floors[0], new Vector3(-8f, -1f, 0f), LevelPosition.OUTSIDE);
-			BuildKitchen(house.Floors[0]);
 			BuildBathroomAnchor(house.Floors[2]);
 			foreach (var floor in house.Floors)
 			{
@@ -154,13 +157,6 @@ namespace Player
 			e.CallEnterEventID = new List<int>(enter);
 			e.CallExitEventID = new List<int>(exit);
 			return e;
-		}
-
-		/// <summary>The kitchen's wall: its colour and wallpaper are kept (the kitchen's table comes with the food, InGame.cs).</summary>
-		static void BuildKitchen(Level kitchen)
-		{
-			var wall = NewSprite("Wall", kitchen.transform, new Vector3(0f, 2f, 0f), typeof(Wallpaper), typeof(SaveableWall));
-			wall.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
 		}
 
 		/// <summary>

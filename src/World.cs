@@ -78,6 +78,18 @@ public class World : MonoBehaviour
     }
 
     /// <summary>
+    /// Scrolls to the area with that index, e.g. from a signpost that points there.
+    /// </summary>
+    public void ShowArea(int index)
+    {
+        if (index < 0 || index >= Worlds.Count || index == activeIndex)
+        {
+            return;
+        }
+        ShowArea(index, true);
+    }
+
+    /// <summary>
     /// The purchase has been stored before this is called: a locked area that is now unlocked is
     /// started. The UIManager hides the lock overlay afterwards.
     /// </summary>
