@@ -49,9 +49,9 @@ public class ContentBar : MonoBehaviour
 
     private float GetHeight()
     {
-        if (ContentItemBar == null)
+        if (CameraMovementBorder == null)
         {
-            Debug.LogWarning("Missing ContentItemBar");
+            Debug.LogWarning("Missing CameraMovementBorder");
             return 0;
         }
         return CameraMovementBorder.rect.height;

@@ -48,6 +48,10 @@ public class DrinkUI : ItemUIChild {
             activeDrink = 0;
         }
         SetSprites(activeDrink);
+        if (OnPostClickOrItemSpriteChanged != null)
+        {
+            OnPostClickOrItemSpriteChanged.Invoke();
+        }
     }
 
     public override void OnPointerClick(PointerEventData eventData)

@@ -187,14 +187,13 @@ public class Food : PLaceableItem, IamEatable, IDropOnBucket, IDropOnTable,IOnRe
     }
 
     /// <summary>
-    /// Reads the taste of the button's currently active type, not this item's own type, and throws
-    /// if that type is missing from FoodTypes.
+    /// Reads the taste of this item's own type, and throws if that type is missing from FoodTypes.
     /// </summary>
     public FoodType.FoodTaste GetTaste()
     {
         return (
            from x in FoodContext.FoodTypes
-           where x.MyType == FoodContext.ActiveType
+           where x.MyType == myFoodType
            select x
           ).First().Taste;
     }
