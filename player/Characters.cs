@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Player
@@ -5,10 +6,221 @@ namespace Player
 	/// <summary>The characters: the pool with Freddy, Citty, Bonni and Doody and their models, and the objects the character jobs need.</summary>
 	public static partial class Scenes
 	{
-		static void RegisterCharacterAssets() { }
+		static readonly Character.CharacterNames[] CharacterNames = { Character.CharacterNames.Freddy, Character.CharacterNames.Citty, Character.CharacterNames.Bonni, Character.CharacterNames.Doody };
 
-		/// <summary>The CharacterPool object of scene 0 (GameManager.CharacterPool).</summary>
-		static GameObject BuildCharacterPool(Transform parent) { return null; }
+		/// <summary>The sounds each character's animator states ask for (AudioReferenceCharacter_&lt;name&gt;).</summary>
+		static readonly string[] CharacterSoundKeys = { "sip", "eat", "react_delicous", "react_hot", "react_yukkly", "clap", "welcome_wink", "happy", "sleep", "wakeup" };
+
+		static GameObject eatCrumbs;
+
+		static void RegisterCharacterAssets()
+		{
+			foreach (var name in CharacterNames)
+			{
+				var sounds = ScriptableObject.CreateInstance<AudioReference>();
+				sounds.name = AudioReference.FILE_NAME_CHARACTER_BASE + name;
+				foreach (var key in CharacterSoundKeys)
+					sounds.references.Add(new AudioReference.ReferenceEntry { key = key, clip = Clip(name + "_" + key) });
+				Resources.Register(sounds.name, sounds);
+			}
+			var stars = Prefab("ParticleStars", typeof(ParticleSystem), typeof(AutoDestroy));
+			var misc = ScriptableObject.CreateInstance<PrefabReference>();
+			misc.name = PrefabReference.FILE_NAME_MISC;
+			misc.references.Add(new PrefabReference.ReferenceEntry { key = PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, prefab = stars });
+			Resources.Register(misc.name, misc);
+			eatCrumbs = Prefab("EatCrumbs", typeof(ParticleSystem));
+		}
+
+		/// <summary>The CharacterPool object of scene 0 (GameManager.CharacterPool), kept out of sight below the rooms.</summary>
+		static GameObject BuildCharacterPool(Transform parent)
+		{
+			var go = New("CharacterPool", parent, typeof(CharacterPool));
+			go.transform.position = new Vector3(0f, -100f, 0f);
+			var pool = go.GetComponent<CharacterPool>();
+			for (int i = 0; i < CharacterNames.Length; i++)
+			{
+				var character = BuildCharacter(CharacterNames[i], go.transform, new Vector3(i * 4f, 0f, 0f));
+				var model = character.CharacterModel;
+				switch (CharacterNames[i])
+				{
+					case Character.CharacterNames.Freddy: pool.Freddy = model; pool.CharacterFreddy = character; break;
+					case Character.CharacterNames.Citty: pool.Citty = model; pool.CharacterCitty = character; break;
+					case Character.CharacterNames.Bonni: pool.Bonnie = model; pool.CharacterBonnie = character; break;
+					default: pool.Doody = model; pool.CharacterDoody = character; break;
+				}
+			}
+			return go;
+		}
+
+		/// <summary>The 2D character (sprite, collider, sorting, tutorial bubble) and beside it the renderer with its 3D model.</summary>
+		static Character BuildCharacter(Character.CharacterNames name, Transform pool, Vector3 localPosition)
+		{
+			var go = NewSprite(name.ToString(), pool, localPosition, typeof(BoxCollider2D), typeof(SortingComponent), typeof(Character));
+			var sprite = go.GetComponent<SpriteRenderer>();
+			sprite.sharedMaterial = new Material(Shader.Find("Character")) { name = name + "Material" };
+			sprite.enabled = false;
+			var character = go.GetComponent<Character>();
+			character.CharacterName = name;
+			character.OffsetPivotPoint = new Vector3(0f, -1f, 0f);
+			character.Set("offsetScaleFactor", 2f);
+			character.MinScalingPerDistance = 0f;
+			character.MaxScalingPerDistance = 0.5f;
+			character.FallDownAnimation = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			character.AudioFile_Hey = Clip(name + "_hey");
+			character.AudioFile_HUI = Clip(name + "_hui");
+			character.OnDragStartAction = new UnityEngine.Events.UnityEvent();
+			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatL", OffsetPosition = new Vector3(-0.3f, 0.5f, 0f) });
+			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatC", OffsetPosition = new Vector3(0f, 0.5f, 0f) });
+			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatR", OffsetPosition = new Vector3(0.3f, 0.5f, 0f) });
+			character.EatEffects.Add(new Character.EatEffect { Name = "Crumbs", Effect = eatCrumbs, time = 1f });
+
+			var tutorial = New("TutorialBubble", go.transform, typeof(CharacterTutorial)).GetComponent<CharacterTutorial>();
+			tutorial.transform.localPosition = new Vector3(0.6f, 0.6f, 0f);
+			tutorial.Bubble = NewSprite("Bubble", tutorial.transform, Vector3.zero);
+			tutorial.Icon = NewSprite("Icon", tutorial.Bubble.transform, Vector3.zero).GetComponent<SpriteRenderer>();
+			tutorial.Bubble.SetActive(false);
+
+			var renderer = New(name + "Renderer", pool, typeof(CharacterRenderer)).GetComponent<CharacterRenderer>();
+			renderer.transform.localPosition = localPosition + new Vector3(0f, -10f, 0f);
+			var model = BuildModel(name, renderer.transform);
+			renderer.RenderCamera = model.RenderCamera;
+			renderer.SpritePrefab = character;
+			renderer.gameObject.SetActive(false);
+			character.CharacterModel = model;
+			return character;
+		}
+
+		/// <summary>The 3D model: animator with its states, render camera, body mesh, eyes, accessories, cloth sets and hair styles.</summary>
+		static CharacterModel BuildModel(Character.CharacterNames name, Transform parent)
+		{
+			var go = New(name + "Model", parent, typeof(Animator), typeof(CharacterModel));
+			var model = go.GetComponent<CharacterModel>();
+			model.Name = name;
+			model.RenderCamera = New("RenderCamera", go.transform, typeof(Camera)).GetComponent<Camera>();
+			model.RenderCamera.transform.localPosition = new Vector3(0f, 1f, -5f);
+			var body = New("Body", go.transform, typeof(SkinnedMeshRenderer));
+			body.transform.localScale = new Vector3(0.6f, 1f, 1f);
+			model.Set("meshRenderer", body.GetComponent<SkinnedMeshRenderer>());
+			model.BodyMaterial = new Material(Shader.Find("Body")) { name = name + "Body" };
+			model.PantsMaterial = new Material(Shader.Find("Pants")) { name = name + "Pants" };
+
+			var eyes = New("augen", go.transform, typeof(Animator)).GetComponent<Animator>();
+			eyes.AddState("open", loop: true);
+			eyes.AddState("closed", loop: true);
+			eyes.AddTransition("open", "closed", boolName: "closed", boolValue: true);
+			eyes.AddTransition("closed", "open", boolName: "closed", boolValue: false);
+
+			foreach (var accessory in new[] { "Kamm", "Puppe", "HammerTeil1", "HammerTeil2", "Schlafmuetze", "Badehaube" })
+			{
+				var a = New(accessory, go.transform, typeof(MeshRenderer));
+				a.SetActive(false);
+				model.Accessoires.Add(new CharacterModel.CharacterAccessoire { Name = accessory, MeshRenderer = a.GetComponent<MeshRenderer>() });
+			}
+			model.Sets.Add(ClothSet("Default", name, Color.white));
+			model.Sets.Add(ClothSet("Pyjama", name, new Color(0.4f, 0.5f, 1f, 1f), "Schlafmuetze"));
+			model.Sets.Add(ClothSet("PyjamaStreifen", name, new Color(1f, 0.8f, 0.2f, 1f), "Schlafmuetze"));
+			model.Sets.Add(ClothSet("Bad", name, Color.white, "Badehaube"));
+
+			// foam parts the bath shows (special accessory "Schaum", found by name, hidden at start)
+			for (int i = 1; i <= 2; i++) New("Schaum" + i, go.transform, typeof(SpriteRenderer), typeof(ControlAlpha));
+			model.Set("specialAccesoirs", new List<CharacterModel.SpecialAssecoir> { new CharacterModel.SpecialAssecoir { key = "Schaum", description = "bath foam", partsNameBase = "Schaum" } });
+			model.Set("hairStyles", new[]
+			{
+				new CharacterModel.HairStyle { styleName = "default", blendValue = 0f },
+				new CharacterModel.HairStyle { styleName = "Hoch", blendValue = 1f },
+				new CharacterModel.HairStyle { styleName = "Glatt", blendValue = 2f },
+				new CharacterModel.HairStyle { styleName = "Links", blendValue = 3f },
+				new CharacterModel.HairStyle { styleName = "Rechts", blendValue = 4f },
+			});
+
+			DescribeCharacterAnimator(go.GetComponent<Animator>());
+			return model;
+		}
+
+		static CharacterModel.CharacterClothSet ClothSet(string setName, Character.CharacterNames name, Color color, params string[] accessories)
+		{
+			var set = new CharacterModel.CharacterClothSet { Name = setName, MaterialColor = color };
+			set.BodyTexture = new Texture2D(64, 64) { name = name + "_" + setName + "_Body" };
+			set.PantsTexture = new Texture2D(64, 64) { name = name + "_" + setName + "_Pants" };
+			set.CharacterAccessoire.AddRange(accessories);
+			return set;
+		}
+
+		static T Behaviour<T>(System.Action<T> setup = null) where T : StateMachineBehaviour
+		{
+			var b = ScriptableObject.CreateInstance<T>();
+			setup?.Invoke(b);
+			return b;
+		}
+
+		/// <summary>The character animator: base states (idle variants, walk, grab, react, eat, clap, wink, high striker, item effects) and the layers Legs, Mouth and Hairstyle.</summary>
+		static void DescribeCharacterAnimator(Animator a)
+		{
+			a.AddState("Idle", loop: true, behaviours: Behaviour<RandomIdle>(r =>
+			{
+				r.IdleTime = 6f;
+				r.Animations.Add(new RandomIdle.AnimProbability { Animation = RandomIdle.AnimationNames.Grimaces, Propability = 20 });
+				r.Animations.Add(new RandomIdle.AnimProbability { Animation = RandomIdle.AnimationNames.Beetle, Propability = 20 });
+				r.Animations.Add(new RandomIdle.AnimProbability { Animation = RandomIdle.AnimationNames.Wink, Propability = 20 });
+				r.Animations.Add(new RandomIdle.AnimProbability { Animation = RandomIdle.AnimationNames.Move, Propability = 40 });
+			}));
+			a.AddState("Grimaces", length: 1.5f, nextState: "Idle");
+			a.AddState("Beetle", length: 1.5f, nextState: "Idle");
+			a.AddState("Wink", length: 1f, nextState: "Idle");
+			// the "Move" idle's clip calls CharacterModel.Move at its end, then the character walks while Walk is set
+			a.AddState("Move", length: 0.2f, nextState: "Walk", behaviours: ClipEvent.Of("Move"));
+			a.AddState("Walk", loop: true);
+			a.AddState("Grab", loop: true, behaviours: new StateMachineBehaviour[] { Behaviour<StateChangesValue>(s => s.weightOnEnter = 0f) });
+			a.AddState("Fall", length: 0.3f, nextState: "Idle");
+			a.AddState("React", length: 1f, nextState: "Eat", behaviours: Behaviour<ReactState>(r =>
+			{
+				r.Yukkly = "yukkly"; r.hot = "hot"; r.deelicious = "delicious";
+				r.YukklyAnim = 1; r.hotAnim = 2; r.deeliciousAnim = 3;
+			}));
+			a.AddState("Eat", length: 1f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
+			{
+				Behaviour<EatEffectController>(e => e.EatEffect = "Crumbs"),
+				Behaviour<CharacterStateSound>(s => s.stateType = CharacterStateSound.StateAudioType.eat),
+			});
+			a.AddState("clap", length: 1f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
+			{
+				Behaviour<CharacterStateSound>(s => s.stateType = CharacterStateSound.StateAudioType.clap),
+				Behaviour<StateCounter>(s => s.intToChange = "ClapCount"),
+			});
+			a.AddState("wink", length: 1f, nextState: "Idle");
+			a.AddState("WakeUp", length: 1f, nextState: "Idle", behaviours: Behaviour<CharacterStateSound>(s => s.stateType = CharacterStateSound.StateAudioType.wakeup));
+			a.AddState("cuddle", length: 1.5f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
+			{
+				Behaviour<CharacterStateSound>(s => { s.stateType = CharacterStateSound.StateAudioType.happy; s.loop = true; }),
+				Behaviour<EnableCharacterAccessoire>(e => e.Accessoire = "Puppe"),
+			});
+			a.AddState("Jump", length: 2f, nextState: "Idle", behaviours: Behaviour<ResetCondition>(r => r.BoolName = "Jump"));
+			a.AddState("LukasIdle", loop: true);
+			a.AddState("LukasBeat", length: 0.6f, nextState: "LukasIdle");
+			a.AddTransition("Any", "Grab", trigger: "grabbing");
+			a.AddTransition("Any", "Idle", trigger: "Cancle");
+			a.AddTransition("Any", "React", trigger: "React");
+			a.AddTransition("Any", "clap", trigger: "clap");
+			a.AddTransition("Any", "wink", trigger: "wink");
+			a.AddTransition("Any", "WakeUp", trigger: "WakeUp");
+			a.AddTransition("Any", "cuddle", trigger: "cuddle");
+			a.AddTransition("Any", "LukasBeat", trigger: "LukasBeat");
+			a.AddTransition("Idle", "Grimaces", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 0);
+			a.AddTransition("Idle", "Beetle", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 1);
+			a.AddTransition("Idle", "Wink", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 2);
+			a.AddTransition("Idle", "Move", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 3);
+			a.AddTransition("Walk", "Idle", boolName: "Walk", boolValue: false);
+			a.AddTransition("Grab", "Fall", boolName: "Grab", boolValue: false);
+			a.AddTransition("Idle", "Jump", boolName: "Jump", boolValue: true);
+			a.AddTransition("Idle", "LukasIdle", boolName: "Lukas", boolValue: true);
+			a.AddTransition("LukasIdle", "Idle", boolName: "Lukas", boolValue: false);
+			a.AddLayer("Legs", 0f);
+			a.AddState("Sit", 1, loop: true);
+			a.AddLayer("Mouth", 1f);
+			a.AddState("Mouth", 2, loop: true, behaviours: Behaviour<Smile>(s => s.FadeTime = 0.3f));
+			a.AddLayer("Hairstyle", 1f);
+			a.AddState("Hair", 3, loop: true);
+		}
 
 		/// <summary>Objects of the character jobs in a level (its path, items used on the character, ...).</summary>
 		static void AddCharacterProps(Level level) { }
