@@ -29,6 +29,7 @@ namespace Player
 			misc.references.Add(new PrefabReference.ReferenceEntry { key = PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, prefab = stars });
 			Resources.Register(misc.name, misc);
 			eatCrumbs = Prefab("EatCrumbs", typeof(ParticleSystem));
+			RegisterCharacterItems();
 		}
 
 		/// <summary>The CharacterPool object of scene 0 (GameManager.CharacterPool), kept out of sight below the rooms.</summary>
@@ -222,7 +223,169 @@ namespace Player
 			a.AddState("Hair", 3, loop: true);
 		}
 
-		/// <summary>Objects of the character jobs in a level (its path, items used on the character, ...).</summary>
-		static void AddCharacterProps(Level level) { }
+		static ItemConfig dollItem, combItem, pyjamaItem;
+
+		/// <summary>The bar items used on the character: the doll (ItemEffectCharacter), the comb (Kamm) and the pyjama (Pyjama with its PyjamaUI icon).</summary>
+		static void RegisterCharacterItems()
+		{
+			var hearts = Prefab("Herzen", typeof(ParticleSystem));
+			var heartCloud = Prefab("Herzwolke", typeof(SpriteRenderer), typeof(ItemEffectCharacterSpawnObj));
+			heartCloud.GetComponent<SpriteRenderer>().sprite = Sprite.Placeholder("Herzwolke");
+			var doll = ItemPrefab("Puppe", typeof(ItemEffectCharacter));
+			var effect = doll.GetComponent<ItemEffectCharacter>();
+			effect.Set("accessoireName", "Puppe");
+			effect.TriggerName = "cuddle";
+			effect.ParticleEffectPrefab = hearts.GetComponent<ParticleSystem>();
+			effect.ParticleOffset = new Vector2(0f, 0.5f);
+			effect.Set("reactWhenDraggedOtherCharacter", true);
+			effect.Set("useSpawnExtras", true);
+			effect.Set("spawnExtras", new[] { new ItemEffectCharacter.SpawnExtra { prefab = heartCloud, placeAtCharacterPositionOffset = new Vector3(0f, 1.5f, 0f) } });
+			effect.Set("characterAnimatorConditions", new[] { new ItemEffectCharacter.CharacterCondition { allowIfValueTrue = false, animatorBoolName = "Jump" } });
+			dollItem = Item("Puppe", doll, null);
+
+			var comb = ItemPrefab("Kamm", typeof(Kamm));
+			comb.GetComponent<Kamm>().Set("hairStyles", new[]
+			{
+				new Kamm.HairStyle { styleName = "Hoch", swipeDir = Kamm.SwipeDir.UP },
+				new Kamm.HairStyle { styleName = "Glatt", swipeDir = Kamm.SwipeDir.DOWN },
+				new Kamm.HairStyle { styleName = "Links", swipeDir = Kamm.SwipeDir.LEFT },
+				new Kamm.HairStyle { styleName = "Rechts", swipeDir = Kamm.SwipeDir.RIGHT },
+			});
+			comb.GetComponent<Kamm>().Set("combSounds", new[] { Clip("kamm1", 0.5f), Clip("kamm2", 0.5f) });
+			combItem = Item("Kamm", comb, null);
+
+			var pyjama = ItemPrefab("Pyjama", typeof(Pyjama));
+			var icon = Prefab("PyjamaIcon", typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(PyjamaUI));
+			icon.GetComponent<PyjamaUI>().Pyjamas = new PyjamaUI.PyjamaContext
+			{
+				Pyjamas = new List<Sprite> { Sprite.Placeholder("PyjamaBlau"), Sprite.Placeholder("PyjamaStreifen") },
+				Clips = new List<AudioClip> { Clip("pyjama_blau"), Clip("pyjama_streifen") },
+				CharacterClothName = new List<string> { "Pyjama", "PyjamaStreifen" },
+			};
+			pyjamaItem = Item("Pyjama", pyjama, icon);
+			pyjamaItem.ItemSprite = null;
+		}
+
+		static GameObject ItemPrefab(string name, params System.Type[] types)
+		{
+			var all = new List<System.Type> { typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(SortingComponent) };
+			all.AddRange(types);
+			var go = Prefab(name, all.ToArray());
+			go.GetComponent<SpriteRenderer>().sprite = Sprite.Placeholder(name);
+			go.GetComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+			return go;
+		}
+
+		/// <summary>Objects of the character jobs in a level: the bar items used on the character, in the garden the high striker and
+		/// the objects that drive an animator (picture, trampoline, flower, bird).</summary>
+		static void AddCharacterProps(Level level)
+		{
+			if (level.name == "Garden")
+			{
+				AddToBar(level, dollItem);
+				AddToBar(level, combItem);
+				AddToBar(level, pyjamaItem);
+				HighStriker(level);
+				AnimatedProps(level);
+			}
+			else if (level.name == "Bedroom")
+				AddToBar(level, pyjamaItem);
+		}
+
+		/// <summary>"Lukas", the high striker: drop the character on it, tap to hit; the strong hit rings the bell and the character claps.</summary>
+		static void HighStriker(Level level)
+		{
+			var go = NewSprite("Lukas", level.ObjectContainer.transform, new Vector3(3f, -1f, 0f), typeof(SortingComponent), typeof(Animator), typeof(AnimationEvent), typeof(OnStateListener), typeof(Lukas));
+			go.GetComponent<SpriteRenderer>().sortingLayerName = "Placeable";
+			var lukas = go.GetComponent<Lukas>();
+			var anchor = New("Anchor", go.transform);
+			anchor.transform.localPosition = new Vector3(-0.8f, -0.5f, 0f);
+			var drop = New("DropZone", go.transform, typeof(BoxCollider2D), typeof(Interaction));
+			drop.GetComponent<BoxCollider2D>().size = new Vector2(2.5f, 3f);
+			// the tap zone lies over the character on the anchor: its clear sprite is sorted after the anchor's children
+			var beat = NewSprite("BeatZone", go.transform, new Vector3(-0.8f, 0f, 0f), typeof(BoxCollider2D), typeof(Interaction));
+			beat.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
+			beat.GetComponent<BoxCollider2D>().size = new Vector2(1.2f, 2f);
+			lukas.Set("Anchor", anchor.transform);
+			lukas.Set("dragOnZoneInteraction", drop.GetComponent<Interaction>());
+			lukas.Set("clickOnZoneForBeatInteraction", beat.GetComponent<Interaction>());
+			lukas.Set("gongSoundForMaxHit", Clip("gong", 1.5f));
+			lukas.Set("overrideCharacterScale", 1.5f);
+
+			var bell = NewSprite("Glocke", go.transform, new Vector3(0f, 2f, 0f), typeof(Animator));
+			var bellAnimator = bell.GetComponent<Animator>();
+			bellAnimator.AddState("Still", loop: true);
+			bellAnimator.AddState("Ring", length: 1f, nextState: "Still");
+			bellAnimator.AddTransition("Any", "Ring", trigger: "ring");
+
+			var a = go.GetComponent<Animator>();
+			a.AddState("Idle", loop: true);
+			a.AddState("normal", length: 0.8f, nextState: "Idle", behaviours: Behaviour<PlayOnState>(p => p.clipPlayOnStateStart = Clip("lukas_normal")));
+			a.AddState("strong", length: 1.2f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
+			{
+				Behaviour<PlayOnState>(p => p.clipPlayOnStateStart = Clip("lukas_strong")),
+				Behaviour<OnStateTrigger>(t => t.Set("triggerId", 1)),
+				Behaviour<AnimatorEvent>(e => { e.CallEndEvent = true; e.CallEnterEventID = new List<int> { 0 }; e.CallExitEventID = new List<int>(); }),
+			});
+			a.AddTransition("Any", "normal", trigger: "normal");
+			a.AddTransition("Any", "strong", trigger: "strong");
+			// the strong hit's enter event rings the bell, its end event lets the character clap
+			var events = go.GetComponent<AnimationEvent>();
+			var ring = new AnimatorTrigger();
+			ring.AddPersistentListener(bellAnimator, "SetTrigger", "ring");
+			events.Events.Add(ring);
+			var clap = go.AddComponent<PlayCharacterAnimation>();
+			clap.TriggerName = "clap";
+			events.AnimationFinish.AddPersistentListener(clap, "PlayAnimation");
+			var listener = go.GetComponent<OnStateListener>();
+			listener.Set("triggerIdToUse", 1);
+			listener.stateEnterUnityEvent = new OnStateListener.StateEnterUnityEvent();
+			var bellSound = go.AddComponent<PlayAudio>();
+			bellSound.AudioClip = Clip("glocke");
+			listener.stateEnterUnityEvent.AddPersistentListener(bellSound, "AudioPlay");
+		}
+
+		/// <summary>Garden objects that drive an animator: the picture (PlayAnimation, AnimatorDekoration), the trampoline
+		/// (TriggerOnActiveCharacter), the flower (ChangeAnimatorBool) and the bird (PlayAnimationAtStart).</summary>
+		static void AnimatedProps(Level level)
+		{
+			var objects = level.ObjectContainer.transform;
+			var picture = NewSprite("Bild", objects, new Vector3(-4f, 2f, 0f), typeof(BoxCollider2D), typeof(Interaction), typeof(Animator), typeof(SetSprite), typeof(PlayAnimation));
+			var set = picture.GetComponent<SetSprite>();
+			foreach (var s in new[] { "BildSonne", "BildMond", "BildStern" }) set.Values.Add(Sprite.Placeholder(s));
+			var pa = picture.GetComponent<Animator>();
+			for (int i = 0; i < 3; i++)
+			{
+				int index = i;
+				pa.AddState("Deko" + i, loop: true, behaviours: Behaviour<AnimatorDekoration>(d => d.SpriteIndex = index));
+			}
+			for (int i = 0; i < 3; i++) pa.AddTransition("Deko" + i, "Deko" + ((i + 1) % 3), trigger: "next");
+			var play = picture.GetComponent<PlayAnimation>();
+			play.Type = PlayAnimation.AnimationType.TRIGGER;
+			play.AnimationName = "next";
+
+			var trampoline = NewSprite("Trampolin", objects, new Vector3(-7f, -2f, 0f), typeof(BoxCollider2D), typeof(Interaction), typeof(TriggerOnActiveCharacter));
+			trampoline.GetComponent<TriggerOnActiveCharacter>().Set("boolSetups", new[] { new TriggerOnActiveCharacter.BoolSetup { name = "Jump", value = true } });
+			trampoline.GetComponent<Interaction>().Click.AddPersistentListener(trampoline.GetComponent<TriggerOnActiveCharacter>(), "Apply");
+
+			var flower = NewSprite("Blume", objects, new Vector3(0.5f, -1.5f, 0f), typeof(BoxCollider2D), typeof(Interaction), typeof(Animator), typeof(ChangeAnimatorBool));
+			var fa = flower.GetComponent<Animator>();
+			fa.AddState("Zu", loop: true);
+			fa.AddState("Offen", loop: true);
+			fa.AddTransition("Zu", "Offen", boolName: "open", boolValue: true);
+			var change = flower.GetComponent<ChangeAnimatorBool>();
+			change.Set("boolToChange", "open");
+			change.Set("newBoolValue", true);
+			change.Set("useDelay", true);
+			change.Set("delay", 1f);
+			flower.GetComponent<Interaction>().Click.AddPersistentListener(change, "Check");
+
+			var bird = NewSprite("Vogel", objects, new Vector3(6f, 3f, 0f), typeof(Animator), typeof(PlayAnimationAtStart));
+			var ba = bird.GetComponent<Animator>();
+			ba.AddState("Sitzen", loop: true);
+			ba.AddState("Fliegen", length: 2f, nextState: "Sitzen");
+			ba.AddTransition("Any", "Fliegen", trigger: "fly");
+			bird.GetComponent<PlayAnimationAtStart>().TriggerName = "fly";
+		}
 	}
 }
