@@ -392,7 +392,7 @@ public class Bush : Element
                     int amount = (SpecialElement.childCount - activeSpecialElements.Count);
                     // amount is how many children are already gone, so the next child is removed
                     // only once the time passes that segment's boundary.
-                    if (elappsedTime > segemntDuration * amount)
+                    if (elappsedTime > segemntDuration * amount && activeSpecialElements.Count > 0)
                     {
                    
                         RemoveRandom(activeSpecialElements[UnityEngine.Random.Range(0, activeSpecialElements.Count)]);
@@ -400,9 +400,8 @@ public class Bush : Element
 
                     elappsedTime += Time.deltaTime;
 
-                    // The completion runs every frame after the threshold while contact lasts; the
-                    // <= check in OnElementDisable makes the repeated calls harmless.
-                    if (elappsedTime > MaxHits)
+                    // The completion runs once, on the frame the contact time passes MaxHits.
+                    if (elappsedTime > MaxHits && !cuttingIsFinish)
                     {
                         OnElementDisable();
                         

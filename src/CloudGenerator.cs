@@ -78,9 +78,7 @@ public class CloudGenerator : MonoBehaviour
         cloud.DisableInput = DisableInput;
         if (DisableInput)
         {
-            // Only a 3D Collider is looked up here, so the BoxCollider2D that Cloud requires is
-            // not affected by this lookup.
-            var collider = go.GetComponent<Collider>();
+            var collider = go.GetComponent<Collider2D>();
             if (collider != null)
             {
                 collider.enabled = false;

@@ -84,6 +84,7 @@ public class Seed : PLaceableItem, IWaterable, IMowing
         this.curretnSpriteIndex = spriteIndex;
         //
         SeedIsPlaced = true;
+        IsPlaced = true;
         UpdateColor(colorId);
         this.growFactor = growFactor;
         UpdateSprites(growFactor, true);
