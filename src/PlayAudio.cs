@@ -153,11 +153,10 @@ public class PlayAudio : MonoBehaviour
             }
         }
 
-        if (PlayOnLevelEnd)
+        if (PlayOnLevelEnd && Level != null)
         {
             if (logOn)
             {
-                // Needs a Level; without one this logging and the subscription throw.
                 Debug.Log(gameObject.name + ": register for level end to stop  Audio, LevelToLoad: " + Level.gameObject.name);
             }
 

@@ -22,6 +22,7 @@ public class UpdateSortComponent : MonoBehaviour
 
     void Start()
     {
+        StartCoroutine(UpdatePivotCoroutine());
     }
 
     /// <summary>
