@@ -5,8 +5,8 @@ using UnityEngine;
 namespace Player
 {
 	/// <summary>
-	/// The house's furniture and room elements, floor by floor: the kitchen (oven, cuckoo clock, bucket, letter box), the
-	/// living room (radio, lamp, picture, armchair, chest of drawers with its bug, bug window, phone, mouse), the bathroom
+	/// The house's furniture and room elements, floor by floor: the kitchen (oven, cuckoo clock, bucket, letter box, mouse), the
+	/// living room (radio, lamp, picture, armchair, chest of drawers with its bug, bug window, phone), the bathroom
 	/// (bathtub with rain barrel and water tap, beach chair) and the bedroom (bed with day and night, exercise bike).
 	/// Taps the code leaves to the inspector (Element.ClickAction, Interaction.Click) and animation events (ClipEvent)
 	/// are wired here as the scene would wire them.
@@ -77,22 +77,25 @@ namespace Player
 			return pa;
 		}
 
-		static OnOff Switch(string name, Transform parent, Vector3 localPosition, string shownWhenOn)
+		/// <summary>A switch to tap (OnOff toggled by its Interaction) that shows a child while it is on.</summary>
+		static OnOff OnOffSwitch(GameObject go, Vector3 localPosition, string shownWhenOn)
 		{
-			var go = Piece(name, parent, localPosition, new Vector2(1f, 1f), typeof(OnOff), typeof(Interaction));
-			var onOff = go.GetComponent<OnOff>();
-			onOff.On = new OnEvent();
-			onOff.Off = new OffEvent();
-			onOff.OnToggle = new ToggleEvent();
+			if (go.GetComponent<SpriteRenderer>() == null) go.AddComponent<SpriteRenderer>().sprite = Sprite.Placeholder(go.name);
+			go.transform.localPosition = localPosition;
+			(go.GetComponent<BoxCollider2D>() ?? go.AddComponent<BoxCollider2D>()).size = new Vector2(1f, 1f);
+			var onOff = go.GetComponent<OnOff>() ?? go.AddComponent<OnOff>();
+			onOff.On = onOff.On ?? new OnEvent();
+			onOff.Off = onOff.Off ?? new OffEvent();
+			onOff.OnToggle = onOff.OnToggle ?? new ToggleEvent();
 			var shown = NewSprite(shownWhenOn, go.transform, new Vector3(0f, -1f, 0f));
 			shown.SetActive(false);
 			onOff.On.AddPersistentListener(shown, "SetActive", true);
 			onOff.Off.AddPersistentListener(shown, "SetActive", false);
-			go.GetComponent<Interaction>().Click.AddPersistentListener(onOff, "Toggle");
+			(go.GetComponent<Interaction>() ?? go.AddComponent<Interaction>()).Click.AddPersistentListener(onOff, "Toggle");
 			return onOff;
 		}
 
-		// ---- kitchen: oven, cuckoo clock, bucket, letter box
+		// ---- kitchen: oven, cuckoo clock, bucket, letter box, mouse (fed with the kitchen bar's food)
 
 		static void FurnishKitchen(Level floor)
 		{
@@ -101,7 +104,7 @@ namespace Player
 			oven.Egg = TriggerState(NewSprite("Ei", oven.transform, new Vector3(0f, 0.5f, 0f)), "heizen", "Heizen", 2f);
 			oven.ClickAction.AddPersistentListener(oven, "Run");
 
-			var clock = Piece("Kuckucksuhr", floor.transform, new Vector3(0f, 3f, 0f), new Vector2(1.5f, 2f), typeof(CuckooClock)).GetComponent<CuckooClock>();
+			var clock = Piece("Kuckucksuhr", floor.transform, new Vector3(-4f, 3.2f, 0f), new Vector2(1.5f, 2f), typeof(CuckooClock)).GetComponent<CuckooClock>();
 			var door = NewSprite("Tuer", clock.transform, new Vector3(0f, 0.5f, 0f), typeof(Animator), typeof(OnStateListener));
 			var comeOut = ScriptableObject.CreateInstance<OnStateTrigger>();
 			var doorAnimator = door.GetComponent<Animator>();
@@ -119,7 +122,7 @@ namespace Player
 			}
 			clock.Minutes = 15;
 
-			var bucket = Piece("Eimer", floor.transform, new Vector3(3f, -1f, 0f), new Vector2(1.5f, 1.5f), typeof(Bucket)).GetComponent<Bucket>();
+			var bucket = Piece("Eimer", floor.transform, new Vector3(5.5f, -1.5f, 0f), new Vector2(1.5f, 1.5f), typeof(Bucket)).GetComponent<Bucket>();
 			bucket.OnParticlePaly = new ParticlePlayEvent();
 			for (int i = 0; i < 2; i++)
 			{
@@ -127,12 +130,12 @@ namespace Player
 				bucket.AudioClips.Add(Clip("bucket_" + i, 1f));
 			}
 
-			var box = Piece("Briefkasten", floor.transform, new Vector3(-2f, 2f, 0f), new Vector2(1.5f, 1.5f), typeof(Interaction), typeof(Animator), typeof(LetterBox)).GetComponent<LetterBox>();
+			var box = Piece("Briefkasten", floor.transform, new Vector3(-6f, 2.5f, 0f), new Vector2(1.5f, 1.5f), typeof(Interaction), typeof(Animator), typeof(LetterBox)).GetComponent<LetterBox>();
 			var letter = Piece("Brief", box.transform, Vector3.zero, new Vector2(1f, 0.7f), typeof(Letter)).GetComponent<Letter>();
 			letter.HeartParticle = heartsPrefab.GetComponent<ParticleSystem>();
 			letter.gameObject.SetActive(false);
 			box.StartPos = New("BriefZiel", floor.transform).transform;
-			box.StartPos.localPosition = new Vector3(2f, -2f, 0f);
+			box.StartPos.localPosition = new Vector3(-4f, -2.5f, 0f);
 			box.Duration = 1f;
 			box.AdditionalMaxHeight = 1.5f;
 			box.Curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
@@ -146,9 +149,26 @@ namespace Player
 			boxAnimator.AddTransition("Idle", "Klappe", trigger: "letter");
 			// the box is a button that brings the letter: the inspector wires its tap to SetLetter
 			box.GetComponent<Interaction>().Click.AddPersistentListener(box, "SetLetter", letter);
+
+			var mouse = Piece("Maus", floor.transform, new Vector3(7f, -2.5f, 0f), new Vector2(1f, 1f), typeof(Mouse), typeof(Interaction), typeof(Animator), typeof(TutorialManager)).GetComponent<Mouse>();
+			TriggerState(mouse.gameObject, "Eat", "Fressen", 1f);
+			mouse.Clip = Clip("mouse", 0.5f);
+			mouse.GetComponent<Interaction>().Click.AddPersistentListener(Player(mouse.gameObject, mouse.Clip), "AudioPlay");
+			// the food of this floor's content bar (its bar slot shows which food is selected); the bubble shows that food
+			foreach (var config in floor.Config.NavigationBar)
+				if (config != null && config.Prefab != null && config.Prefab.GetComponent<Food>() != null) { mouse.itemConfigForFood = config; break; }
+			var step = new TutorialManager.CharacterTutorialElement { Type = TutorialConfig.TutorialType.Citty_Mouse_Lounge_Food };
+			var foodUi = mouse.itemConfigForFood != null && mouse.itemConfigForFood.PrefabIcon != null ? mouse.itemConfigForFood.PrefabIcon.GetComponent<FoodUI>() : null;
+			if (foodUi != null && foodUi.ItemContext != null)
+				foreach (var type in foodUi.ItemContext.FoodTypes) step.Sprites.Add(Sprite.Placeholder("Blase_" + type.MyType));
+			mouse.GetComponent<TutorialManager>().CharacterTutorialElements.Add(step);
+			var tutorial = New("Tutorial", mouse.transform, typeof(CharacterTutorial)).GetComponent<CharacterTutorial>();
+			tutorial.transform.localPosition = new Vector3(0f, 1.2f, 0f);
+			tutorial.Bubble = NewSprite("Blase", tutorial.transform, Vector3.zero);
+			tutorial.Icon = NewSprite("Icon", tutorial.Bubble.transform, Vector3.zero).GetComponent<SpriteRenderer>();
 		}
 
-		// ---- living room: radio, lamp, picture, armchair, chest of drawers, bug window, phone, mouse
+		// ---- living room: radio, lamp, picture, armchair, chest of drawers, bug window, phone
 
 		static void FurnishLivingRoom(Level floor)
 		{
@@ -171,7 +191,7 @@ namespace Player
 			foreach (var s in new[] { "Bild_Berg", "Bild_Meer", "Bild_Wald" }) picture.PictureSprites.Add(Sprite.Placeholder(s));
 			picture.AudioClip = Clip("picture", 0.5f);
 
-			var bugWindow = Piece("Kaeferfenster", floor.transform, new Vector3(2f, 3f, 0f), new Vector2(1.5f, 1.5f), typeof(BugsWindow)).GetComponent<BugsWindow>();
+			var bugWindow = Piece("Kaeferfenster", floor.transform, new Vector3(5.5f, 3f, 0f), new Vector2(1.5f, 1.5f), typeof(BugsWindow)).GetComponent<BugsWindow>();
 			var windowAnimator = Animator(bugWindow.gameObject);
 			windowAnimator.AddState("Zu", loop: true);
 			windowAnimator.AddState("Oeffnen", 0, 0.5f, false, "Auf", ClipEvent.Of("IsOpen"));
@@ -193,7 +213,7 @@ namespace Player
 			bugWindow.Colors.AddRange(new[] { new Color(1f, 0.3f, 0.3f, 1f), new Color(0.3f, 0.8f, 0.3f, 1f), new Color(0.3f, 0.4f, 1f, 1f) });
 
 			// the chest's door animation sits on the chest: its first frame tells the chest that the door moves (DoorAnimationStart) and plays the door sound
-			var chest = Piece("Kommode", floor.transform, new Vector3(-4f, 0f, 0f), new Vector2(2f, 1.5f), typeof(Kommode), typeof(Animator)).GetComponent<Kommode>();
+			var chest = Piece("Kommode", floor.transform, new Vector3(-4.5f, -1f, 0f), new Vector2(2f, 1.5f), typeof(Kommode), typeof(Animator)).GetComponent<Kommode>();
 			var drawerAnimator = chest.GetComponent<Animator>();
 			drawerAnimator.AddState("Zu", loop: true);
 			drawerAnimator.AddState("AufStart", 0, 0.05f, false, "Oeffnet", ClipEvent.Of("DoorAnimationStart"), ClipEvent.Of("AudioPlay"));
@@ -218,27 +238,13 @@ namespace Player
 			chest.Bug = bug;
 			chest.ClickAction.AddPersistentListener(chest, "IsClicked");
 
-			var armchair = Piece("Sessel", floor.transform, new Vector3(0f, -1f, 0f), new Vector2(2f, 2f), typeof(Armchair)).GetComponent<Armchair>();
+			var armchair = Piece("Sessel", floor.transform, new Vector3(1.5f, -1f, 0f), new Vector2(2f, 2f), typeof(Armchair)).GetComponent<Armchair>();
 			armchair.AnchorPoint = New("Sitz", armchair.transform).transform;
 			armchair.AnchorPoint.localPosition = new Vector3(0f, 0.2f, 0f);
 			armchair.Rotation = new Vector3(0f, 160f, 0f);
 
-			FurnishPhone(floor, new Vector3(3f, 0f, 0f));
+			FurnishPhone(floor, new Vector3(3.5f, 0.3f, 0f));
 
-			var mouse = Piece("Maus", floor.transform, new Vector3(6f, -2f, 0f), new Vector2(1f, 1f), typeof(Mouse), typeof(Interaction), typeof(Animator), typeof(TutorialManager)).GetComponent<Mouse>();
-			TriggerState(mouse.gameObject, "Eat", "Fressen", 1f);
-			mouse.Clip = Clip("mouse", 0.5f);
-			mouse.GetComponent<Interaction>().Click.AddPersistentListener(Player(mouse.gameObject, mouse.Clip), "AudioPlay");
-			var step = new TutorialManager.CharacterTutorialElement { Type = TutorialConfig.TutorialType.Citty_Mouse_Lounge_Food };
-			for (int i = 0; i < 4; i++) step.Sprites.Add(Sprite.Placeholder("Tutorial_Futter" + i));
-			mouse.GetComponent<TutorialManager>().CharacterTutorialElements.Add(step);
-			var tutorial = New("Tutorial", mouse.transform, typeof(CharacterTutorial)).GetComponent<CharacterTutorial>();
-			tutorial.transform.localPosition = new Vector3(0f, 1.2f, 0f);
-			tutorial.Bubble = NewSprite("Blase", tutorial.transform, Vector3.zero);
-			tutorial.Icon = NewSprite("Icon", tutorial.Bubble.transform, Vector3.zero).GetComponent<SpriteRenderer>();
-			// the food of this floor's content bar (its bar slot shows which food is selected)
-			foreach (var config in floor.Config.NavigationBar)
-				if (config != null && config.Prefab != null && config.Prefab.GetComponent<Food>() != null) { mouse.itemConfigForFood = config; break; }
 		}
 
 		/// <summary>The phone with a call button per character; Citty and Doody are bought in the shop, Freddy and Bonni are free.</summary>
@@ -281,23 +287,30 @@ namespace Player
 
 		static void FurnishBathroom(Level floor)
 		{
-			var tub = Piece("Badewanne", floor.transform, new Vector3(-2f, -1f, 0f), new Vector2(4f, 2f), typeof(Badewanne), typeof(SortingComponent)).GetComponent<Badewanne>();
+			// the items part puts the tub into the bathroom as far as the bath additive needs it (water, additive anchor, barrel
+			// and warm/cold switches); here it gets the rest: seat, way out, the switches to tap, sounds and the bath outfit
+			var tub = floor.GetComponentInChildren<Badewanne>(true);
+			if (tub == null) tub = Piece("Badewanne", floor.transform, new Vector3(1f, -1.5f, 0f), new Vector2(4f, 1.5f), typeof(Badewanne)).GetComponent<Badewanne>();
+			if (tub.GetComponent<SortingComponent>() == null) tub.gameObject.AddComponent<SortingComponent>();
 			var anchor = New("Anker", tub.transform).transform;
-			anchor.localPosition = new Vector3(0f, 0.3f, 0f);
+			anchor.localPosition = new Vector3(-0.5f, 0.3f, 0f);
 			var resetAnchor = New("Ausstieg", floor.transform).transform;
-			resetAnchor.localPosition = new Vector3(1f, -2f, 0f);
-			var water = NewSprite("Wasser", tub.transform, new Vector3(0f, 0.5f, 0f));
-			water.GetComponent<SpriteRenderer>().color = new Color(0.6f, 0.8f, 1f, 0.8f);
-			var barrel = Switch("Regenfass", floor.transform, new Vector3(-5f, 3f, 0f), "Regen");
-			var tap = Switch("Wasserhahn", floor.transform, new Vector3(1f, 2f, 0f), "KaltesWasser");
+			resetAnchor.localPosition = new Vector3(-3f, -2f, 0f);
+			var water = tub.transform.Find("Wasser");
+			if (water == null)
+			{
+				water = NewSprite("Wasser", tub.transform, new Vector3(0f, 0.5f, 0f)).transform;
+				water.GetComponent<SpriteRenderer>().color = new Color(0.6f, 0.8f, 1f, 0.8f);
+			}
+			var barrel = OnOffSwitch((tub.transform.Find("Fass") ?? New("Fass", tub.transform).transform).gameObject, new Vector3(-4f, 3.5f, 0f), "Regen");
+			var tap = OnOffSwitch((tub.transform.Find("WarmKalt") ?? New("WarmKalt", tub.transform).transform).gameObject, new Vector3(1.5f, 1.5f, 0f), "KaltesWasser");
 			tub.Set("Anchor", anchor).Set("ResetAnchor", resetAnchor).Set("shakeParticlePrefab", splashPrefab)
-				.Set("FassOnOffScript", barrel).Set("levelToTriggerClothChange", floor).Set("warmColdOnOff", tap)
+				.Set("FassOnOffScript", barrel).Set("levelToTriggerClothChange", floor).Set("changeClothToBathStuff", true).Set("warmColdOnOff", tap)
 				.Set("soundDoodyColdWaterReactions", new[] { Clip("cold_brr", 1f), Clip("cold_uh", 1f) })
 				.Set("soundPlaceDoodyIntoWaterSplash", new[] { Clip("splash_1", 0.5f), Clip("splash_2", 0.5f) })
-				.Set("waterPartsToColor", new[] { water.GetComponent<SpriteRenderer>() })
-				.Set("placeHolderColorParticle", water.transform).Set("epicBathtbeParticleSpawnPlaceholder", anchor);
+				.Set("waterPartsToColor", new[] { water.GetComponent<SpriteRenderer>() });
 
-			var chair = Piece("Liegestuhl", floor.transform, new Vector3(4f, -1f, 0f), new Vector2(2.5f, 1.5f), typeof(Liegestuhl), typeof(Animator), typeof(OnStateListener), typeof(SortingComponent)).GetComponent<Liegestuhl>();
+			var chair = Piece("Liegestuhl", floor.transform, new Vector3(5f, 1f, 0f), new Vector2(2.5f, 1.5f), typeof(Liegestuhl), typeof(Animator), typeof(OnStateListener), typeof(SortingComponent)).GetComponent<Liegestuhl>();
 			var ca = chair.GetComponent<Animator>();
 			ca.AddState("Ganz", loop: true);
 			ca.AddState("Brechen", 0, 0.5f, false, "Kaputt");
