@@ -377,6 +377,8 @@ namespace Player
 			bike.CountDownMulti = 0.005f;
 			bike.SpeedCitty = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 			bike.ClickAction.AddPersistentListener(bike, "ClickOnBike");
+			// the pedals, below the rider, take the taps that make the bike go faster
+			Piece("Pedale", bike.transform, new Vector3(0.6f, -0.7f, 0f), new Vector2(0.8f, 0.6f));
 		}
 	}
 }

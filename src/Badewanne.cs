@@ -144,6 +144,8 @@ public class Badewanne : Element
         Debug.Log("<color=magenta>OnBadezusatzPrepared</color> sprite:" + variantSetup.sprite);
         currentVariantSetup = variantSetup;
         currentBadezusatz = consumable;
+        // the additive's variant index, handed over on the consumable (BadezusatzUI)
+        colorId = consumable.customIntA;
         // The subscription is never removed here, so a consumable that is prepared again adds a
         // second handler.
         consumable.OnFinishFallDown += OnCurrentBadezusatzDropped;

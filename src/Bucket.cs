@@ -83,11 +83,8 @@ public class Bucket : Element
     {
         if (gameObject is IDropOnBucket)
         {
-            Element element = ((IDropOnBucket)gameObject).GetDropElement();
-            if (element is PLaceableItem)
-            {
-                ((PLaceableItem)element).MyUIItem.RemoveItem();
-            }
+            // The item frees its bar slot itself when it is destroyed (Food.OnDestroy), so it is
+            // not freed here a second time.
             Destroy(gameObject.gameObject);
         }
         base.OnDrop(gameObject);

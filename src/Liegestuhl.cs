@@ -303,17 +303,20 @@ public class Liegestuhl : Element
     {
         base.OnPointerDown(position);
 
+        // Manual repair only when autoRepair is off, otherwise the timer started on the broken
+        // state does it. A broken chair stays busy until it is repaired, so the repair tap comes
+        // before the busy check, and one tap starts one repair.
+        if (isBrocken && chairReadyToFix && !autoRepair)
+        {
+            chairReadyToFix = false;
+            SetChairBrocken(false);
+            return;
+        }
+
         if (isBusy)
         {
             Debug.Log("OnPointerDown ignored, chair still busy");
             return;
-        }
-
-        // Manual repair only when autoRepair is off, otherwise the timer started on the broken
-        // state does it.
-        if (isBrocken && chairReadyToFix && !autoRepair)
-        {
-            SetChairBrocken(false);
         }
 
     }

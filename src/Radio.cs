@@ -98,8 +98,8 @@ public class Radio : Element {
 
     void DisableEffect()
     {
-        // Unsubscribes first, so running from cleanup or from a click leaves no handler behind.
-        Level.CleanUp -= DisableEffect;
+        // The handler subscribed in Start stays, so every level cleanup switches the radio off, also
+        // after a switch-off by a tap.
         Nodes.Stop();
         GetComponent<Animator>().SetBool("on", false);
         StopCharacterEffect(GameManager.Instance.ActiveCharacter);
