@@ -303,7 +303,7 @@ namespace Player
 				water.GetComponent<SpriteRenderer>().color = new Color(0.6f, 0.8f, 1f, 0.8f);
 			}
 			var barrel = OnOffSwitch((tub.transform.Find("Fass") ?? New("Fass", tub.transform).transform).gameObject, new Vector3(-4f, 3.5f, 0f), "Regen");
-			var tap = OnOffSwitch((tub.transform.Find("WarmKalt") ?? New("WarmKalt", tub.transform).transform).gameObject, new Vector3(1.5f, 1.5f, 0f), "KaltesWasser");
+			var tap = OnOffSwitch((tub.transform.Find("WarmKalt") ?? New("WarmKalt", tub.transform).transform).gameObject, new Vector3(-2.5f, 1.5f, 0f), "KaltesWasser");
 			tub.Set("Anchor", anchor).Set("ResetAnchor", resetAnchor).Set("shakeParticlePrefab", splashPrefab)
 				.Set("FassOnOffScript", barrel).Set("levelToTriggerClothChange", floor).Set("changeClothToBathStuff", true).Set("warmColdOnOff", tap)
 				.Set("soundDoodyColdWaterReactions", new[] { Clip("cold_brr", 1f), Clip("cold_uh", 1f) })
