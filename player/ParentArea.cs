@@ -92,8 +92,16 @@ namespace Player
 		/// <summary>Settings: back and shop buttons, three tab toggles (sound, links, rate the app) and their tabs.</summary>
 		static void BuildSettingsPage(Transform area)
 		{
-			var page = Page("Settings", area, typeof(UIParentAreaSettings), "PopUp", "Tab_1", "Tab_2", "Tab_3");
+			var page = Page("Settings", area, typeof(UIParentAreaSettings), "PopUp");
 			var settings = page.GetComponent<UIParentAreaSettings>();
+			// the tab animations on their own layer, beside the pop-up
+			var animator = page.GetComponent<Animator>();
+			animator.AddLayer("Tabs");
+			for (int i = 1; i <= 3; i++)
+			{
+				animator.AddState("Tab_" + i, 1, 0.5f, true);
+				animator.AddTransition("Any", "Tab_" + i, trigger: "Tab_" + i, layer: 1);
+			}
 			Button("BtnBack", page.transform, new Vector2(-800f, 600f), null, null);
 			Button("BtnShop", page.transform, new Vector2(800f, 600f), null, null);
 
@@ -180,7 +188,7 @@ namespace Player
 				var content = New("Content", scroll.transform, typeof(RectTransform));
 				var contentRt = content.GetComponent<RectTransform>();
 				contentRt.sizeDelta = new Vector2(700f, 2000f);
-				contentRt.anchoredPosition = new Vector2(0f, -550f);
+				contentRt.anchoredPosition = Vector2.zero;
 				Label("Text", content.transform, new Vector2(0f, 950f), views[i]);
 				rects[i] = scroll.GetComponent<ScrollRect>();
 				rects[i].content = contentRt;

@@ -1,0 +1,390 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Player;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Jobs G1-G12: the parent area behind its gate, settings, imprint, shop and purchases, texts, debug buttons.</summary>
+	public class ParentAreaTests : GameTest
+	{
+		static readonly string[] English = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
+		static readonly string[] German = { "null", "eins", "zwei", "drei", "vier", "fünf", "sechs", "sieben", "acht", "neun" };
+
+		static bool Shown(string name) { return !Commands.Execute("show " + name).StartsWith("no active object"); }
+		static GameObject Get(string name) { return Commands.Find(name); }
+		static string TextOf(string name) { return Get(name).GetComponent<Text>().text; }
+		static string ImageOf(string name) { return Get(name).GetComponent<Image>().sprite.name; }
+		static string StateOf(string name) { return Get(name).GetComponent<Animator>().CurrentStateName(); }
+		static void Tap(string name) { Assert.StartsWith("tapped", Commands.Execute("tap " + name)); }
+
+		/// <summary>As a parent: reads the number words that `show` prints and taps their digits (or, wrongly, other digits).</summary>
+		static void AnswerGate(bool right = true, string[] words = null)
+		{
+			var shown = Regex.Match(Commands.Execute("show Text_Numbers"), "text=\"([^\"]*)\"").Groups[1].Value;
+			foreach (var word in shown.Split(", "))
+			{
+				int digit = Array.IndexOf(words ?? English, word);
+				Assert.InRange(digit, 1, 9);
+				Tap("Key_" + (right ? digit : digit % 9 + 1));
+			}
+		}
+
+		static void OpenThroughGate(string startButton, string[] words = null)
+		{
+			Tap(startButton);
+			Engine.Run(0.5f);
+			AnswerGate(true, words);
+			Engine.Run(1f);
+		}
+
+		/// <summary>Scene 0 as Program.Start loads it, after a change to the data; without the store's answer to its
+		/// initialisation the store stays unavailable (as when offline at the start).</summary>
+		static void StartScene0(Action beforeLoad, bool storeAnswers)
+		{
+			Engine.Reset();
+			Scenes.Register();
+			beforeLoad?.Invoke();
+			SceneManager.LoadScene(0);
+			if (!storeAnswers) StoreStandIn.Reset();
+			Engine.Run(0.5f);
+		}
+
+		[Fact]
+		public void G1_SettingsAndShopOpenBehindTheGateAndCloseBackToTheStartScreen()
+		{
+			Program.Start();
+			Assert.False(Shown("ParentArea"));
+			Tap("ButtonSettings");
+			Engine.Run(0.5f);
+			Assert.True(Shown("Lock"));
+			Assert.False(Shown("Settings"));
+			Assert.Equal(RenderMode.ScreenSpaceOverlay, UIManager.Instance.InGameCanvas.renderMode);
+			AnswerGate();
+			Engine.Run(1f);
+			Assert.True(Shown("Settings"));
+			Assert.False(Shown("Lock"));
+			Tap("BtnShop");
+			Assert.True(Shown("Shop"));
+			Assert.False(Shown("Lock"));
+			Tap("Shop/BtnBack");
+			Engine.Run(0.5f);
+			Assert.False(Shown("ParentArea"));
+			Assert.True(Shown("StartScreen"));
+			Assert.Equal(RenderMode.ScreenSpaceCamera, UIManager.Instance.InGameCanvas.renderMode);
+		}
+
+		[Fact]
+		public void G2_AWrongAnswerShakesAndReshufflesTheRightOneOpensThePage()
+		{
+			UnityEngine.Random.InitState(3);
+			Program.Start();
+			Tap("ButtonShop");
+			Engine.Run(0.5f);
+			var before = TextOf("Text_Numbers");
+			AnswerGate(right: false);
+			Assert.Equal("Shake", StateOf("Lock"));
+			Engine.Run(1f);
+			Assert.NotEqual(before, TextOf("Text_Numbers"));
+			Assert.All(new[] { "Number_1", "Number_2", "Number_3" }, n => Assert.Equal("", TextOf(n)));
+			Assert.False(Shown("Shop"));
+			AnswerGate();
+			Assert.Equal("Success", StateOf("Lock"));
+			Engine.Run(1f);
+			Assert.True(Shown("Shop"));
+			Assert.False(Shown("Lock"));
+		}
+
+		[Fact]
+		public void G2_DeleteStepsBackInputWaitsForTheShuffleAndBackClosesTheArea()
+		{
+			UnityEngine.Random.InitState(5);
+			Program.Start();
+			Tap("ButtonSettings");
+			Engine.Run(0.5f);
+			Tap("Key_Delete");
+			Assert.Equal("Shake", StateOf("Lock"));
+			Engine.Run(1f);
+			Tap("Key_4");
+			Assert.Equal("4", TextOf("Number_1"));
+			Tap("Key_Delete");
+			Assert.Equal("", TextOf("Number_1"));
+			AnswerGate(right: false);
+			var wrong = TextOf("Number_1");
+			Tap("Key_1");
+			Assert.Equal(wrong, TextOf("Number_1"));
+			Engine.Run(1f);
+			var words = TextOf("Text_Numbers");
+			Tap("Lock/BtnBack");
+			Engine.Run(0.5f);
+			Assert.False(Shown("ParentArea"));
+			Assert.True(Shown("StartScreen"));
+			Tap("ButtonSettings");
+			Assert.NotEqual(words, TextOf("Text_Numbers"));
+		}
+
+		[Fact]
+		public void G3_SettingsTabsSwitchAndOpenTheLinks()
+		{
+			Program.Start();
+			OpenThroughGate("ButtonSettings");
+			Assert.True(Shown("TabSound"));
+			Tap("ToggleLinks");
+			Assert.True(Shown("TabLinks"));
+			Assert.False(Shown("TabSound"));
+			Assert.Equal("Tab_2", Get("Settings").GetComponent<Animator>().CurrentStateName(1));
+			Assert.Equal(new Color(0xB8 / 255f, 0x88 / 255f, 0x58 / 255f, 1f), Get("ToggleLinks/Sign").GetComponent<Image>().color);
+			Assert.Equal(new Color(0xA0 / 255f, 0x62 / 255f, 0x28 / 255f, 1f), Get("ToggleSound/Sign").GetComponent<Image>().color);
+			Assert.True(Shown("ToggleLinks/Glow"));
+			Assert.False(Shown("ToggleSound/Glow"));
+			Tap("BtnWebLink");
+			Assert.Equal(LS_LocalizationManager.instance.GetText("parent_area_settings_link_url_1"), Application.OpenedUrls.Last());
+			Tap("BtnRating");
+			Assert.Equal(LS_LocalizationManager.instance.GetText("info_rating_link"), Application.OpenedUrls.Last());
+			Tap("ToggleRateApp");
+			Application.OpenedUrls.Clear();
+			Tap("BtnRateApp");
+			Assert.StartsWith("https://play.google.com/", Application.OpenedUrls.Single());
+		}
+
+		[Fact]
+		public void G4_SoundAndMusicSwitchesMuteAndAreSaved()
+		{
+			try
+			{
+				Program.Start();
+				OpenThroughGate("ButtonSettings");
+				Assert.Equal("OnActive", ImageOf("SoundOn"));
+				Tap("SoundOff");
+				Assert.Equal("OnInactive", ImageOf("SoundOn"));
+				Assert.Equal("OffActive", ImageOf("SoundOff"));
+				Assert.True(Shown("SoundToggleOff"));
+				Assert.False(Shown("SoundToggleOn"));
+				Assert.False(GameManager.Instance.PlaySoundEffects);
+				Assert.Equal(0, PlayerPrefs.GetInt("PiFy46D9FQmN", 1));
+				Tap("SoundOff");
+				Assert.False(SoundHelper.SoundEnabled);
+				Tap("MusicToggleOn");
+				Assert.False(GameManager.Instance.PlayMusic);
+				Assert.Equal(0, PlayerPrefs.GetInt("PSFe3XMs32bJ", 1));
+				Tap("SoundOn");
+				Assert.True(GameManager.Instance.PlaySoundEffects);
+				Assert.Equal(1, PlayerPrefs.GetInt("PiFy46D9FQmN", 0));
+			}
+			finally
+			{
+				SoundHelper.SoundEnabled = true;
+				SoundHelper.MusicEnabled = true;
+			}
+		}
+
+		[Fact]
+		public void G5_TrackingSwitchIsSavedReportedAndShownAfterARestart()
+		{
+			var reported = new List<bool>();
+			HelperTracking.SetTracking = reported.Add;
+			try
+			{
+				Program.Start();
+				OpenThroughGate("ButtonSettings");
+				Assert.True(Shown("TrackingToggleOn"));
+				Tap("TrackingToggleOn");
+				Assert.True(Shown("TrackingToggleOff"));
+				Assert.False(HelperTracking.IsOn());
+				Assert.Equal(0, PlayerPrefs.GetInt("woodyHKpTRACK", 1));
+				Assert.Equal(new[] { false }, reported);
+				Program.Start();
+				OpenThroughGate("ButtonSettings");
+				Assert.True(Shown("TrackingToggleOff"));
+				Assert.False(Shown("TrackingToggleOn"));
+			}
+			finally { HelperTracking.SetTracking = null; }
+		}
+
+		[Fact]
+		public void G6_ImprintOpensWithoutTheGateAndScrollsBackToTheTop()
+		{
+			Program.Start();
+			Tap("ButtonImprint");
+			Assert.True(Shown("Imprint"));
+			Assert.False(Shown("Lock"));
+			Assert.Equal("PopUp", StateOf("Imprint"));
+			var scroll = Get("ScrollPrivacyPolicy").GetComponent<ScrollRect>();
+			scroll.verticalNormalizedPosition = 0f;
+			Get("ViewPrivacyPolicy/Scrollbar").GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
+			Tap("Imprint/BtnBack");
+			Assert.True(Shown("StartScreen"));
+			Tap("ButtonImprint");
+			Engine.Run(0.2f);
+			Assert.Equal(1f, scroll.verticalNormalizedPosition, 3);
+			Assert.Equal(Vector2.zero, Get("ViewPrivacyPolicy/Scrollbar").GetComponent<RectTransform>().anchoredPosition);
+		}
+
+		[Fact]
+		public void G7_ShopShowsStorePricesAndAnOwnedBundleOwnsEveryItem()
+		{
+			Program.Start();
+			OpenThroughGate("ButtonShop");
+			foreach (var item in new[] { "ItemBundle", "ItemDoody", "ItemCitty" })
+			{
+				Assert.Equal(StoreStandIn.PlaceholderPrice, TextOf(item + "/TxtPrice"));
+				Assert.Equal("IconLocked", ImageOf(item + "/Icon"));
+				Assert.Equal("IconSignNotPurchased", ImageOf(item + "/BtnSign"));
+			}
+			Assert.True(Shown("BestPrice"));
+			StoreStandIn.ApproveNextPurchaseForTest();
+			Tap("ItemBundle/BtnSign");
+			Engine.Run(0.2f);
+			foreach (var item in new[] { "ItemBundle", "ItemDoody", "ItemCitty" })
+			{
+				Assert.Equal("Purchased", TextOf(item + "/TxtHint"));
+				Assert.False(Shown(item + "/TxtPrice"));
+				Assert.Equal("IconUnLocked", ImageOf(item + "/Icon"));
+			}
+			Assert.False(Shown("BestPrice"));
+			Assert.Equal("PopUp", StateOf("ItemBundle"));
+			Assert.False(Shown("IssueDialog"));
+		}
+
+		[Fact]
+		public void G7_OwningDoodyAndCittyHidesTheBundleAndPutsThemInOneRow()
+		{
+			Program.Start();
+			OpenThroughGate("ButtonShop");
+			foreach (var item in new[] { "ItemDoody", "ItemCitty" })
+			{
+				StoreStandIn.ApproveNextPurchaseForTest();
+				Tap(item + "/BtnBG");
+				Engine.Run(0.2f);
+			}
+			Assert.False(Shown("ItemBundle"));
+			Assert.Equal("ItemsRow", Get("ItemDoody").transform.parent.name);
+			Assert.Equal("ItemsRow", Get("ItemCitty").transform.parent.name);
+			Assert.False(Shown("BundleSpace"));
+		}
+
+		[Fact]
+		public void G8_ADeclinedPurchaseShowsTheIssueDialogAndOfflineNoPurchaseStarts()
+		{
+			try
+			{
+				Program.Start();
+				OpenThroughGate("ButtonShop");
+				Tap("ItemDoody/BtnBG");
+				Engine.Run(0.2f);
+				Assert.True(Shown("IssueDialog"));
+				Assert.False(SyteraProductTag.Doody.IsPurchased());
+				Assert.Equal(StoreStandIn.PlaceholderPrice, TextOf("ItemDoody/TxtPrice"));
+				Tap("BtnOk");
+				Assert.False(Shown("IssueDialog"));
+				Application.internetReachability = NetworkReachability.NotReachable;
+				StoreStandIn.ApproveNextPurchaseForTest();
+				Tap("ItemCitty/BtnBG");
+				Engine.Run(0.2f);
+				Assert.True(Shown("IssueDialog"));
+				Assert.False(SyteraProductTag.Citty.IsPurchased());
+			}
+			finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+		}
+
+		[Fact]
+		public void G8_APurchaseTheStoreCannotStartShowsTheIssueDialog()
+		{
+			StartScene0(null, storeAnswers: false);
+			OpenThroughGate("ButtonShop");
+			Assert.Equal("-", TextOf("ItemDoody/TxtPrice"));
+			Tap("ItemDoody/BtnBG");
+			Engine.Run(0.2f);
+			Assert.True(Shown("IssueDialog"));
+		}
+
+		[Fact]
+		public void G9_RestoreSpinsTheIndicatorAndOfflineShowsTheIssueDialog()
+		{
+			try
+			{
+				Program.Start();
+				OpenThroughGate("ButtonShop");
+				var indicator = Get("BtnRestore/Indicator").transform;
+				Tap("BtnRestore");
+				Engine.Run(2f);
+				Assert.NotEqual(Quaternion.identity, indicator.rotation);
+				Assert.False(Shown("IssueDialog"));
+				Application.internetReachability = NetworkReachability.NotReachable;
+				Tap("BtnRestore");
+				Assert.True(Shown("IssueDialog"));
+			}
+			finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+		}
+
+		[Fact]
+		public void G10_TheStoreStartsWithProductsUnownedAndKeepsAPurchase()
+		{
+			Program.Start();
+			var manager = IAP_PurchaseManager.Instance();
+			Assert.Equal("Manager", manager.transform.parent.name);
+			Assert.True(manager.IsInitDone());
+			Assert.Equal(0, PlayerPrefs.GetInt("IAP_M_KEY_PREF_FIRST_APP_START", 1));
+			Assert.Equal(StoreStandIn.PlaceholderPrice, PlayerPrefs.GetString("IAP_Product_KEY_META_LOCAL_PRICE_Doody"));
+			Assert.False(SyteraProducts.IsKittyUnlocked());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIStartScreenPromotionalPurchaseHandler>());
+			StoreStandIn.ApproveNextPurchaseForTest();
+			SyteraProductTag.Bundle.Purchase();
+			Engine.Run(0.2f);
+			Assert.True(SyteraProducts.IsKittyUnlocked());
+			Assert.True(SyteraProducts.IsDoodyUnlocked());
+			Assert.Equal(1, PlayerPrefs.GetInt("IAP_Product_KEY_PURCHASED_STATE_Bundle", 0));
+		}
+
+		[Fact]
+		public void G10_ANullProductInTheSetupLeavesTheOthersFound()
+		{
+			StartScene0(() => Resources.Load<IAP_Setup>("IAP_Setup").products.Insert(0, null), storeAnswers: true);
+			Assert.Empty(Engine.Errors);
+			Assert.Equal("Doody", SyteraProductTag.Doody.GetProduct().idUnity);
+			OpenThroughGate("ButtonShop");
+			Assert.Equal(StoreStandIn.PlaceholderPrice, TextOf("ItemCitty/TxtPrice"));
+		}
+
+		[Fact]
+		public void G11_TextsFollowTheSystemLanguage()
+		{
+			try
+			{
+				Application.systemLanguage = SystemLanguage.German;
+				Program.Start();
+				OpenThroughGate("ButtonShop", German);
+				Assert.True(Shown("Shop"));
+				StoreStandIn.ApproveNextPurchaseForTest();
+				Tap("ItemDoody/BtnBG");
+				Engine.Run(0.2f);
+				Assert.Equal("Gekauft", TextOf("ItemDoody/TxtHint"));
+				Assert.Equal("no_such_key", LS_LocalizationManager.Instance().GetText("no_such_key"));
+			}
+			finally { Application.systemLanguage = SystemLanguage.English; }
+		}
+
+		[Fact]
+		public void G12_DebugButtonsSwitchTheIssueDialogAndReloadScene0()
+		{
+			Program.Start();
+			OpenThroughGate("ButtonShop");
+			Tap("BtnDebugIssue");
+			Assert.True(Shown("IssueDialog"));
+			Assert.Equal("back", TextOf("BtnDebugIssue/Label"));
+			Tap("BtnDebugIssue");
+			Assert.False(Shown("IssueDialog"));
+			Assert.Equal("issue", TextOf("BtnDebugIssue/Label"));
+			Tap("BtnDebugScene");
+			Engine.Run(1f);
+			Assert.True(Shown("StartScreen"));
+			Assert.False(Shown("ParentArea"));
+		}
+	}
+}
