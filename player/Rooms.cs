@@ -12,17 +12,6 @@ namespace Player
 		public const float AreaWidth = 20f;
 		public const float FloorHeight = 12f;
 
-		/// <summary>The level's confirmation particle and the shared "ParticleStars" of PrefabReferenceMisc.</summary>
-		static ParticleSystem confirmationParticle;
-
-		/// <summary>The rooms' own assets: the confirmation stars, kept by key for PrefabReference (Resources).</summary>
-		static void RegisterRoomAssets()
-		{
-			var stars = Prefab(PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, typeof(ParticleSystem));
-			confirmationParticle = stars.GetComponent<ParticleSystem>();
-			Resources.Register(PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, stars);
-		}
-
 		static void BuildOutside()
 		{
 			var world = New("World", null, typeof(World)).GetComponent<World>();
@@ -79,7 +68,7 @@ namespace Player
 			level.Config.HouseID = 1;
 			level.Config.LevelPosition = where;
 			level.Config.MainVolumne = 0.5f;
-			level.Config.ConfirmationParticle = confirmationParticle;
+			level.Config.ConfirmationParticle = PrefabReference.GetDefaultConformationParticles().GetComponent<ParticleSystem>();
 			level.MainCharacter = mainCharacter;
 			level.CharacterBaseScale = 1f;
 			level.CharacterSpawn = New("CharacterSpawn", go.transform).transform;

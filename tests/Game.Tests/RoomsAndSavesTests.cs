@@ -239,7 +239,7 @@ namespace Game.Tests
 			Assert.Equal("ParticleStars", PrefabReference.GetDefaultConformationParticles().name);
 			Assert.Equal("IconLocked", SpriteReference.GetMiscReferences().GetSprite("IconLocked").name);
 			Assert.Equal("outside_clouds_tab", AudioReference.GetMiscReferences().GetAudioClip("outside_clouds_tab").name);
-			Assert.Equal("Citty_call", AudioReference.GetCharacterReferences(Character.CharacterNames.Citty).GetAudioClip("call").name);
+			Assert.Equal("Citty_clap", AudioReference.GetCharacterReferences(Character.CharacterNames.Citty).GetAudioClip("clap").name);
 			Assert.Equal("button_tap", AudioReference.GetDefaultIconBtnSound().name);
 			string log = Log(() => Assert.Null(SpriteReference.GetMiscReferences().GetSprite("iconlocked")));
 			Assert.Contains("no references found for 'iconlocked'", log);
