@@ -25,6 +25,8 @@ namespace Player
 			game.MainSound.loop = true;
 			game.MainSound.playOnAwake = false;
 			game.CharacterPool = BuildCharacterPool(gameManager.transform);
+			if (game.CharacterPool != null)
+				foreach (var character in game.CharacterPool.GetComponentsInChildren<Character>(true)) character.GiftPrefab = giftPrefab;
 			var levels = gameManager.GetComponent<LevelManger>();
 			levels.Levels.Add(new HouseSceneInfo
 			{

@@ -12,6 +12,14 @@ namespace Player
 		public const float AreaWidth = 20f;
 		public const float FloorHeight = 12f;
 
+		/// <summary>The present a visitor brings (Character.GiftPrefab).</summary>
+		static GameObject giftPrefab;
+
+		static void RegisterRoomAssets()
+		{
+			giftPrefab = NewSprite("Gift", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(SortingComponent), typeof(Gift));
+		}
+
 		static void BuildOutside()
 		{
 			var world = New("World", null, typeof(World)).GetComponent<World>();
@@ -87,6 +95,8 @@ namespace Player
 			doorAnimator.AddTransition("Closed", "Open", boolName: "open", boolValue: true);
 			doorAnimator.AddTransition("Open", "Closed", boolName: "open", boolValue: false);
 			level.VisitorSpawn = New("VisitorSpawn", go.transform, typeof(Animator), typeof(SortingComponent), typeof(AnimationEvent)).transform;
+			// behind the door: what walks in below the spawn is drawn on the background until it is at the door
+			level.VisitorSpawn.GetComponent<SortingComponent>().SortingLayerName = "Background";
 			VisitorAnimator(level);
 			level.VisitorSpawn.localPosition = new Vector3(-6f, -2f, 0f);
 			level.VisitorGiftPlace = New("VisitorGiftPlace", go.transform).transform;

@@ -184,6 +184,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void VisitorComesThroughTheDoorAndPutsItsGiftDown()
+		{
+			Play();
+			ToHouse();
+			var kitchen = Levels.ActiveLevel;
+			var citty = Singleton<GameManager>.Instance.GetCharacterFromPool(Character.CharacterNames.Citty);
+			kitchen.SetVisitor(citty);
+			Assert.True(kitchen.Door.DoorIsOpen);
+			Assert.True(citty.IsVisitor);
+			Assert.Same(kitchen.VisitorSpawn, citty.transform.parent);
+			Assert.Equal("Background", citty.GetComponent<SortingComponent>().SortingLayerName);
+			var gift = citty.ActiveGifT;
+			Assert.NotNull(gift);
+			Engine.Run(1.6f);
+			Assert.False(kitchen.Door.DoorIsOpen);
+			Assert.Equal("Placeable", citty.GetComponent<SortingComponent>().SortingLayerName);
+			Engine.Run(2f);
+			Assert.Same(kitchen.transform, citty.transform.parent);
+			Assert.Null(citty.ActiveGifT);
+			Assert.Same(gift.GetComponent<Gift>(), kitchen.Gift);
+			Assert.Equal(kitchen.VisitorGiftPlace.position, gift.transform.position);
+
+			Commands.Execute("drag Kitchen/Objects 0 -5");
+			Assert.Null(kitchen.Visitor);
+			Assert.Same(Singleton<GameManager>.Instance.CharacterPool.transform, citty.transform.parent);
+			Assert.True(gift == null);
+		}
+
+		[Fact]
 		public void PlacementNeedsThePlaceableZoneOutsideTheNoGoZones()
 		{
 			Play();
