@@ -40,6 +40,14 @@ namespace Game.Tests
 			return sw.ToString();
 		}
 
+		/// <summary>The food saves itself as the scene's food prefab would (the bar's Essen with a SaveableItemFood of type Food).</summary>
+		static void FoodIsSaveable()
+		{
+			Scenes.Essen.Prefab.AddComponent<SaveableItemFood>().SetEnumType(SaveData.DataType.Food);
+		}
+
+		static Food[] Foods(string level) { return Find(level).GetComponentsInChildren<Food>().Where(f => f.gameObject.activeInHierarchy).ToArray(); }
+
 		[Fact]
 		public void PlayPopsOutZoomsAndLoadsTheOutsideRoom()
 		{
@@ -259,6 +267,78 @@ namespace Game.Tests
 			Assert.True(Active("ContentBar"));
 			Assert.Equal(0f, Camera.main.transform.position.x);
 			Assert.Equal("Garden", Levels.ActiveLevel.name);
+		}
+
+		[Fact]
+		public void PausingSavesTheRoomAndANewStartRestoresItsItems()
+		{
+			Program.Start();
+			FoodIsSaveable();
+			Commands.Execute("tap ButtonPlay");
+			Engine.Run(3f);
+			ToHouse();
+			Commands.Execute("tap ContentBarButton");
+			Engine.Run(1f);
+			Commands.Execute("tap Essen");
+			Commands.Execute("drag Essen 2 -1.5");
+			Commands.Execute("drag Essen -3 -2");
+			Engine.Run(2f);
+			var placed = Foods("Kitchen").Select(f => f.MyFoodType + " " + f.IsOnTable + " " + f.GetSpotOntableId()).OrderBy(x => x).ToArray();
+			Assert.Equal(2, placed.Length);
+			Commands.Execute("pause");
+			Assert.True(File.Exists(Path.Combine(DataDir, "WoodySceneSave_2.json")));
+
+			Program.Start();
+			FoodIsSaveable();
+			Commands.Execute("tap ButtonPlay");
+			Engine.Run(3f);
+			ToHouse();
+			Assert.False(Active("LoadingPanel"));
+			var foods = Foods("Kitchen");
+			Assert.Equal(placed, foods.Select(f => f.MyFoodType + " " + f.IsOnTable + " " + f.GetSpotOntableId()).OrderBy(x => x).ToArray());
+			var onTable = foods.Single(f => f.IsOnTable);
+			Assert.Equal("Essen", onTable.name);
+			Assert.Equal(Find("Tisch").GetComponent<Table>().Spots[onTable.GetSpotOntableId()].position, onTable.transform.position);
+			Assert.Equal(2, Singleton<UIManager>.Instance.InGameUI.ContentBar.GetItemUi(Scenes.Essen).NumberOfItems);
+		}
+
+		[Fact]
+		public void WallColourAndPatternAreKeptForTheNextStart()
+		{
+			Play();
+			ToHouse();
+			var wall = Find("LivingRoom/Wand");
+			wall.GetComponent<SpriteRenderer>().color = new Color(1f, 0.5f, 0f);
+			wall.GetComponent<SaveableWall>().SetPatternId(1);
+			Commands.Execute("pause");
+			Assert.Equal("#FF7F00", PlayerPrefs.GetString("W_SimpleSave_WandColorWallFreddy", ""));
+			Assert.Equal(1, PlayerPrefs.GetInt("W_SimpleSave_WandPatternStyleWallFreddy", -1));
+
+			Play();
+			ToHouse();
+			Assert.Equal(new Color(1f, 127f / 255f, 0f), Find("LivingRoom/Wand").GetComponent<SpriteRenderer>().color);
+		}
+
+		[Fact]
+		public void SaveWithATypeThatHasNoReferenceIsSkippedAndTheRoomStillShows()
+		{
+			Play();
+			Commands.Execute("tap ContentBarButton");
+			Engine.Run(1f);
+			Commands.Execute("drag SandHill 1 -3");
+			Engine.Run(2f);
+			Commands.Execute("pause");
+			var list = SaveManagerHelper.Load(1);
+			foreach (var e in list.elements) e.Apply(e.GetEnumType(), e.GetPosition());
+			var unknown = new SaveData { levelId = "Garden" };
+			unknown.Apply((SaveData.DataType)99, Vector3.zero);
+			list.elements.Insert(0, unknown);
+			SaveManagerHelper.Save(1, list);
+
+			string log = Log(Play);
+			Assert.Contains("type: 99 not possible, no prefab found", log);
+			Assert.False(Active("LoadingPanel"));
+			Assert.NotNull(Find("Garden/SandHill").GetComponent<SandHill>());
 		}
 
 		[Fact]
