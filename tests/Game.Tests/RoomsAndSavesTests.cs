@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -48,6 +49,15 @@ namespace Game.Tests
 
 		static Food[] Foods(string level) { return Find(level).GetComponentsInChildren<Food>().Where(f => f.gameObject.activeInHierarchy).ToArray(); }
 
+		/// <summary>As a parent: reads the number words that `show` prints and taps their digits.</summary>
+		static void AnswerGate()
+		{
+			string[] words = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
+			var shown = Regex.Match(Commands.Execute("show Text_Numbers"), "text=\"([^\"]*)\"").Groups[1].Value;
+			foreach (var word in shown.Split(", ")) Commands.Execute("tap Key_" + Array.IndexOf(words, word));
+			Engine.Run(1f);
+		}
+
 		[Fact]
 		public void PlayPopsOutZoomsAndLoadsTheOutsideRoom()
 		{
@@ -93,6 +103,40 @@ namespace Game.Tests
 			Assert.True(Find("ButtonStoerer").activeSelf);
 			Engine.Run(3f);
 			Assert.False(Active("ButtonStoerer"));
+		}
+
+		[Fact]
+		public void StartScreenMenuOpensTheParentAreaPagesAndComesBack()
+		{
+			Program.Start();
+			Commands.Execute("tap ButtonImprint");
+			Assert.Contains("button_tap", AudioSource.Played);
+			Assert.False(Active("StartScreen"));
+			Assert.True(Active("Imprint"));
+			Assert.False(Active("Lock"));
+			Commands.Execute("tap Imprint/BtnBack");
+			Engine.Run(1f);
+			Assert.True(Active("StartScreen"));
+			Assert.Equal("Idle", Find("StartScreen").GetComponent<Animator>().CurrentStateName());
+
+			Commands.Execute("tap ButtonSettings");
+			Assert.True(Active("Lock"));
+			Assert.False(Active("Settings"));
+			AnswerGate();
+			Assert.True(Active("Settings"));
+			Assert.False(Active("StartScreen"));
+		}
+
+		[Fact]
+		public void PromotionButtonLeadsToTheShopBehindTheGate()
+		{
+			Program.Start();
+			Engine.Run(4f);
+			Commands.Execute("tap ButtonStoerer");
+			Assert.False(Active("StartScreen"));
+			Assert.True(Active("Lock"));
+			AnswerGate();
+			Assert.True(Active("Shop"));
 		}
 
 		[Fact]
@@ -260,6 +304,17 @@ namespace Game.Tests
 			var sign = Find("Meadow/SignToFreddy").transform.position;
 			Assert.InRange(Vector2.Distance(sign, ui.ButtonBackToFreddy.transform.position), 0.1f, 1f);
 			Assert.Equal("Garden", Levels.ActiveLevel.name);
+
+			Commands.Execute("tap ButtonUnlock");
+			Assert.True(Active("Lock"));
+			Assert.Equal(RenderMode.ScreenSpaceOverlay, ui.InGameCanvas.renderMode);
+			AnswerGate();
+			Assert.True(Active("Shop"));
+			Commands.Execute("tap Shop/BtnBack");
+			Engine.Run(1f);
+			Assert.False(Active("ParentArea"));
+			Assert.Equal(RenderMode.ScreenSpaceCamera, ui.InGameCanvas.renderMode);
+			Assert.True(ui.IsLocked);
 
 			Commands.Execute("tap ButtonBackToFreddy");
 			Engine.Run(1.5f);
