@@ -109,6 +109,8 @@ public class SaveableItem : MonoBehaviour, ISaveableItem
         // Data and config are kept so OnContentBarChanged can register the item again later.
         _loadedSaveData = saveData;
         loadedItemConfig = itemConfig;
+        // The restore has registered the item already if its slot was on the bar.
+        alreadyRegisteredOnBarForLevel = GetPlaceableItem() != null && GetPlaceableItem().MyUIItem != null;
 
         // The level reparenting below only happens for items that also save flipX.
         if (_saveSpriteRendererFlipX)
@@ -179,9 +181,7 @@ public class SaveableItem : MonoBehaviour, ISaveableItem
 
         if (GetPlaceableItem().Level == currentLevel) //we are back on the related level, restore this object
         {
-            // alreadyRegisteredOnBarForLevel is only ever set to true inside this branch, so the
-            // branch can only run once the flag has been set somewhere else.
-            if (alreadyRegisteredOnBarForLevel)
+            if (!alreadyRegisteredOnBarForLevel)
             {
                 if (_contentBar != null)
                 {

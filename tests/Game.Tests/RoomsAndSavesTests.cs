@@ -355,6 +355,47 @@ namespace Game.Tests
 			Assert.Equal("Essen", onTable.name);
 			Assert.Equal(Find("Tisch").GetComponent<Table>().Spots[onTable.GetSpotOntableId()].position, onTable.transform.position);
 			Assert.Equal(2, Singleton<UIManager>.Instance.InGameUI.ContentBar.GetItemUi(Scenes.Essen).NumberOfItems);
+			Commands.Execute("drag Kitchen/Objects 0 -5");
+			Commands.Execute("drag LivingRoom/Objects 0 20");
+			Assert.Equal(2, Singleton<UIManager>.Instance.InGameUI.ContentBar.GetItemUi(Scenes.Essen).NumberOfItems);
+		}
+
+		/// <summary>A start where the food is on the living room's bar only (not on the kitchen's, the floor the house starts on).</summary>
+		static void StartWithFoodUpstairs()
+		{
+			Program.Start();
+			FoodIsSaveable();
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name != Scenes.Inside) return;
+				Find("Kitchen").GetComponent<Level>().Config.EnableItem[0] = false;
+				Scenes.AddToBar(Find("LivingRoom").GetComponent<Level>(), Scenes.Essen);
+			};
+			Commands.Execute("tap ButtonPlay");
+			Engine.Run(3f);
+			ToHouse();
+			Commands.Execute("drag Kitchen/Objects 0 -5");
+		}
+
+		[Fact]
+		public void ItemRestoredOnAnotherFloorCountsOnItsSlotOnceThePlayerIsThere()
+		{
+			StartWithFoodUpstairs();
+			Commands.Execute("tap ContentBarButton");
+			Engine.Run(1f);
+			Commands.Execute("drag Essen -3 10");
+			Engine.Run(2f);
+			Assert.Single(Foods("LivingRoom"));
+			Commands.Execute("pause");
+
+			StartWithFoodUpstairs();
+			var food = Foods("LivingRoom").Single();
+			var slot = Singleton<UIManager>.Instance.InGameUI.ContentBar.GetItemUi(Scenes.Essen);
+			Assert.Same(slot, food.MyUIItem);
+			Assert.Equal(1, slot.NumberOfItems);
+			Commands.Execute("drag LivingRoom/Objects 0 20");
+			Commands.Execute("drag Kitchen/Objects 0 -5");
+			Assert.Equal(1, slot.NumberOfItems);
 		}
 
 		[Fact]
