@@ -23,7 +23,7 @@ namespace Player
 			slotPrefab.GetComponent<RectTransform>().sizeDelta = new Vector2(SlotSize, SlotSize);
 
 			// food: the slot cycles through the kinds of food, each with its taste
-			var food = Prefab("Essen", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Food));
+			var food = Prefab("Essen", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Food), typeof(SaveableItemFood));
 			food.GetComponent<SpriteRenderer>().sprite = Sprite.Placeholder("Apple");
 			var foodIcon = Icon("EssenIcon", typeof(FoodUI));
 			var foodUi = foodIcon.GetComponent<FoodUI>();
@@ -112,8 +112,8 @@ namespace Player
 			path.murbleRollOnTracks.clip = Clip("murmel_schiene", 3f);
 			var run = marblePath.GetComponent<Animator>();
 			run.AddState("Wait", loop: true);
-			run.AddState("Run", length: 3f, nextState: "Done", behaviours: ClipEventTo.AtFirstFrame("StartMurbleRollSound"));
-			run.AddState("Done", loop: true, behaviours: ClipEvent.Of("AnimationFinish"));
+			run.AddState("Run", length: 3f, nextState: "Done", behaviours: new StateMachineBehaviour[] { ClipEventTo.AtFirstFrame("StartMurbleRollSound"), ClipEvent.Of("AnimationFinish") });
+			run.AddState("Done", loop: true);
 			run.AddTransition("Wait", "Run", trigger: "Start");
 
 			// bath additive: a consumable that drops into the tub and tints the water

@@ -57,6 +57,7 @@ namespace UnityEngine
 		void OnEnable() { if (playOnAwakeValue) Play(); }
 	}
 
+	[RequireComponent(typeof(ParticleSystemRenderer))]
 	public class ParticleSystem : Component
 	{
 		public struct Particle
