@@ -363,8 +363,8 @@ namespace Player
 		}
 
 		/// <summary>
-		/// The bathtub, as far as the bath additive needs it (its water, the anchor the additive drops onto, the barrel and
-		/// the warm/cold switch it listens to). The furniture part furnishes the bathroom; this is the tub of the item jobs.
+		/// The bathtub, as far as the bath additive needs it (its water, the barrel and the warm/cold switch it listens to); the
+		/// additive drops onto the bathroom's anchor (Rooms.cs). The furniture part furnishes the bathroom; this is the tub of the item jobs.
 		/// </summary>
 		static void Bathtub(Level level)
 		{
@@ -372,10 +372,6 @@ namespace Player
 			tub.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1.5f);
 			var water = NewSprite("Wasser", tub.transform, new Vector3(0f, 0.5f, 0f)).GetComponent<SpriteRenderer>();
 			water.color = new Color(0.8f, 0.9f, 1f, 0.8f);
-			var anchor = New("Zusatzanker", tub.transform, typeof(PlaceAnchor));
-			anchor.transform.localPosition = new Vector3(0f, 0.6f, 0f);
-			anchor.GetComponent<PlaceAnchor>().achorGroupName = "Badezimmer";
-			anchor.GetComponent<PlaceAnchor>().anchorID = 1;
 			var fass = New("Fass", tub.transform, typeof(OnOff)).GetComponent<OnOff>();
 			var warm = New("WarmKalt", tub.transform, typeof(OnOff)).GetComponent<OnOff>();
 			foreach (var onOff in new[] { fass, warm })
@@ -390,7 +386,7 @@ namespace Player
 			badewanne.Set("warmColdOnOff", warm);
 			badewanne.Set("levelToTriggerClothChange", level);
 			badewanne.Set("changeClothToBathStuff", false);
-			badewanne.Set("placeHolderColorParticle", anchor.transform);
+			badewanne.Set("placeHolderColorParticle", water.transform);
 			badewanne.Set("epicBathtbeParticleSpawnPlaceholder", tub.transform);
 		}
 	}

@@ -233,7 +233,8 @@ namespace Game.Tests
 			Commands.Execute("drag Badezusatz -3 24");
 			Engine.Run(2);
 
-			var item = Commands.Find("Zusatzanker/Badezusatz(Clone)");
+			var item = Commands.Find("Badezusatz(Clone)");
+			Assert.Equal(Commands.Find("TubWater").transform.position, item.transform.position);   // over the anchor into the water
 			Assert.Equal(variant.variants[variant.selectedVariant].sprite, item.GetComponent<SpriteRenderer>().sprite);
 			Assert.StartsWith("state=Placed", item.GetComponent<Animator>().Describe());
 			Assert.Equal(new Color(colour.r, colour.g, colour.b, clear.a), water.color);
