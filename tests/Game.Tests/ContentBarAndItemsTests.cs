@@ -234,7 +234,7 @@ namespace Game.Tests
 			Engine.Run(2);
 
 			var item = Commands.Find("Badezusatz(Clone)");
-			Assert.Equal(Commands.Find("TubWater").transform.position, item.transform.position);   // over the anchor into the water
+			Assert.Equal("TubWater", item.transform.parent.name);   // over the bathroom's anchor into the water
 			Assert.Equal(variant.variants[variant.selectedVariant].sprite, item.GetComponent<SpriteRenderer>().sprite);
 			Assert.StartsWith("state=Placed", item.GetComponent<Animator>().Describe());
 			Assert.Equal(new Color(colour.r, colour.g, colour.b, clear.a), water.color);
