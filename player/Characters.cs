@@ -23,12 +23,7 @@ namespace Player
 					sounds.references.Add(new AudioReference.ReferenceEntry { key = key, clip = Clip(name + "_" + key) });
 				Resources.Register(sounds.name, sounds);
 			}
-			var stars = Prefab("ParticleStars", typeof(ParticleSystem), typeof(AutoDestroy));
-			var misc = ScriptableObject.CreateInstance<PrefabReference>();
-			misc.name = PrefabReference.FILE_NAME_MISC;
-			misc.references.Add(new PrefabReference.ReferenceEntry { key = PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, prefab = stars });
-			Resources.Register(misc.name, misc);
-			eatCrumbs = Prefab("EatCrumbs", typeof(ParticleSystem));
+			eatCrumbs = Prefab("EatCrumbs", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
 			RegisterCharacterItems();
 		}
 
@@ -86,7 +81,6 @@ namespace Player
 			var model = BuildModel(name, renderer.transform);
 			renderer.RenderCamera = model.RenderCamera;
 			renderer.SpritePrefab = character;
-			renderer.gameObject.SetActive(false);
 			character.CharacterModel = model;
 			return character;
 		}
@@ -113,7 +107,7 @@ namespace Player
 
 			foreach (var accessory in new[] { "Kamm", "Puppe", "HammerTeil1", "HammerTeil2", "Schlafmuetze", "Badehaube" })
 			{
-				var a = New(accessory, go.transform, typeof(MeshRenderer));
+				var a = New(accessory + "Mesh", go.transform, typeof(MeshRenderer));
 				a.SetActive(false);
 				model.Accessoires.Add(new CharacterModel.CharacterAccessoire { Name = accessory, MeshRenderer = a.GetComponent<MeshRenderer>() });
 			}
@@ -159,7 +153,7 @@ namespace Player
 		{
 			a.AddState("Idle", loop: true, behaviours: Behaviour<RandomIdle>(r =>
 			{
-				r.IdleTime = 6f;
+				r.IdleTime = 4f;
 				r.Animations.Add(new RandomIdle.AnimProbability { Animation = RandomIdle.AnimationNames.Grimaces, Propability = 20 });
 				r.Animations.Add(new RandomIdle.AnimProbability { Animation = RandomIdle.AnimationNames.Beetle, Propability = 20 });
 				r.Animations.Add(new RandomIdle.AnimProbability { Animation = RandomIdle.AnimationNames.Wink, Propability = 20 });
@@ -228,7 +222,7 @@ namespace Player
 		/// <summary>The bar items used on the character: the doll (ItemEffectCharacter), the comb (Kamm) and the pyjama (Pyjama with its PyjamaUI icon).</summary>
 		static void RegisterCharacterItems()
 		{
-			var hearts = Prefab("Herzen", typeof(ParticleSystem));
+			var hearts = Prefab("Herzen", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
 			var heartCloud = Prefab("Herzwolke", typeof(SpriteRenderer), typeof(ItemEffectCharacterSpawnObj));
 			heartCloud.GetComponent<SpriteRenderer>().sprite = Sprite.Placeholder("Herzwolke");
 			var doll = ItemPrefab("Puppe", typeof(ItemEffectCharacter));

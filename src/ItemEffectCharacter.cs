@@ -310,7 +310,12 @@ public class ItemEffectCharacter : PLaceableItem
 
 
 
-		if (ParticleEffectPrefab != null)
+        // one particle per item: the drag preview's is replaced by the effect's, and setOn false only removes it
+        if (myParticle != null)
+        {
+            Destroy(myParticle.gameObject);
+        }
+		if (setOn && ParticleEffectPrefab != null)
 		{
             myParticle = Instantiate(ParticleEffectPrefab, characterForEffect.transform);
 			myParticle.transform.localPosition = ParticleOffset;
@@ -359,17 +364,17 @@ public class ItemEffectCharacter : PLaceableItem
 			};
 
 
-            if (showAccesoirOnEfectStart)
+            if (showAccesoirOnEfectStart || !setOn)
             {
 
-                EnableCharacterAccessoire.SetAccesoireEnabled(accessoire, true);
+                EnableCharacterAccessoire.SetAccesoireEnabled(accessoire, setOn);
             }
 
 
         }
 
 
-        if (string.IsNullOrEmpty(TriggerName) == false)
+        if (setOn && string.IsNullOrEmpty(TriggerName) == false)
         {
             characterForEffect.Animator.ResetTrigger(TriggerName);
             characterForEffect.Animator.SetTrigger(TriggerName);
@@ -442,7 +447,7 @@ public class ItemEffectCharacter : PLaceableItem
 
                     //if older object must be spawned, simply reenable the object and move on
                     // to next extra from the list
-                    if(allowSpawn==false){continue;}
+                    if(allowSpawn==false || !setOn){continue;}
 
                     GameObject obj = Instantiate(extra.prefab);
                     ItemEffectCharacterSpawnObj spawnObjScript = obj.GetComponent<ItemEffectCharacterSpawnObj>();
@@ -615,8 +620,12 @@ public class ItemEffectCharacter : PLaceableItem
             EnableCharacterAccessoire.SetAccesoireEnabled(accessoire, false);
         }
 
-        // Throws if MyUIItem is null.
-        MyUIItem.RemoveItem(); //clear from comb ui display
+        // The slot is released once: the OnDestroy that follows DestroyAll or SnapBack comes here again.
+        if (MyUIItem != null)
+        {
+            MyUIItem.RemoveItem(); //clear from comb ui display
+            MyUIItem = null;
+        }
         if (myParticle != null)
         {
             Destroy(myParticle.gameObject); //clear, f.ex. actual comb on character head
@@ -638,6 +647,7 @@ public class ItemEffectCharacter : PLaceableItem
         base.SnapBack();
         // A snapped-back item is still used up, and its UI entry is removed.
         MyUIItem.RemoveItem(); //no need to keep comb alive as ui item, shall be consumbale, not reusable
+        MyUIItem = null;
     }
 
 
