@@ -8,21 +8,11 @@ namespace Player
 	{
 		static readonly Character.CharacterNames[] CharacterNames = { Character.CharacterNames.Freddy, Character.CharacterNames.Citty, Character.CharacterNames.Bonni, Character.CharacterNames.Doody };
 
-		/// <summary>The sounds each character's animator states ask for (AudioReferenceCharacter_&lt;name&gt;).</summary>
-		static readonly string[] CharacterSoundKeys = { "sip", "eat", "react_delicous", "react_hot", "react_yukkly", "clap", "welcome_wink", "happy", "sleep", "wakeup" };
-
 		static GameObject eatCrumbs;
 
 		static void RegisterCharacterAssets()
 		{
-			foreach (var name in CharacterNames)
-			{
-				var sounds = ScriptableObject.CreateInstance<AudioReference>();
-				sounds.name = AudioReference.FILE_NAME_CHARACTER_BASE + name;
-				foreach (var key in CharacterSoundKeys)
-					sounds.references.Add(new AudioReference.ReferenceEntry { key = key, clip = Clip(name + "_" + key) });
-				Resources.Register(sounds.name, sounds);
-			}
+			// the characters' sounds are the AudioReferenceCharacter_<name> data in src/Resources
 			eatCrumbs = Prefab("EatCrumbs", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
 			RegisterCharacterItems();
 		}
@@ -55,6 +45,7 @@ namespace Player
 			var sprite = go.GetComponent<SpriteRenderer>();
 			sprite.sharedMaterial = new Material(Shader.Find("Character")) { name = name + "Material" };
 			sprite.enabled = false;
+			go.GetComponent<SortingComponent>().Set("sortingLayerName", "Placeable");
 			var character = go.GetComponent<Character>();
 			character.CharacterName = name;
 			character.OffsetPivotPoint = new Vector3(0f, -1f, 0f);
@@ -68,6 +59,9 @@ namespace Player
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatL", OffsetPosition = new Vector3(-0.3f, 0.5f, 0f) });
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatC", OffsetPosition = new Vector3(0f, 0.5f, 0f) });
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatR", OffsetPosition = new Vector3(0.3f, 0.5f, 0f) });
+			character.foodTutorialType = TutorialConfig.TutorialType.Assets;
+			character.itemConfigForFood = Essen;
+			character.itemConfigForDrink = Trinken;
 			character.EatEffects.Add(new Character.EatEffect { Name = "Crumbs", Effect = eatCrumbs, time = 1f });
 
 			var tutorial = New("TutorialBubble", go.transform, typeof(CharacterTutorial)).GetComponent<CharacterTutorial>();
@@ -105,7 +99,7 @@ namespace Player
 			eyes.AddTransition("open", "closed", boolName: "closed", boolValue: true);
 			eyes.AddTransition("closed", "open", boolName: "closed", boolValue: false);
 
-			foreach (var accessory in new[] { "Kamm", "Puppe", "HammerTeil1", "HammerTeil2", "Schlafmuetze", "Badehaube" })
+			foreach (var accessory in new[] { "Kamm", "Puppe", "Loeffel", "HammerTeil1", "HammerTeil2", "Schlafmuetze", "Badehose" })
 			{
 				var a = New(accessory + "Mesh", go.transform, typeof(MeshRenderer));
 				a.SetActive(false);
@@ -114,7 +108,7 @@ namespace Player
 			model.Sets.Add(ClothSet("Default", name, Color.white));
 			model.Sets.Add(ClothSet("Pyjama", name, new Color(0.4f, 0.5f, 1f, 1f), "Schlafmuetze"));
 			model.Sets.Add(ClothSet("PyjamaStreifen", name, new Color(1f, 0.8f, 0.2f, 1f), "Schlafmuetze"));
-			model.Sets.Add(ClothSet("Bad", name, Color.white, "Badehaube"));
+			model.Sets.Add(ClothSet("Badehose", name, new Color(0.3f, 0.8f, 1f, 1f), "Badehose"));
 
 			// foam parts the bath shows (special accessory "Schaum", found by name, hidden at start)
 			for (int i = 1; i <= 2; i++) New("Schaum" + i, go.transform, typeof(SpriteRenderer), typeof(ControlAlpha));
@@ -176,6 +170,7 @@ namespace Player
 			{
 				Behaviour<EatEffectController>(e => e.EatEffect = "Crumbs"),
 				Behaviour<CharacterStateSound>(s => s.stateType = CharacterStateSound.StateAudioType.eat),
+				Behaviour<EnableCharacterAccessoire>(e => e.Accessoire = "Loeffel"),
 			});
 			a.AddState("clap", length: 1f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
 			{
@@ -184,11 +179,7 @@ namespace Player
 			});
 			a.AddState("wink", length: 1f, nextState: "Idle");
 			a.AddState("WakeUp", length: 1f, nextState: "Idle", behaviours: Behaviour<CharacterStateSound>(s => s.stateType = CharacterStateSound.StateAudioType.wakeup));
-			a.AddState("cuddle", length: 1.5f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
-			{
-				Behaviour<CharacterStateSound>(s => { s.stateType = CharacterStateSound.StateAudioType.happy; s.loop = true; }),
-				Behaviour<EnableCharacterAccessoire>(e => e.Accessoire = "Puppe"),
-			});
+			a.AddState("cuddle", length: 1.5f, nextState: "Idle", behaviours: Behaviour<CharacterStateSound>(s => { s.stateType = CharacterStateSound.StateAudioType.happy; s.loop = true; }));
 			a.AddState("Jump", length: 2f, nextState: "Idle", behaviours: Behaviour<ResetCondition>(r => r.BoolName = "Jump"));
 			a.AddState("LukasIdle", loop: true);
 			a.AddState("LukasBeat", length: 0.6f, nextState: "LukasIdle");
@@ -267,6 +258,7 @@ namespace Player
 			var go = Prefab(name, all.ToArray());
 			go.GetComponent<SpriteRenderer>().sprite = Sprite.Placeholder(name);
 			go.GetComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+			go.GetComponent<SortingComponent>().Set("sortingLayerName", "Placeable");
 			return go;
 		}
 
@@ -274,6 +266,9 @@ namespace Player
 		/// the objects that drive an animator (picture, trampoline, flower, bird).</summary>
 		static void AddCharacterProps(Level level)
 		{
+			level.CharacterSpawn.gameObject.AddComponent<CharacterSpawn>();
+			if (level.name == "Kitchen")
+				FoodTutorial(level);
 			if (level.name == "Garden")
 			{
 				AddToBar(level, dollItem);
@@ -286,20 +281,30 @@ namespace Player
 				AddToBar(level, pyjamaItem);
 		}
 
+		/// <summary>The kitchen's tutorial: the bubble over the character asks for food and shows the food the bar slot shows.</summary>
+		static void FoodTutorial(Level level)
+		{
+			var manager = level.gameObject.AddComponent<TutorialManager>();
+			var step = new TutorialManager.CharacterTutorialElement { Type = TutorialConfig.TutorialType.Assets };
+			foreach (var food in new[] { "Apple", "Peperoni", "Fisch" }) step.Sprites.Add(Sprite.Placeholder("hint_" + food));
+			manager.CharacterTutorialElements.Add(step);
+		}
+
 		/// <summary>"Lukas", the high striker: drop the character on it, tap to hit; the strong hit rings the bell and the character claps.</summary>
 		static void HighStriker(Level level)
 		{
-			var go = NewSprite("Lukas", level.ObjectContainer.transform, new Vector3(3f, -1f, 0f), typeof(SortingComponent), typeof(Animator), typeof(AnimationEvent), typeof(OnStateListener), typeof(Lukas));
+			var go = NewSprite("Lukas", level.ObjectContainer.transform, new Vector3(4.5f, -1f, 0f), typeof(SortingComponent), typeof(Animator), typeof(AnimationEvent), typeof(OnStateListener), typeof(Lukas));
 			go.GetComponent<SpriteRenderer>().sortingLayerName = "Placeable";
+			go.GetComponent<SortingComponent>().Set("sortingLayerName", "Placeable");
 			var lukas = go.GetComponent<Lukas>();
 			var anchor = New("Anchor", go.transform);
 			anchor.transform.localPosition = new Vector3(-0.8f, -0.5f, 0f);
 			var drop = New("DropZone", go.transform, typeof(BoxCollider2D), typeof(Interaction));
 			drop.GetComponent<BoxCollider2D>().size = new Vector2(2.5f, 3f);
 			// the tap zone lies over the character on the anchor: its clear sprite is sorted after the anchor's children
-			var beat = NewSprite("BeatZone", go.transform, new Vector3(-0.8f, 0f, 0f), typeof(BoxCollider2D), typeof(Interaction));
+			var beat = NewSprite("BeatZone", go.transform, new Vector3(-0.8f, 0.5f, 0f), typeof(BoxCollider2D), typeof(Interaction));
 			beat.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
-			beat.GetComponent<BoxCollider2D>().size = new Vector2(1.2f, 2f);
+			beat.GetComponent<BoxCollider2D>().size = new Vector2(1.2f, 1.2f);
 			lukas.Set("Anchor", anchor.transform);
 			lukas.Set("dragOnZoneInteraction", drop.GetComponent<Interaction>());
 			lukas.Set("clickOnZoneForBeatInteraction", beat.GetComponent<Interaction>());
@@ -358,7 +363,7 @@ namespace Player
 			play.Type = PlayAnimation.AnimationType.TRIGGER;
 			play.AnimationName = "next";
 
-			var trampoline = NewSprite("Trampolin", objects, new Vector3(-7f, -2f, 0f), typeof(BoxCollider2D), typeof(Interaction), typeof(TriggerOnActiveCharacter));
+			var trampoline = NewSprite("Trampolin", objects, new Vector3(-0.5f, -3.5f, 0f), typeof(BoxCollider2D), typeof(Interaction), typeof(TriggerOnActiveCharacter));
 			trampoline.GetComponent<TriggerOnActiveCharacter>().Set("boolSetups", new[] { new TriggerOnActiveCharacter.BoolSetup { name = "Jump", value = true } });
 			trampoline.GetComponent<Interaction>().Click.AddPersistentListener(trampoline.GetComponent<TriggerOnActiveCharacter>(), "Apply");
 

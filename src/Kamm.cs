@@ -163,7 +163,12 @@ public class Kamm : PLaceableItem
 
 	private void Kill()
 	{
-		MyUIItem.RemoveItem();
+		// released once: the pointer-up that follows the drag end places the comb and comes here again
+		if (MyUIItem != null)
+		{
+			MyUIItem.RemoveItem();
+			MyUIItem = null;
+		}
 		Destroy(gameObject);
 		Destroy(this);
 	}
