@@ -290,7 +290,7 @@ namespace Player
 			manager.CharacterTutorialElements.Add(step);
 		}
 
-		/// <summary>"Lukas", the high striker: drop the character on it, tap to hit; the strong hit rings the bell and the character claps.</summary>
+		/// <summary>"Lukas", the high striker: drop the character on it, tap to hit; the strong hit rings the bell, after a hit the character claps.</summary>
 		static void HighStriker(Level level)
 		{
 			var go = NewSprite("Lukas", level.ObjectContainer.transform, new Vector3(4.5f, -1f, 0f), typeof(SortingComponent), typeof(Animator), typeof(AnimationEvent), typeof(OnStateListener), typeof(Lukas));
@@ -319,7 +319,11 @@ namespace Player
 
 			var a = go.GetComponent<Animator>();
 			a.AddState("Idle", loop: true);
-			a.AddState("normal", length: 0.8f, nextState: "Idle", behaviours: Behaviour<PlayOnState>(p => p.clipPlayOnStateStart = Clip("lukas_normal")));
+			a.AddState("normal", length: 0.8f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
+			{
+				Behaviour<PlayOnState>(p => p.clipPlayOnStateStart = Clip("lukas_normal")),
+				Behaviour<AnimatorEvent>(e => { e.CallEndEvent = true; e.CallEnterEventID = new List<int>(); e.CallExitEventID = new List<int>(); }),
+			});
 			a.AddState("strong", length: 1.2f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
 			{
 				Behaviour<PlayOnState>(p => p.clipPlayOnStateStart = Clip("lukas_strong")),
@@ -328,14 +332,12 @@ namespace Player
 			});
 			a.AddTransition("Any", "normal", trigger: "normal");
 			a.AddTransition("Any", "strong", trigger: "strong");
-			// the strong hit's enter event rings the bell, its end event lets the character clap
+			// the strong hit's enter event rings the bell; at the end of a hit the level's character claps for it (confirmation)
 			var events = go.GetComponent<AnimationEvent>();
 			var ring = new AnimatorTrigger();
 			ring.AddPersistentListener(bellAnimator, "SetTrigger", "ring");
 			events.Events.Add(ring);
-			var clap = go.AddComponent<PlayCharacterAnimation>();
-			clap.TriggerName = "clap";
-			events.AnimationFinish.AddPersistentListener(clap, "PlayAnimation");
+			events.AnimationFinish.AddPersistentListener(level, "ConfirmationEffect");
 			var listener = go.GetComponent<OnStateListener>();
 			listener.Set("triggerIdToUse", 1);
 			listener.stateEnterUnityEvent = new OnStateListener.StateEnterUnityEvent();
@@ -345,7 +347,7 @@ namespace Player
 		}
 
 		/// <summary>Garden objects that drive an animator: the picture (PlayAnimation, AnimatorDekoration), the trampoline
-		/// (TriggerOnActiveCharacter), the flower (ChangeAnimatorBool) and the bird (PlayAnimationAtStart).</summary>
+		/// (TriggerOnActiveCharacter), the flower (ChangeAnimatorBool, PlayCharacterAnimation) and the bird (PlayAnimationAtStart).</summary>
 		static void AnimatedProps(Level level)
 		{
 			var objects = level.ObjectContainer.transform;
@@ -378,6 +380,10 @@ namespace Player
 			change.Set("useDelay", true);
 			change.Set("delay", 1f);
 			flower.GetComponent<Interaction>().Click.AddPersistentListener(change, "Check");
+			// and the character winks at it
+			var wink = flower.AddComponent<PlayCharacterAnimation>();
+			wink.TriggerName = "wink";
+			flower.GetComponent<Interaction>().Click.AddPersistentListener(wink, "PlayAnimation");
 
 			var bird = NewSprite("Vogel", objects, new Vector3(6f, 3f, 0f), typeof(Animator), typeof(PlayAnimationAtStart));
 			var ba = bird.GetComponent<Animator>();

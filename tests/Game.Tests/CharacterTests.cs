@@ -319,6 +319,7 @@ namespace Game.Tests
 			Assert.Equal("BildMond", Commands.Find("Bild").GetComponent<SpriteRenderer>().sprite.name);
 			var flower = Commands.Find("Blume").GetComponent<Animator>();
 			Commands.Execute("tap Blume");
+			Assert.Equal("wink", State());
 			Engine.Run(0.5f);
 			Assert.Equal("Zu", flower.CurrentStateName());
 			Engine.Run(0.7f);
@@ -446,6 +447,12 @@ namespace Game.Tests
 			Assert.Equal("LukasBeat", State());
 			Engine.Run(0.5f);
 			Assert.Equal("normal", lukas.CurrentStateName());
+			// at the end of the hit the character claps with stars, and goes back to the waiting pose
+			Engine.Run(0.8f);
+			Assert.Equal("clap", State());
+			Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), p => p.name.StartsWith("ParticleStars"));
+			Engine.Run(1.2f);
+			Assert.Equal("LukasIdle", State());
 			Commands.Execute("drag Freddy -2 0");
 			Assert.False(Model.GetBool("Lukas"));
 			Assert.Equal("Garden", freddy.transform.parent.name);
