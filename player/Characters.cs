@@ -12,7 +12,22 @@ namespace Player
 
 		static void RegisterCharacterAssets()
 		{
-			// the characters' sounds are the AudioReferenceCharacter_<name> data in src/Resources
+			// each character's sounds for its animator states (CharacterStateSound), kept by key for AudioReference (Resources)
+			foreach (var name in CharacterNames)
+			{
+				var sounds = ScriptableObject.CreateInstance<AudioReference>();
+				sounds.name = AudioReference.FILE_NAME_CHARACTER_BASE + name;
+				foreach (CharacterStateSound.StateAudioType key in System.Enum.GetValues(typeof(CharacterStateSound.StateAudioType)))
+					if (key != CharacterStateSound.StateAudioType.none)
+						sounds.references.Add(new AudioReference.ReferenceEntry { key = key.ToString(), clip = Clip(name + "_" + key) });
+				Resources.Register(sounds.name, sounds);
+			}
+			// the confirmation stars, shared by key through PrefabReferenceMisc
+			var stars = Prefab(PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, typeof(ParticleSystem), typeof(ParticleSystemRenderer), typeof(AutoDestroy));
+			var misc = ScriptableObject.CreateInstance<PrefabReference>();
+			misc.name = PrefabReference.FILE_NAME_MISC;
+			misc.references.Add(new PrefabReference.ReferenceEntry { key = PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, prefab = stars });
+			Resources.Register(misc.name, misc);
 			eatCrumbs = Prefab("EatCrumbs", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
 			RegisterCharacterItems();
 		}
