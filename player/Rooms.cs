@@ -12,15 +12,12 @@ namespace Player
 		public const float AreaWidth = 20f;
 		public const float FloorHeight = 12f;
 
-		/// <summary>The level's confirmation particle and the shared "ParticleStars" of PrefabReferenceMisc.</summary>
-		static ParticleSystem confirmationParticle;
+		/// <summary>The present a visitor brings (Character.GiftPrefab).</summary>
+		static GameObject giftPrefab;
 
-		/// <summary>The rooms' own assets: the confirmation stars, kept by key for PrefabReference (Resources).</summary>
 		static void RegisterRoomAssets()
 		{
-			var stars = Prefab(PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, typeof(ParticleSystem));
-			confirmationParticle = stars.GetComponent<ParticleSystem>();
-			Resources.Register(PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, stars);
+			giftPrefab = NewSprite("Gift", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(SortingComponent), typeof(Gift));
 		}
 
 		static void BuildOutside()
@@ -79,7 +76,7 @@ namespace Player
 			level.Config.HouseID = 1;
 			level.Config.LevelPosition = where;
 			level.Config.MainVolumne = 0.5f;
-			level.Config.ConfirmationParticle = confirmationParticle;
+			level.Config.ConfirmationParticle = PrefabReference.GetDefaultConformationParticles().GetComponent<ParticleSystem>();
 			level.MainCharacter = mainCharacter;
 			level.CharacterBaseScale = 1f;
 			level.CharacterSpawn = New("CharacterSpawn", go.transform).transform;
@@ -98,6 +95,8 @@ namespace Player
 			doorAnimator.AddTransition("Closed", "Open", boolName: "open", boolValue: true);
 			doorAnimator.AddTransition("Open", "Closed", boolName: "open", boolValue: false);
 			level.VisitorSpawn = New("VisitorSpawn", go.transform, typeof(Animator), typeof(SortingComponent), typeof(AnimationEvent)).transform;
+			// behind the door: what walks in below the spawn is drawn on the background until it is at the door
+			level.VisitorSpawn.GetComponent<SortingComponent>().SortingLayerName = "Background";
 			VisitorAnimator(level);
 			level.VisitorSpawn.localPosition = new Vector3(-6f, -2f, 0f);
 			level.VisitorGiftPlace = New("VisitorGiftPlace", go.transform).transform;

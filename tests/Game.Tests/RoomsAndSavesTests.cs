@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -38,6 +39,23 @@ namespace Game.Tests
 			Console.SetOut(sw);
 			try { action(); } finally { Console.SetOut(old); }
 			return sw.ToString();
+		}
+
+		/// <summary>The food saves itself as the scene's food prefab would (the bar's Essen with a SaveableItemFood of type Food).</summary>
+		static void FoodIsSaveable()
+		{
+			Scenes.Essen.Prefab.AddComponent<SaveableItemFood>().SetEnumType(SaveData.DataType.Food);
+		}
+
+		static Food[] Foods(string level) { return Find(level).GetComponentsInChildren<Food>().Where(f => f.gameObject.activeInHierarchy).ToArray(); }
+
+		/// <summary>As a parent: reads the number words that `show` prints and taps their digits.</summary>
+		static void AnswerGate()
+		{
+			string[] words = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
+			var shown = Regex.Match(Commands.Execute("show Text_Numbers"), "text=\"([^\"]*)\"").Groups[1].Value;
+			foreach (var word in shown.Split(", ")) Commands.Execute("tap Key_" + Array.IndexOf(words, word));
+			Engine.Run(1f);
 		}
 
 		[Fact]
@@ -85,6 +103,40 @@ namespace Game.Tests
 			Assert.True(Find("ButtonStoerer").activeSelf);
 			Engine.Run(3f);
 			Assert.False(Active("ButtonStoerer"));
+		}
+
+		[Fact]
+		public void StartScreenMenuOpensTheParentAreaPagesAndComesBack()
+		{
+			Program.Start();
+			Commands.Execute("tap ButtonImprint");
+			Assert.Contains("button_tap", AudioSource.Played);
+			Assert.False(Active("StartScreen"));
+			Assert.True(Active("Imprint"));
+			Assert.False(Active("Lock"));
+			Commands.Execute("tap Imprint/BtnBack");
+			Engine.Run(1f);
+			Assert.True(Active("StartScreen"));
+			Assert.Equal("Idle", Find("StartScreen").GetComponent<Animator>().CurrentStateName());
+
+			Commands.Execute("tap ButtonSettings");
+			Assert.True(Active("Lock"));
+			Assert.False(Active("Settings"));
+			AnswerGate();
+			Assert.True(Active("Settings"));
+			Assert.False(Active("StartScreen"));
+		}
+
+		[Fact]
+		public void PromotionButtonLeadsToTheShopBehindTheGate()
+		{
+			Program.Start();
+			Engine.Run(4f);
+			Commands.Execute("tap ButtonStoerer");
+			Assert.False(Active("StartScreen"));
+			Assert.True(Active("Lock"));
+			AnswerGate();
+			Assert.True(Active("Shop"));
 		}
 
 		[Fact]
@@ -184,6 +236,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void VisitorComesThroughTheDoorAndPutsItsGiftDown()
+		{
+			Play();
+			ToHouse();
+			var kitchen = Levels.ActiveLevel;
+			var citty = Singleton<GameManager>.Instance.GetCharacterFromPool(Character.CharacterNames.Citty);
+			kitchen.SetVisitor(citty);
+			Assert.True(kitchen.Door.DoorIsOpen);
+			Assert.True(citty.IsVisitor);
+			Assert.Same(kitchen.VisitorSpawn, citty.transform.parent);
+			Assert.Equal("Background", citty.GetComponent<SortingComponent>().SortingLayerName);
+			var gift = citty.ActiveGifT;
+			Assert.NotNull(gift);
+			Engine.Run(1.6f);
+			Assert.False(kitchen.Door.DoorIsOpen);
+			Assert.Equal("Placeable", citty.GetComponent<SortingComponent>().SortingLayerName);
+			Engine.Run(2f);
+			Assert.Same(kitchen.transform, citty.transform.parent);
+			Assert.Null(citty.ActiveGifT);
+			Assert.Same(gift.GetComponent<Gift>(), kitchen.Gift);
+			Assert.Equal(kitchen.VisitorGiftPlace.position, gift.transform.position);
+
+			Commands.Execute("drag Kitchen/Objects 0 -5");
+			Assert.Null(kitchen.Visitor);
+			Assert.Same(Singleton<GameManager>.Instance.CharacterPool.transform, citty.transform.parent);
+			Assert.True(gift == null);
+		}
+
+		[Fact]
 		public void PlacementNeedsThePlaceableZoneOutsideTheNoGoZones()
 		{
 			Play();
@@ -224,6 +305,17 @@ namespace Game.Tests
 			Assert.InRange(Vector2.Distance(sign, ui.ButtonBackToFreddy.transform.position), 0.1f, 1f);
 			Assert.Equal("Garden", Levels.ActiveLevel.name);
 
+			Commands.Execute("tap ButtonUnlock");
+			Assert.True(Active("Lock"));
+			Assert.Equal(RenderMode.ScreenSpaceOverlay, ui.InGameCanvas.renderMode);
+			AnswerGate();
+			Assert.True(Active("Shop"));
+			Commands.Execute("tap Shop/BtnBack");
+			Engine.Run(1f);
+			Assert.False(Active("ParentArea"));
+			Assert.Equal(RenderMode.ScreenSpaceCamera, ui.InGameCanvas.renderMode);
+			Assert.True(ui.IsLocked);
+
 			Commands.Execute("tap ButtonBackToFreddy");
 			Engine.Run(1.5f);
 			Assert.False(ui.IsLocked);
@@ -233,13 +325,126 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PausingSavesTheRoomAndANewStartRestoresItsItems()
+		{
+			Program.Start();
+			FoodIsSaveable();
+			Commands.Execute("tap ButtonPlay");
+			Engine.Run(3f);
+			ToHouse();
+			Commands.Execute("tap ContentBarButton");
+			Engine.Run(1f);
+			Commands.Execute("tap Essen");
+			Commands.Execute("drag Essen 2 -1.5");
+			Commands.Execute("drag Essen -3 -2");
+			Engine.Run(2f);
+			var placed = Foods("Kitchen").Select(f => f.MyFoodType + " " + f.IsOnTable + " " + f.GetSpotOntableId()).OrderBy(x => x).ToArray();
+			Assert.Equal(2, placed.Length);
+			Commands.Execute("pause");
+			Assert.True(File.Exists(Path.Combine(DataDir, "WoodySceneSave_2.json")));
+
+			Program.Start();
+			FoodIsSaveable();
+			Commands.Execute("tap ButtonPlay");
+			Engine.Run(3f);
+			ToHouse();
+			Assert.False(Active("LoadingPanel"));
+			var foods = Foods("Kitchen");
+			Assert.Equal(placed, foods.Select(f => f.MyFoodType + " " + f.IsOnTable + " " + f.GetSpotOntableId()).OrderBy(x => x).ToArray());
+			var onTable = foods.Single(f => f.IsOnTable);
+			Assert.Equal("Essen", onTable.name);
+			Assert.Equal(Find("Tisch").GetComponent<Table>().Spots[onTable.GetSpotOntableId()].position, onTable.transform.position);
+			Assert.Equal(2, Singleton<UIManager>.Instance.InGameUI.ContentBar.GetItemUi(Scenes.Essen).NumberOfItems);
+			Commands.Execute("drag Kitchen/Objects 0 -5");
+			Commands.Execute("drag LivingRoom/Objects 0 20");
+			Assert.Equal(2, Singleton<UIManager>.Instance.InGameUI.ContentBar.GetItemUi(Scenes.Essen).NumberOfItems);
+		}
+
+		/// <summary>A start where the food is on the living room's bar only (not on the kitchen's, the floor the house starts on).</summary>
+		static void StartWithFoodUpstairs()
+		{
+			Program.Start();
+			FoodIsSaveable();
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name != Scenes.Inside) return;
+				Find("Kitchen").GetComponent<Level>().Config.EnableItem[0] = false;
+				Scenes.AddToBar(Find("LivingRoom").GetComponent<Level>(), Scenes.Essen);
+			};
+			Commands.Execute("tap ButtonPlay");
+			Engine.Run(3f);
+			ToHouse();
+			Commands.Execute("drag Kitchen/Objects 0 -5");
+		}
+
+		[Fact]
+		public void ItemRestoredOnAnotherFloorCountsOnItsSlotOnceThePlayerIsThere()
+		{
+			StartWithFoodUpstairs();
+			Commands.Execute("tap ContentBarButton");
+			Engine.Run(1f);
+			Commands.Execute("drag Essen -3 10");
+			Engine.Run(2f);
+			Assert.Single(Foods("LivingRoom"));
+			Commands.Execute("pause");
+
+			StartWithFoodUpstairs();
+			var food = Foods("LivingRoom").Single();
+			var slot = Singleton<UIManager>.Instance.InGameUI.ContentBar.GetItemUi(Scenes.Essen);
+			Assert.Same(slot, food.MyUIItem);
+			Assert.Equal(1, slot.NumberOfItems);
+			Commands.Execute("drag LivingRoom/Objects 0 20");
+			Commands.Execute("drag Kitchen/Objects 0 -5");
+			Assert.Equal(1, slot.NumberOfItems);
+		}
+
+		[Fact]
+		public void WallColourAndPatternAreKeptForTheNextStart()
+		{
+			Play();
+			ToHouse();
+			var wall = Find("LivingRoom/Wand");
+			wall.GetComponent<SpriteRenderer>().color = new Color(1f, 0.5f, 0f);
+			wall.GetComponent<SaveableWall>().SetPatternId(1);
+			Commands.Execute("pause");
+			Assert.Equal("#FF7F00", PlayerPrefs.GetString("W_SimpleSave_WandColorWallFreddy", ""));
+			Assert.Equal(1, PlayerPrefs.GetInt("W_SimpleSave_WandPatternStyleWallFreddy", -1));
+
+			Play();
+			ToHouse();
+			Assert.Equal(new Color(1f, 127f / 255f, 0f), Find("LivingRoom/Wand").GetComponent<SpriteRenderer>().color);
+		}
+
+		[Fact]
+		public void SaveWithATypeThatHasNoReferenceIsSkippedAndTheRoomStillShows()
+		{
+			Play();
+			Commands.Execute("tap ContentBarButton");
+			Engine.Run(1f);
+			Commands.Execute("drag SandHill 1 -3");
+			Engine.Run(2f);
+			Commands.Execute("pause");
+			var list = SaveManagerHelper.Load(1);
+			foreach (var e in list.elements) e.Apply(e.GetEnumType(), e.GetPosition());
+			var unknown = new SaveData { levelId = "Garden" };
+			unknown.Apply((SaveData.DataType)99, Vector3.zero);
+			list.elements.Insert(0, unknown);
+			SaveManagerHelper.Save(1, list);
+
+			string log = Log(Play);
+			Assert.Contains("type: 99 not possible, no prefab found", log);
+			Assert.False(Active("LoadingPanel"));
+			Assert.NotNull(Find("Garden/SandHill").GetComponent<SandHill>());
+		}
+
+		[Fact]
 		public void SharedPrefabsSpritesAndSoundsAreFoundByKey()
 		{
 			Program.Start();
 			Assert.Equal("ParticleStars", PrefabReference.GetDefaultConformationParticles().name);
 			Assert.Equal("IconLocked", SpriteReference.GetMiscReferences().GetSprite("IconLocked").name);
 			Assert.Equal("outside_clouds_tab", AudioReference.GetMiscReferences().GetAudioClip("outside_clouds_tab").name);
-			Assert.Equal("Citty_call", AudioReference.GetCharacterReferences(Character.CharacterNames.Citty).GetAudioClip("call").name);
+			Assert.Equal("Citty_clap", AudioReference.GetCharacterReferences(Character.CharacterNames.Citty).GetAudioClip("clap").name);
 			Assert.Equal("button_tap", AudioReference.GetDefaultIconBtnSound().name);
 			string log = Log(() => Assert.Null(SpriteReference.GetMiscReferences().GetSprite("iconlocked")));
 			Assert.Contains("no references found for 'iconlocked'", log);
