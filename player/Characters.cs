@@ -8,27 +8,27 @@ namespace Player
 	{
 		static readonly Character.CharacterNames[] CharacterNames = { Character.CharacterNames.Freddy, Character.CharacterNames.Citty, Character.CharacterNames.Bonni, Character.CharacterNames.Doody };
 
-		/// <summary>The sounds each character's animator states ask for (AudioReferenceCharacter_&lt;name&gt;).</summary>
-		static readonly string[] CharacterSoundKeys = { "sip", "eat", "react_delicous", "react_hot", "react_yukkly", "clap", "welcome_wink", "happy", "sleep", "wakeup" };
-
 		static GameObject eatCrumbs;
 
 		static void RegisterCharacterAssets()
 		{
+			// each character's sounds for its animator states (CharacterStateSound), kept by key for AudioReference (Resources)
 			foreach (var name in CharacterNames)
 			{
 				var sounds = ScriptableObject.CreateInstance<AudioReference>();
 				sounds.name = AudioReference.FILE_NAME_CHARACTER_BASE + name;
-				foreach (var key in CharacterSoundKeys)
-					sounds.references.Add(new AudioReference.ReferenceEntry { key = key, clip = Clip(name + "_" + key) });
+				foreach (CharacterStateSound.StateAudioType key in System.Enum.GetValues(typeof(CharacterStateSound.StateAudioType)))
+					if (key != CharacterStateSound.StateAudioType.none)
+						sounds.references.Add(new AudioReference.ReferenceEntry { key = key.ToString(), clip = Clip(name + "_" + key) });
 				Resources.Register(sounds.name, sounds);
 			}
-			var stars = Prefab("ParticleStars", typeof(ParticleSystem), typeof(AutoDestroy));
+			// the confirmation stars, shared by key through PrefabReferenceMisc
+			var stars = Prefab(PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, typeof(ParticleSystem), typeof(ParticleSystemRenderer), typeof(AutoDestroy));
 			var misc = ScriptableObject.CreateInstance<PrefabReference>();
 			misc.name = PrefabReference.FILE_NAME_MISC;
 			misc.references.Add(new PrefabReference.ReferenceEntry { key = PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, prefab = stars });
 			Resources.Register(misc.name, misc);
-			eatCrumbs = Prefab("EatCrumbs", typeof(ParticleSystem));
+			eatCrumbs = Prefab("EatCrumbs", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
 			RegisterCharacterItems();
 		}
 
@@ -60,6 +60,7 @@ namespace Player
 			var sprite = go.GetComponent<SpriteRenderer>();
 			sprite.sharedMaterial = new Material(Shader.Find("Character")) { name = name + "Material" };
 			sprite.enabled = false;
+			go.GetComponent<SortingComponent>().Set("sortingLayerName", "Placeable");
 			var character = go.GetComponent<Character>();
 			character.CharacterName = name;
 			character.OffsetPivotPoint = new Vector3(0f, -1f, 0f);
@@ -73,6 +74,9 @@ namespace Player
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatL", OffsetPosition = new Vector3(-0.3f, 0.5f, 0f) });
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatC", OffsetPosition = new Vector3(0f, 0.5f, 0f) });
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatR", OffsetPosition = new Vector3(0.3f, 0.5f, 0f) });
+			character.foodTutorialType = TutorialConfig.TutorialType.Assets;
+			character.itemConfigForFood = Essen;
+			character.itemConfigForDrink = Trinken;
 			character.EatEffects.Add(new Character.EatEffect { Name = "Crumbs", Effect = eatCrumbs, time = 1f });
 
 			var tutorial = New("TutorialBubble", go.transform, typeof(CharacterTutorial)).GetComponent<CharacterTutorial>();
@@ -86,7 +90,6 @@ namespace Player
 			var model = BuildModel(name, renderer.transform);
 			renderer.RenderCamera = model.RenderCamera;
 			renderer.SpritePrefab = character;
-			renderer.gameObject.SetActive(false);
 			character.CharacterModel = model;
 			return character;
 		}
@@ -111,16 +114,16 @@ namespace Player
 			eyes.AddTransition("open", "closed", boolName: "closed", boolValue: true);
 			eyes.AddTransition("closed", "open", boolName: "closed", boolValue: false);
 
-			foreach (var accessory in new[] { "Kamm", "Puppe", "HammerTeil1", "HammerTeil2", "Schlafmuetze", "Badehaube" })
+			foreach (var accessory in new[] { "Kamm", "Puppe", "Loeffel", "HammerTeil1", "HammerTeil2", "Schlafmuetze", "Badehose" })
 			{
-				var a = New(accessory, go.transform, typeof(MeshRenderer));
+				var a = New(accessory + "Mesh", go.transform, typeof(MeshRenderer));
 				a.SetActive(false);
 				model.Accessoires.Add(new CharacterModel.CharacterAccessoire { Name = accessory, MeshRenderer = a.GetComponent<MeshRenderer>() });
 			}
 			model.Sets.Add(ClothSet("Default", name, Color.white));
 			model.Sets.Add(ClothSet("Pyjama", name, new Color(0.4f, 0.5f, 1f, 1f), "Schlafmuetze"));
 			model.Sets.Add(ClothSet("PyjamaStreifen", name, new Color(1f, 0.8f, 0.2f, 1f), "Schlafmuetze"));
-			model.Sets.Add(ClothSet("Bad", name, Color.white, "Badehaube"));
+			model.Sets.Add(ClothSet("Badehose", name, new Color(0.3f, 0.8f, 1f, 1f), "Badehose"));
 
 			// foam parts the bath shows (special accessory "Schaum", found by name, hidden at start)
 			for (int i = 1; i <= 2; i++) New("Schaum" + i, go.transform, typeof(SpriteRenderer), typeof(ControlAlpha));
@@ -159,7 +162,7 @@ namespace Player
 		{
 			a.AddState("Idle", loop: true, behaviours: Behaviour<RandomIdle>(r =>
 			{
-				r.IdleTime = 6f;
+				r.IdleTime = 4f;
 				r.Animations.Add(new RandomIdle.AnimProbability { Animation = RandomIdle.AnimationNames.Grimaces, Propability = 20 });
 				r.Animations.Add(new RandomIdle.AnimProbability { Animation = RandomIdle.AnimationNames.Beetle, Propability = 20 });
 				r.Animations.Add(new RandomIdle.AnimProbability { Animation = RandomIdle.AnimationNames.Wink, Propability = 20 });
@@ -182,6 +185,7 @@ namespace Player
 			{
 				Behaviour<EatEffectController>(e => e.EatEffect = "Crumbs"),
 				Behaviour<CharacterStateSound>(s => s.stateType = CharacterStateSound.StateAudioType.eat),
+				Behaviour<EnableCharacterAccessoire>(e => e.Accessoire = "Loeffel"),
 			});
 			a.AddState("clap", length: 1f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
 			{
@@ -190,11 +194,7 @@ namespace Player
 			});
 			a.AddState("wink", length: 1f, nextState: "Idle");
 			a.AddState("WakeUp", length: 1f, nextState: "Idle", behaviours: Behaviour<CharacterStateSound>(s => s.stateType = CharacterStateSound.StateAudioType.wakeup));
-			a.AddState("cuddle", length: 1.5f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
-			{
-				Behaviour<CharacterStateSound>(s => { s.stateType = CharacterStateSound.StateAudioType.happy; s.loop = true; }),
-				Behaviour<EnableCharacterAccessoire>(e => e.Accessoire = "Puppe"),
-			});
+			a.AddState("cuddle", length: 1.5f, nextState: "Idle", behaviours: Behaviour<CharacterStateSound>(s => { s.stateType = CharacterStateSound.StateAudioType.happy; s.loop = true; }));
 			a.AddState("Jump", length: 2f, nextState: "Idle", behaviours: Behaviour<ResetCondition>(r => r.BoolName = "Jump"));
 			a.AddState("LukasIdle", loop: true);
 			a.AddState("LukasBeat", length: 0.6f, nextState: "LukasIdle");
@@ -228,7 +228,7 @@ namespace Player
 		/// <summary>The bar items used on the character: the doll (ItemEffectCharacter), the comb (Kamm) and the pyjama (Pyjama with its PyjamaUI icon).</summary>
 		static void RegisterCharacterItems()
 		{
-			var hearts = Prefab("Herzen", typeof(ParticleSystem));
+			var hearts = Prefab("Herzen", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
 			var heartCloud = Prefab("Herzwolke", typeof(SpriteRenderer), typeof(ItemEffectCharacterSpawnObj));
 			heartCloud.GetComponent<SpriteRenderer>().sprite = Sprite.Placeholder("Herzwolke");
 			var doll = ItemPrefab("Puppe", typeof(ItemEffectCharacter));
@@ -273,6 +273,7 @@ namespace Player
 			var go = Prefab(name, all.ToArray());
 			go.GetComponent<SpriteRenderer>().sprite = Sprite.Placeholder(name);
 			go.GetComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+			go.GetComponent<SortingComponent>().Set("sortingLayerName", "Placeable");
 			return go;
 		}
 
@@ -280,6 +281,9 @@ namespace Player
 		/// the objects that drive an animator (picture, trampoline, flower, bird).</summary>
 		static void AddCharacterProps(Level level)
 		{
+			level.CharacterSpawn.gameObject.AddComponent<CharacterSpawn>();
+			if (level.name == "Kitchen")
+				FoodTutorial(level);
 			if (level.name == "Garden")
 			{
 				AddToBar(level, dollItem);
@@ -292,20 +296,30 @@ namespace Player
 				AddToBar(level, pyjamaItem);
 		}
 
-		/// <summary>"Lukas", the high striker: drop the character on it, tap to hit; the strong hit rings the bell and the character claps.</summary>
+		/// <summary>The kitchen's tutorial: the bubble over the character asks for food and shows the food the bar slot shows.</summary>
+		static void FoodTutorial(Level level)
+		{
+			var manager = level.gameObject.AddComponent<TutorialManager>();
+			var step = new TutorialManager.CharacterTutorialElement { Type = TutorialConfig.TutorialType.Assets };
+			foreach (var food in new[] { "Apple", "Peperoni", "Fisch" }) step.Sprites.Add(Sprite.Placeholder("hint_" + food));
+			manager.CharacterTutorialElements.Add(step);
+		}
+
+		/// <summary>"Lukas", the high striker: drop the character on it, tap to hit; the strong hit rings the bell, after a hit the character claps.</summary>
 		static void HighStriker(Level level)
 		{
-			var go = NewSprite("Lukas", level.ObjectContainer.transform, new Vector3(3f, -1f, 0f), typeof(SortingComponent), typeof(Animator), typeof(AnimationEvent), typeof(OnStateListener), typeof(Lukas));
+			var go = NewSprite("Lukas", level.ObjectContainer.transform, new Vector3(4.5f, -1f, 0f), typeof(SortingComponent), typeof(Animator), typeof(AnimationEvent), typeof(OnStateListener), typeof(Lukas));
 			go.GetComponent<SpriteRenderer>().sortingLayerName = "Placeable";
+			go.GetComponent<SortingComponent>().Set("sortingLayerName", "Placeable");
 			var lukas = go.GetComponent<Lukas>();
 			var anchor = New("Anchor", go.transform);
 			anchor.transform.localPosition = new Vector3(-0.8f, -0.5f, 0f);
 			var drop = New("DropZone", go.transform, typeof(BoxCollider2D), typeof(Interaction));
 			drop.GetComponent<BoxCollider2D>().size = new Vector2(2.5f, 3f);
 			// the tap zone lies over the character on the anchor: its clear sprite is sorted after the anchor's children
-			var beat = NewSprite("BeatZone", go.transform, new Vector3(-0.8f, 0f, 0f), typeof(BoxCollider2D), typeof(Interaction));
+			var beat = NewSprite("BeatZone", go.transform, new Vector3(-0.8f, 0.5f, 0f), typeof(BoxCollider2D), typeof(Interaction));
 			beat.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
-			beat.GetComponent<BoxCollider2D>().size = new Vector2(1.2f, 2f);
+			beat.GetComponent<BoxCollider2D>().size = new Vector2(1.2f, 1.2f);
 			lukas.Set("Anchor", anchor.transform);
 			lukas.Set("dragOnZoneInteraction", drop.GetComponent<Interaction>());
 			lukas.Set("clickOnZoneForBeatInteraction", beat.GetComponent<Interaction>());
@@ -320,7 +334,11 @@ namespace Player
 
 			var a = go.GetComponent<Animator>();
 			a.AddState("Idle", loop: true);
-			a.AddState("normal", length: 0.8f, nextState: "Idle", behaviours: Behaviour<PlayOnState>(p => p.clipPlayOnStateStart = Clip("lukas_normal")));
+			a.AddState("normal", length: 0.8f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
+			{
+				Behaviour<PlayOnState>(p => p.clipPlayOnStateStart = Clip("lukas_normal")),
+				Behaviour<AnimatorEvent>(e => { e.CallEndEvent = true; e.CallEnterEventID = new List<int>(); e.CallExitEventID = new List<int>(); }),
+			});
 			a.AddState("strong", length: 1.2f, nextState: "Idle", behaviours: new StateMachineBehaviour[]
 			{
 				Behaviour<PlayOnState>(p => p.clipPlayOnStateStart = Clip("lukas_strong")),
@@ -329,14 +347,12 @@ namespace Player
 			});
 			a.AddTransition("Any", "normal", trigger: "normal");
 			a.AddTransition("Any", "strong", trigger: "strong");
-			// the strong hit's enter event rings the bell, its end event lets the character clap
+			// the strong hit's enter event rings the bell; at the end of a hit the level's character claps for it (confirmation)
 			var events = go.GetComponent<AnimationEvent>();
 			var ring = new AnimatorTrigger();
 			ring.AddPersistentListener(bellAnimator, "SetTrigger", "ring");
 			events.Events.Add(ring);
-			var clap = go.AddComponent<PlayCharacterAnimation>();
-			clap.TriggerName = "clap";
-			events.AnimationFinish.AddPersistentListener(clap, "PlayAnimation");
+			events.AnimationFinish.AddPersistentListener(level, "ConfirmationEffect");
 			var listener = go.GetComponent<OnStateListener>();
 			listener.Set("triggerIdToUse", 1);
 			listener.stateEnterUnityEvent = new OnStateListener.StateEnterUnityEvent();
@@ -346,7 +362,7 @@ namespace Player
 		}
 
 		/// <summary>Garden objects that drive an animator: the picture (PlayAnimation, AnimatorDekoration), the trampoline
-		/// (TriggerOnActiveCharacter), the flower (ChangeAnimatorBool) and the bird (PlayAnimationAtStart).</summary>
+		/// (TriggerOnActiveCharacter), the flower (ChangeAnimatorBool, PlayCharacterAnimation) and the bird (PlayAnimationAtStart).</summary>
 		static void AnimatedProps(Level level)
 		{
 			var objects = level.ObjectContainer.transform;
@@ -364,7 +380,7 @@ namespace Player
 			play.Type = PlayAnimation.AnimationType.TRIGGER;
 			play.AnimationName = "next";
 
-			var trampoline = NewSprite("Trampolin", objects, new Vector3(-7f, -2f, 0f), typeof(BoxCollider2D), typeof(Interaction), typeof(TriggerOnActiveCharacter));
+			var trampoline = NewSprite("Trampolin", objects, new Vector3(-0.5f, -3.5f, 0f), typeof(BoxCollider2D), typeof(Interaction), typeof(TriggerOnActiveCharacter));
 			trampoline.GetComponent<TriggerOnActiveCharacter>().Set("boolSetups", new[] { new TriggerOnActiveCharacter.BoolSetup { name = "Jump", value = true } });
 			trampoline.GetComponent<Interaction>().Click.AddPersistentListener(trampoline.GetComponent<TriggerOnActiveCharacter>(), "Apply");
 
@@ -379,6 +395,10 @@ namespace Player
 			change.Set("useDelay", true);
 			change.Set("delay", 1f);
 			flower.GetComponent<Interaction>().Click.AddPersistentListener(change, "Check");
+			// and the character winks at it
+			var wink = flower.AddComponent<PlayCharacterAnimation>();
+			wink.TriggerName = "wink";
+			flower.GetComponent<Interaction>().Click.AddPersistentListener(wink, "PlayAnimation");
 
 			var bird = NewSprite("Vogel", objects, new Vector3(6f, 3f, 0f), typeof(Animator), typeof(PlayAnimationAtStart));
 			var ba = bird.GetComponent<Animator>();
