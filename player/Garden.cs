@@ -66,20 +66,21 @@ namespace Player
 
 			var lawn = New("Lawn", t, typeof(Lawn)).GetComponent<Lawn>();
 			for (int i = 0; i < 3; i++) lawn.PlantSprites.Add(Sprite.Placeholder("grass_" + i));
-			float[] plantX = { -7.5f, -4.5f, -1.5f, 1.5f, 4f };
+			float[] plantX = { -8f, -5.5f, -0.8f, 1.8f, 4.2f };
 			for (int i = 0; i < plantX.Length; i++)
 				PlantObject("Plant" + i, lawn.transform, new Vector3(plantX[i], -1.6f, 0f), lawn.PlantSprites[i % 3], true).GetComponent<Plant>().spriteIdFromLawn = i % 3;
 
 			Sky(t, !garden);
-			RandomStone("Stone", t, new Vector3(6.5f, -1.3f, 0f));
+			RandomStone("Stone", t, new Vector3(-8.3f, -3.5f, 0f));
 			if (garden)
 			{
-				Bush("Bush", t, new Vector3(-3f, -0.5f, 0f), false);
-				Bush("Topiary", t, new Vector3(2.5f, -0.5f, 0f), true);
+				Bush("Bush", t, new Vector3(-4f, -0.3f, 0f), false);
+				Bush("Topiary", t, new Vector3(4.7f, 0.8f, 0f), true);
 				Sandbox(t, new Vector3(5f, -3.2f, 0f));
-				Caterpillar(t, new Vector3(-7f, -3.2f, 0f));
+				Caterpillar(t, new Vector3(-4.5f, -3.3f, 0f));
 			}
 
+			if (garden && !area.Config.NavigationBar.Contains(Essen)) AddToBar(area, Essen);
 			foreach (var item in new[] { FlowerSeedItem, CropSeedItem, SandHillItem, MoleHillItem, WateringCanItem, ShovelItem, MowerItem })
 				AddToBar(area, item);
 		}
@@ -349,7 +350,7 @@ namespace Player
 			caterpillar.fatBottom.SetActive(false);
 			caterpillar.Buttlerfly = NewSprite("Butterfly", go.transform, new Vector3(0f, 0.5f, 0f), typeof(Animator));
 			var fly = Anim(caterpillar.Buttlerfly, "Rest");
-			fly.AddState("Fly", 0, 3f, false, "Rest");
+			fly.AddState("Fly", 0, 3f, false, "Rest", ClipEventTo.Of(go, "FinishFlying"));
 			fly.AddTransition("Any", "Fly", trigger: "Fly");
 			caterpillar.ButterflyWing = NewSprite("Wing", caterpillar.Buttlerfly.transform, Vector3.zero).GetComponent<SpriteRenderer>();
 			caterpillar.Buttlerfly.SetActive(false);
@@ -364,6 +365,7 @@ namespace Player
 			caterpillar.AudioIdle = Clip("caterpillar_idle");
 			caterpillar.AudioMetamorphose = Clip("caterpillar_metamorphose", 2f);
 			caterpillar.AudioFly = Clip("butterfly_fly");
+			caterpillar.itemConfigForFood = Essen;
 			caterpillar.DefaultColor = new Color(0f, 1f, 0f, 1f);
 			caterpillar.Hot = new Color(1f, 0f, 0f, 1f);
 			var manager = go.GetComponent<TutorialManager>();
