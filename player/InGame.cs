@@ -23,7 +23,7 @@ namespace Player
 			slotPrefab.GetComponent<RectTransform>().sizeDelta = new Vector2(SlotSize, SlotSize);
 
 			// food: the slot cycles through the kinds of food, each with its taste
-			var food = Prefab("Essen", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Food));
+			var food = Prefab("Essen", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Food), typeof(SaveableItemFood));
 			food.GetComponent<SpriteRenderer>().sprite = Sprite.Placeholder("Apple");
 			var foodIcon = Icon("EssenIcon", typeof(FoodUI));
 			var foodUi = foodIcon.GetComponent<FoodUI>();
@@ -112,8 +112,8 @@ namespace Player
 			path.murbleRollOnTracks.clip = Clip("murmel_schiene", 3f);
 			var run = marblePath.GetComponent<Animator>();
 			run.AddState("Wait", loop: true);
-			run.AddState("Run", length: 3f, nextState: "Done", behaviours: ClipEventTo.AtFirstFrame("StartMurbleRollSound"));
-			run.AddState("Done", loop: true, behaviours: ClipEvent.Of("AnimationFinish"));
+			run.AddState("Run", length: 3f, nextState: "Done", behaviours: new StateMachineBehaviour[] { ClipEventTo.AtFirstFrame("StartMurbleRollSound"), ClipEvent.Of("AnimationFinish") });
+			run.AddState("Done", loop: true);
 			run.AddTransition("Wait", "Run", trigger: "Start");
 
 			// bath additive: a consumable that drops into the tub and tints the water
@@ -363,8 +363,8 @@ namespace Player
 		}
 
 		/// <summary>
-		/// The bathtub, as far as the bath additive needs it (its water, the anchor the additive drops onto, the barrel and
-		/// the warm/cold switch it listens to). The furniture part furnishes the bathroom; this is the tub of the item jobs.
+		/// The bathtub, as far as the bath additive needs it (its water, the barrel and the warm/cold switch it listens to); the
+		/// additive drops onto the bathroom's anchor (Rooms.cs). The furniture part furnishes the bathroom; this is the tub of the item jobs.
 		/// </summary>
 		static void Bathtub(Level level)
 		{
@@ -372,10 +372,6 @@ namespace Player
 			tub.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1.5f);
 			var water = NewSprite("Wasser", tub.transform, new Vector3(0f, 0.5f, 0f)).GetComponent<SpriteRenderer>();
 			water.color = new Color(0.8f, 0.9f, 1f, 0.8f);
-			var anchor = New("Zusatzanker", tub.transform, typeof(PlaceAnchor));
-			anchor.transform.localPosition = new Vector3(0f, 0.6f, 0f);
-			anchor.GetComponent<PlaceAnchor>().achorGroupName = "Badezimmer";
-			anchor.GetComponent<PlaceAnchor>().anchorID = 1;
 			var fass = New("Fass", tub.transform, typeof(OnOff)).GetComponent<OnOff>();
 			var warm = New("WarmKalt", tub.transform, typeof(OnOff)).GetComponent<OnOff>();
 			foreach (var onOff in new[] { fass, warm })
@@ -390,7 +386,7 @@ namespace Player
 			badewanne.Set("warmColdOnOff", warm);
 			badewanne.Set("levelToTriggerClothChange", level);
 			badewanne.Set("changeClothToBathStuff", false);
-			badewanne.Set("placeHolderColorParticle", anchor.transform);
+			badewanne.Set("placeHolderColorParticle", water.transform);
 			badewanne.Set("epicBathtbeParticleSpawnPlaceholder", tub.transform);
 		}
 	}
