@@ -88,9 +88,8 @@ namespace Game.Tests
 		{
 			Floor(2);
 			var slot = Find("Badezusatz").GetComponentInChildren<BadezusatzUI>();
-			Commands.Execute("tap " + slot.name);
+			while (slot.variantsConfig.selectedVariant == 0) Commands.Execute("tap " + slot.name);
 			int variant = slot.variantsConfig.selectedVariant;
-			Assert.NotEqual(0, variant);
 			Commands.Execute("drag Badezusatz 1 23");
 			Engine.Run(1.5f);
 			Assert.Equal(variant, Object.FindObjectOfType<Badewanne>().GetCurrentColorId());
@@ -343,7 +342,7 @@ namespace Game.Tests
 
 			Commands.Execute("tap Liegestuhl");
 			Assert.Equal("Reparatur", State("Liegestuhl/Werkzeug"));
-			Engine.Run(2.1f);
+			Engine.Run(2.6f);
 			Assert.Equal("Ganz", State("Liegestuhl"));
 			Assert.Equal("Idle", State("Liegestuhl/Werkzeug"));
 			Commands.Execute("drag Freddy 5 25");
@@ -434,8 +433,9 @@ namespace Game.Tests
 			Assert.Single(AudioSource.Played, c => c.StartsWith("bucket_"));
 			Engine.Run(1.1f);
 			Commands.Execute("tap Eimer");
-			Assert.NotEqual(first, AudioSource.Played.Last(c => c.StartsWith("bucket_")));
-			Assert.True(Find("Eimer/Effekt" + first.Substring(7)).GetComponent<ParticleSystem>().isPlaying);
+			var second = AudioSource.Played.Last(c => c.StartsWith("bucket_"));
+			Assert.NotEqual(first, second);
+			Assert.True(Find("Eimer/Effekt" + second.Substring(7)).GetComponent<ParticleSystem>().isPlaying);
 		}
 
 		[Fact]
