@@ -56,7 +56,7 @@ namespace Player
 		/// <summary>The 2D character (sprite, collider, sorting, tutorial bubble) and beside it the renderer with its 3D model.</summary>
 		static Character BuildCharacter(Character.CharacterNames name, Transform pool, Vector3 localPosition)
 		{
-			var go = NewSprite(name.ToString(), pool, localPosition, typeof(BoxCollider2D), typeof(SortingComponent), typeof(Character));
+			var go = NewSprite(name.ToString(), pool, localPosition, typeof(BoxCollider2D), typeof(SortingComponent), typeof(Character), typeof(Seifenschaum));
 			var sprite = go.GetComponent<SpriteRenderer>();
 			sprite.sharedMaterial = new Material(Shader.Find("Character")) { name = name + "Material" };
 			sprite.enabled = false;
@@ -97,7 +97,7 @@ namespace Player
 		/// <summary>The 3D model: animator with its states, render camera, body mesh, eyes, accessories, cloth sets and hair styles.</summary>
 		static CharacterModel BuildModel(Character.CharacterNames name, Transform parent)
 		{
-			var go = New(name + "Model", parent, typeof(Animator), typeof(CharacterModel));
+			var go = New(name + "Model", parent, typeof(Animator), typeof(CharacterModel), typeof(OnStateListener));
 			var model = go.GetComponent<CharacterModel>();
 			model.Name = name;
 			model.RenderCamera = New("RenderCamera", go.transform, typeof(Camera)).GetComponent<Camera>();
@@ -198,6 +198,8 @@ namespace Player
 			a.AddState("Jump", length: 2f, nextState: "Idle", behaviours: Behaviour<ResetCondition>(r => r.BoolName = "Jump"));
 			a.AddState("LukasIdle", loop: true);
 			a.AddState("LukasBeat", length: 0.6f, nextState: "LukasIdle");
+			// shaking the water off after the bath: the bathtub listens for trigger id 61 to show the splash
+			a.AddState("Shake", length: 1f, nextState: "Idle", behaviours: Behaviour<OnStateTrigger>(t => t.Set("triggerId", 61)));
 			a.AddTransition("Any", "Grab", trigger: "grabbing");
 			a.AddTransition("Any", "Idle", trigger: "Cancle");
 			a.AddTransition("Any", "React", trigger: "React");
@@ -206,6 +208,7 @@ namespace Player
 			a.AddTransition("Any", "WakeUp", trigger: "WakeUp");
 			a.AddTransition("Any", "cuddle", trigger: "cuddle");
 			a.AddTransition("Any", "LukasBeat", trigger: "LukasBeat");
+			a.AddTransition("Any", "Shake", trigger: "Shake");
 			a.AddTransition("Idle", "Grimaces", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 0);
 			a.AddTransition("Idle", "Beetle", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 1);
 			a.AddTransition("Idle", "Wink", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 2);

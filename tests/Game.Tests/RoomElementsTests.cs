@@ -30,16 +30,6 @@ namespace Game.Tests
 
 		static string State(string path) { return Anim(path).CurrentStateName(); }
 
-		/// <summary>Runs the action and returns what it printed.</summary>
-		static string Log(System.Action action)
-		{
-			var old = System.Console.Out;
-			var sw = new System.IO.StringWriter();
-			System.Console.SetOut(sw);
-			try { action(); } finally { System.Console.SetOut(old); }
-			return sw.ToString();
-		}
-
 		static Character Freddy { get { return GameManager.Instance.ActiveCharacter; } }
 
 		static Animator Model { get { return Freddy.CharacterModel.Animator; } }
@@ -55,17 +45,22 @@ namespace Game.Tests
 			Assert.Equal("Anker", Freddy.transform.parent.name);
 			Assert.Equal(1f, Model.GetFloat("SitBath"));
 			Assert.Contains(AudioSource.Played, c => c.StartsWith("splash_"));
+			Assert.True(Find("FreddyModel/Schaum1").activeInHierarchy);   // foamed up
 
 			Commands.Execute("tap Fass");
 			Assert.True(Find("Fass/Regen").activeSelf);
+			Engine.Run(2.5f);
+			Assert.Throws<System.ArgumentException>(() => Find("FreddyModel/Schaum1"));   // the rain washed the foam off
 			Commands.Execute("tap WarmKalt");
 			Assert.Contains(AudioSource.Played, c => c.StartsWith("cold_"));
 
 			Commands.Execute("drag Freddy -3 22");
-			Engine.Run(0.5f);
+			Engine.Run(0.2f);
 			Assert.Equal(bathroom.transform, Freddy.transform.parent);
 			Assert.Equal(0f, Model.GetFloat("SitBath"));
 			Assert.Equal(0f, Freddy.OverrideScaling);
+			Assert.Equal("Shake", Model.CurrentStateName());
+			Assert.Equal(Freddy.transform, Find("ShakeSplash(Clone)").transform.parent);
 
 			// back in the tub with the rain on, then down a floor: the tub lets Freddy go and turns the rain off
 			Commands.Execute("drag Freddy 0.5 22.8");
@@ -79,8 +74,11 @@ namespace Game.Tests
 		[Fact]
 		public void E1_TheBathOutfitIsPutOnWhenTheBathroomStarts()
 		{
-			string log = Log(() => Floor(2));
-			Assert.Contains("change clothes to bathroom style", log);
+			Floor(1);
+			Assert.Throws<System.ArgumentException>(() => Find("FreddyModel/BadehoseMesh"));
+			Commands.Execute("tap LivingRoom/ButtonUp");
+			Engine.Run(1);
+			Assert.True(Find("FreddyModel/BadehoseMesh").activeInHierarchy);
 		}
 
 		[Fact]
@@ -206,16 +204,20 @@ namespace Game.Tests
 		[Fact]
 		public void E5_TheCuckooClockCallsByItselfWhenTheMinuteComes()
 		{
-			Floor(0);
-			var clock = Object.FindObjectOfType<CuckooClock>();
+			Program.Start();
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name == Scenes.Inside) Object.FindObjectOfType<CuckooClock>().Minutes = 1;   // every minute is a full one
+			};
+			Commands.Execute("tap ButtonPlay");
 			Engine.Run(3);
-			clock.Minutes = 1;   // every minute is a full one
-			Engine.Run(0.2f);
+			Commands.Execute("tap HouseDoor");
+			Engine.Run(1.5f);
 			Assert.Equal("Tuer auf", State("Kuckucksuhr/Tuer"));
-			Engine.Run(2.1f);
+			Assert.Single(AudioSource.Played, c => c.StartsWith("kuckuck_"));
+			Engine.Run(5);   // once per minute only
 			Assert.Equal("Tuer zu", State("Kuckucksuhr/Tuer"));
-			Engine.Run(1);   // once per minute only
-			Assert.Equal("Tuer zu", State("Kuckucksuhr/Tuer"));
+			Assert.Single(AudioSource.Played, c => c.StartsWith("kuckuck_"));
 		}
 
 		[Fact]
