@@ -41,12 +41,6 @@ namespace Game.Tests
 			return sw.ToString();
 		}
 
-		/// <summary>The food saves itself as the scene's food prefab would (the bar's Essen with a SaveableItemFood of type Food).</summary>
-		static void FoodIsSaveable()
-		{
-			Scenes.Essen.Prefab.AddComponent<SaveableItemFood>().SetEnumType(SaveData.DataType.Food);
-		}
-
 		static Food[] Foods(string level) { return Find(level).GetComponentsInChildren<Food>().Where(f => f.gameObject.activeInHierarchy).ToArray(); }
 
 		/// <summary>As a parent: reads the number words that `show` prints and taps their digits.</summary>
@@ -327,10 +321,7 @@ namespace Game.Tests
 		[Fact]
 		public void PausingSavesTheRoomAndANewStartRestoresItsItems()
 		{
-			Program.Start();
-			FoodIsSaveable();
-			Commands.Execute("tap ButtonPlay");
-			Engine.Run(3f);
+			Play();
 			ToHouse();
 			Commands.Execute("tap ContentBarButton");
 			Engine.Run(1f);
@@ -343,10 +334,7 @@ namespace Game.Tests
 			Commands.Execute("pause");
 			Assert.True(File.Exists(Path.Combine(DataDir, "WoodySceneSave_2.json")));
 
-			Program.Start();
-			FoodIsSaveable();
-			Commands.Execute("tap ButtonPlay");
-			Engine.Run(3f);
+			Play();
 			ToHouse();
 			Assert.False(Active("LoadingPanel"));
 			var foods = Foods("Kitchen");
@@ -364,7 +352,6 @@ namespace Game.Tests
 		static void StartWithFoodUpstairs()
 		{
 			Program.Start();
-			FoodIsSaveable();
 			SceneManager.sceneLoaded += (scene, mode) =>
 			{
 				if (scene.name != Scenes.Inside) return;
