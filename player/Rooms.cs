@@ -15,9 +15,21 @@ namespace Player
 		/// <summary>The present a visitor brings (Character.GiftPrefab).</summary>
 		static GameObject giftPrefab;
 
+		/// <summary>The wallpaper stamp of the living room's bar: a tap on its slot puts the next pattern on the wall.</summary>
+		public static ItemConfig Stempel;
+
 		static void RegisterRoomAssets()
 		{
 			giftPrefab = NewSprite("Gift", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(SortingComponent), typeof(Gift));
+			var stamp = NewSprite("Stempel", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(PLaceableItem), typeof(SaveableItem));
+			stamp.GetComponent<SaveableItem>().SetEnumType(SaveData.DataType.Stamp);
+			var icon = New("StempelIcon", assets.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(StampUI));
+			icon.GetComponent<RectTransform>().sizeDelta = new Vector2(200f, 200f);
+			icon.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Placeholder("StempelIcon");
+			foreach (var pattern in new[] { "TapeteStreifen", "TapetePunkte", "TapeteBlumen" })
+				icon.GetComponent<StampUI>().MyContext.WallPaper.Add(Sprite.Placeholder(pattern));
+			Stempel = Item("Stempel", stamp, icon, SaveData.DataType.Stamp);
+			Stempel.ItemSprite = null;
 		}
 
 		static void BuildOutside()
@@ -63,6 +75,10 @@ namespace Player
 				AddCharacterProps(floor);
 				Furnish(floor);
 			}
+			// the stamp is on the living room's bar beside its wall, and on the kitchen's, the floor the house starts on: the wall
+			// gets its pattern back through the stamp's slot when the room is restored, so the slot must be there by then
+			AddToBar(house.Floors[0], Stempel);
+			AddToBar(house.Floors[1], Stempel);
 		}
 
 		/// <summary>A level: config, ground to place things on, spawn points, the visitor's door and gift place, and the walking path.</summary>

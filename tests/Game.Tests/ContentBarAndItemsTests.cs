@@ -61,13 +61,13 @@ namespace Game.Tests
 			var bar = OpenBarIn();
 			var content = bar.ContentItemBar.GetComponent<ScrollRect>().content;
 			string Active() => string.Join(",", Enumerable.Range(0, content.childCount).Select(content.GetChild).Where(t => t.gameObject.activeSelf).Select(t => t.name));
-			Assert.Equal("Essen,Trinken,Kuchen", Active());
+			Assert.Equal("Essen,Trinken,Kuchen,Stempel", Active());
 			Assert.Contains(Slot<FoodUI>("Essen").GetComponent<Image>().sprite.name, new[] { "Apple", "Peperoni", "Fisch" });
 			Assert.True(Commands.Find("Trinken").transform.position.x > Commands.Find("Essen").transform.position.x);
 
 			Commands.Execute("tap ButtonUp");
 			Engine.Run(3);
-			Assert.Equal("Pinsel,Murmel", Active());
+			Assert.Equal("Stempel,Pinsel,Murmel", Active());
 		}
 
 		[Fact]

@@ -390,16 +390,23 @@ namespace Game.Tests
 		{
 			Play();
 			ToHouse();
+			Commands.Execute("tap Kitchen/ButtonUp");
+			Commands.Execute("tap ContentBarButton");
+			Engine.Run(1f);
+			Commands.Execute("tap StempelIcon(Clone)");
+			Commands.Execute("tap StempelIcon(Clone)");
 			var wall = Find("LivingRoom/Wand");
+			Assert.Equal("TapetePunkte", wall.GetComponent<SpriteRenderer>().sprite.name);
 			wall.GetComponent<SpriteRenderer>().color = new Color(1f, 0.5f, 0f);
-			wall.GetComponent<SaveableWall>().SetPatternId(1);
 			Commands.Execute("pause");
 			Assert.Equal("#FF7F00", PlayerPrefs.GetString("W_SimpleSave_WandColorWallFreddy", ""));
 			Assert.Equal(1, PlayerPrefs.GetInt("W_SimpleSave_WandPatternStyleWallFreddy", -1));
 
 			Play();
 			ToHouse();
-			Assert.Equal(new Color(1f, 127f / 255f, 0f), Find("LivingRoom/Wand").GetComponent<SpriteRenderer>().color);
+			wall = Find("LivingRoom/Wand");
+			Assert.Equal(new Color(1f, 127f / 255f, 0f), wall.GetComponent<SpriteRenderer>().color);
+			Assert.Equal("TapetePunkte", wall.GetComponent<SpriteRenderer>().sprite.name);
 		}
 
 		[Fact]
