@@ -176,7 +176,8 @@ namespace Player
 
 		/// <summary>
 		/// The bath's anchor (group "Badezimmer", id 1, where a bath additive dropped in the bathroom goes); once something is
-		/// anchored there it is stepped to the tub's edge and then into the water.
+		/// anchored there it is handed on to the tub's edge and then into the water (a new parent keeps the world position: the
+		/// steps change where it is drawn in the bathroom's hierarchy, not where it stands).
 		/// </summary>
 		static void BuildBathroomAnchor(Level bathroom)
 		{
@@ -186,9 +187,9 @@ namespace Player
 			anchor.anchorID = 1;
 			anchor.sortingComponent = anchor.GetComponent<SortingComponent>();
 			var edge = New("TubEdge", bathroom.transform);
-			edge.transform.localPosition = new Vector3(2.5f, -0.5f, 0f);
+			edge.transform.localPosition = anchor.transform.localPosition;
 			var water = New("TubWater", bathroom.transform);
-			water.transform.localPosition = new Vector3(3f, -1f, 0f);
+			water.transform.localPosition = anchor.transform.localPosition;
 			var steps = anchor.gameObject.AddComponent<HelperSwitchAnchors>();
 			steps.anchorToListenTo = anchor;
 			steps.sortingComponentToUpdate = anchor.sortingComponent;
