@@ -210,6 +210,7 @@ namespace Player
 			a.AddTransition("Idle", "Beetle", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 1);
 			a.AddTransition("Idle", "Wink", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 2);
 			a.AddTransition("Idle", "Move", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 3);
+			a.AddTransition("Idle", "Walk", boolName: "Walk", boolValue: true);
 			a.AddTransition("Walk", "Idle", boolName: "Walk", boolValue: false);
 			a.AddTransition("Grab", "Fall", boolName: "Grab", boolValue: false);
 			a.AddTransition("Idle", "Jump", boolName: "Jump", boolValue: true);
@@ -278,7 +279,7 @@ namespace Player
 		}
 
 		/// <summary>Objects of the character jobs in a level: the bar items used on the character, in the garden the high striker and
-		/// the objects that drive an animator (picture, trampoline, flower, bird).</summary>
+		/// the objects that drive an animator (flag, trampoline, flower, bird).</summary>
 		static void AddCharacterProps(Level level)
 		{
 			level.CharacterSpawn.gameObject.AddComponent<CharacterSpawn>();
@@ -361,22 +362,22 @@ namespace Player
 			listener.stateEnterUnityEvent.AddPersistentListener(bellSound, "AudioPlay");
 		}
 
-		/// <summary>Garden objects that drive an animator: the picture (PlayAnimation, AnimatorDekoration), the trampoline
+		/// <summary>Garden objects that drive an animator: the flag (PlayAnimation, AnimatorDekoration), the trampoline
 		/// (TriggerOnActiveCharacter), the flower (ChangeAnimatorBool, PlayCharacterAnimation) and the bird (PlayAnimationAtStart).</summary>
 		static void AnimatedProps(Level level)
 		{
 			var objects = level.ObjectContainer.transform;
-			var picture = NewSprite("Bild", objects, new Vector3(-4f, 2f, 0f), typeof(BoxCollider2D), typeof(Interaction), typeof(Animator), typeof(SetSprite), typeof(PlayAnimation));
-			var set = picture.GetComponent<SetSprite>();
-			foreach (var s in new[] { "BildSonne", "BildMond", "BildStern" }) set.Values.Add(Sprite.Placeholder(s));
-			var pa = picture.GetComponent<Animator>();
+			var flag = NewSprite("Fahne", objects, new Vector3(-4f, 2f, 0f), typeof(BoxCollider2D), typeof(Interaction), typeof(Animator), typeof(SetSprite), typeof(PlayAnimation));
+			var set = flag.GetComponent<SetSprite>();
+			foreach (var s in new[] { "FahneSonne", "FahneMond", "FahneStern" }) set.Values.Add(Sprite.Placeholder(s));
+			var pa = flag.GetComponent<Animator>();
 			for (int i = 0; i < 3; i++)
 			{
 				int index = i;
 				pa.AddState("Deko" + i, loop: true, behaviours: Behaviour<AnimatorDekoration>(d => d.SpriteIndex = index));
 			}
 			for (int i = 0; i < 3; i++) pa.AddTransition("Deko" + i, "Deko" + ((i + 1) % 3), trigger: "next");
-			var play = picture.GetComponent<PlayAnimation>();
+			var play = flag.GetComponent<PlayAnimation>();
 			play.Type = PlayAnimation.AnimationType.TRIGGER;
 			play.AnimationName = "next";
 

@@ -314,9 +314,9 @@ namespace Game.Tests
 			var freddy = Garden();
 			var bird = Commands.Find("Vogel").GetComponent<Animator>();
 			Assert.Equal("Fliegen", bird.CurrentStateName());
-			Commands.Execute("tap Bild");
+			Commands.Execute("tap Fahne");
 			Engine.Step();
-			Assert.Equal("BildMond", Commands.Find("Bild").GetComponent<SpriteRenderer>().sprite.name);
+			Assert.Equal("FahneMond", Commands.Find("Fahne").GetComponent<SpriteRenderer>().sprite.name);
 			var flower = Commands.Find("Blume").GetComponent<Animator>();
 			Commands.Execute("tap Blume");
 			Assert.Equal("wink", State());
