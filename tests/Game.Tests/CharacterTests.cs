@@ -442,7 +442,7 @@ namespace Game.Tests
 			Assert.Equal("Anchor", freddy.transform.parent.name);
 			Assert.True(Model.GetBool("Lukas"));
 			Assert.Equal(1.5f, freddy.transform.localScale.y, 3);
-			Assert.True(freddy.CharacterModel.IsAccesoirEnabled("HammerTeil1") || freddy.CharacterModel.transform.Find("HammerTeil1Mesh").gameObject.activeSelf);
+			Assert.True(freddy.CharacterModel.transform.Find("HammerTeil1Mesh").gameObject.activeSelf);
 			Commands.Execute("tap BeatZone");
 			Assert.Equal("LukasBeat", State());
 			Engine.Run(0.5f);
