@@ -314,9 +314,9 @@ namespace Game.Tests
 			var freddy = Garden();
 			var bird = Commands.Find("Vogel").GetComponent<Animator>();
 			Assert.Equal("Fliegen", bird.CurrentStateName());
-			Commands.Execute("tap Bild");
+			Commands.Execute("tap Fahne");
 			Engine.Step();
-			Assert.Equal("BildMond", Commands.Find("Bild").GetComponent<SpriteRenderer>().sprite.name);
+			Assert.Equal("FahneMond", Commands.Find("Fahne").GetComponent<SpriteRenderer>().sprite.name);
 			var flower = Commands.Find("Blume").GetComponent<Animator>();
 			Commands.Execute("tap Blume");
 			Assert.Equal("wink", State());
@@ -442,7 +442,7 @@ namespace Game.Tests
 			Assert.Equal("Anchor", freddy.transform.parent.name);
 			Assert.True(Model.GetBool("Lukas"));
 			Assert.Equal(1.5f, freddy.transform.localScale.y, 3);
-			Assert.True(freddy.CharacterModel.IsAccesoirEnabled("HammerTeil1") || freddy.CharacterModel.transform.Find("HammerTeil1Mesh").gameObject.activeSelf);
+			Assert.True(freddy.CharacterModel.transform.Find("HammerTeil1Mesh").gameObject.activeSelf);
 			Commands.Execute("tap BeatZone");
 			Assert.Equal("LukasBeat", State());
 			Engine.Run(0.5f);
