@@ -47,7 +47,7 @@ namespace Player
 			scissorsPrefab = ScissorsPrefab();
 
 			sproutPrefab = PlantObject("Sprout", assets.transform, Vector3.zero, Sprite.Placeholder("sprout"), false);
-			sproutPrefab.GetComponent<SpriteRenderer>().enabled = false;
+			SaveReferences.Add(new SaveReferenceManager.Reference { type = SaveData.DataType.Plant, fallbackPrefab = sproutPrefab });
 
 			cloudConfig = ScriptableObject.CreateInstance<CloudConfig>();
 			cloudConfig.name = "CloudConfig";
@@ -150,6 +150,7 @@ namespace Player
 			hill.savePlaceForShovel.localPosition = new Vector3(0.9f, -0.2f, 0f);
 			hill.shovelModulateNextLevelEffect = New("BuildEffect", go.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 			hill.shovelModulateNextLevelEffect.gameObject.SetActive(false);
+			hill.Set("boxCollider2d", go.GetComponent<BoxCollider2D>());
 			hill.Set("colliderSizesYBuilded", new[] { 0.5f, 0.8f, 1.1f, 1.4f });
 			hill.Set("colliderOffsetYBuilded", new[] { -0.25f, -0.1f, 0.05f, 0.2f });
 			var pit = Placeable("WaterPit", "water_pit", typeof(Animator));
@@ -327,10 +328,9 @@ namespace Player
 
 		static void Sandbox(Transform parent, Vector3 localPosition)
 		{
-			var go = NewSprite("Sand", parent, localPosition, typeof(Sand));
-			var area = New("SandArea", go.transform, typeof(BoxCollider2D));
-			area.GetComponent<BoxCollider2D>().size = new Vector2(3f, 1.4f);
-			area.GetComponent<BoxCollider2D>().isTrigger = true;
+			var go = NewSprite("Sand", parent, localPosition, typeof(BoxCollider2D), typeof(Sand));
+			go.GetComponent<BoxCollider2D>().size = new Vector2(3f, 1.4f);
+			go.GetComponent<BoxCollider2D>().isTrigger = true;
 			go.GetComponent<Sand>().Prefab = sproutPrefab;
 			go.GetComponent<Sand>().maxObjects = 5;
 		}
@@ -370,7 +370,7 @@ namespace Player
 			caterpillar.Hot = new Color(1f, 0f, 0f, 1f);
 			var manager = go.GetComponent<TutorialManager>();
 			var step = new TutorialManager.CharacterTutorialElement { Type = TutorialConfig.TutorialType.Freddy_Caterpillar_Lounge };
-			step.Sprites.Add(Sprite.Placeholder("hint_food"));
+			foreach (var food in new[] { "Apple", "Peperoni", "Fisch" }) step.Sprites.Add(Sprite.Placeholder("hint_" + food));
 			manager.CharacterTutorialElements.Add(step);
 			var hint = New("Tutorial", go.transform, typeof(CharacterTutorial)).GetComponent<CharacterTutorial>();
 			hint.transform.localPosition = new Vector3(0f, 1.2f, 0f);
