@@ -100,6 +100,8 @@ public class Radio : Element {
     {
         // The handler subscribed in Start stays, so every level cleanup switches the radio off, also
         // after a switch-off by a tap.
+        // A switch-off before the switch-on clip has ended also cancels the music still waiting for it.
+        StopCoroutine("DelayMusicCoroutine");
         Nodes.Stop();
         GetComponent<Animator>().SetBool("on", false);
         StopCharacterEffect(GameManager.Instance.ActiveCharacter);

@@ -176,6 +176,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void E4_SwitchedOffBeforeTheMusicStartsTheRadioStaysSilent()
+		{
+			Floor(1);
+			Commands.Execute("tap Radio");
+			Commands.Execute("tap Radio");
+			Engine.Run(1.2f);
+			Assert.False(Find("Radio").GetComponent<AudioSource>().isPlaying);
+			Assert.True(GameManager.Instance.MainSound.isPlaying);
+		}
+
+		[Fact]
 		public void E5_TheCuckooClockShowsAnotherAnimalEachTimeWithItsCall()
 		{
 			Floor(0);
