@@ -197,7 +197,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FloorsChangeBySwipeAndFloorButtonWithinTheHouse()
+		public void FloorsChangeBySwipeFloorButtonOrDroppedCharacter()
 		{
 			Play();
 			ToHouse();
@@ -220,13 +220,19 @@ namespace Game.Tests
 			Assert.Equal(new[] { "LivingRoom" }, starts);
 			Assert.Equal(new[] { "Kitchen" }, cleanUps);
 
+			Assert.Same(Find("LivingRoom/Freddy").GetComponent<Character>(), Singleton<GameManager>.Instance.ActiveCharacter);
+			Assert.Equal(new Vector3(-2f, Scenes.FloorHeight - 2f, 0f), Find("LivingRoom/Freddy").transform.position);
+			Commands.Execute("drag LivingRoom/Freddy 8 15");
+			Assert.Equal("Bathroom", House.Instance.ActiveLevel.name);
+			Assert.NotNull(Find("Bathroom/Freddy"));
+			Commands.Execute("tap Bathroom/ButtonDown");
 			Commands.Execute("tap LivingRoom/ButtonUp");
 			Assert.Equal("Bathroom", House.Instance.ActiveLevel.name);
 			Commands.Execute("drag Bathroom/Objects 0 30");
 			Assert.Equal("LivingRoom", House.Instance.ActiveLevel.name);
 			Commands.Execute("tap LivingRoom/ButtonDown");
 			Assert.Equal("Kitchen", Levels.ActiveLevel.name);
-			Assert.Equal(new[] { "LivingRoom", "LivingRoom", "Kitchen" }, starts);
+			Assert.Equal(new[] { "LivingRoom", "LivingRoom", "LivingRoom", "Kitchen" }, starts);
 		}
 
 		[Fact]
