@@ -230,8 +230,10 @@ namespace Player
 		static void RegisterCharacterItems()
 		{
 			var hearts = Prefab("Herzen", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
-			var heartCloud = Prefab("Herzwolke", typeof(SpriteRenderer), typeof(ItemEffectCharacterSpawnObj));
+			// the cloud of hearts over the character, gone after a while
+			var heartCloud = Prefab("Herzwolke", typeof(SpriteRenderer), typeof(ItemEffectCharacterSpawnObj), typeof(AutoDestroy));
 			heartCloud.GetComponent<SpriteRenderer>().sprite = Sprite.Placeholder("Herzwolke");
+			heartCloud.GetComponent<AutoDestroy>().LifeTime = 2.5f;
 			var doll = ItemPrefab("Puppe", typeof(ItemEffectCharacter));
 			var effect = doll.GetComponent<ItemEffectCharacter>();
 			effect.Set("accessoireName", "Puppe");

@@ -361,6 +361,7 @@ namespace Game.Tests
 			Assert.Empty(Object.FindObjectsOfType<ItemEffectCharacter>());
 			Assert.False(freddy.CharacterModel.transform.Find("PuppeMesh").gameObject.activeSelf);
 			Assert.Equal(0, Below(freddy, "Herzen(Clone)"));
+			Assert.Equal(0, Below(freddy, "Herzwolke(Clone)"));
 			Assert.Equal(0, slot.NumberOfItems);
 		}
 
