@@ -23,12 +23,12 @@ namespace Player
 				Resources.Register(sounds.name, sounds);
 			}
 			// the confirmation stars, shared by key through PrefabReferenceMisc
-			var stars = Prefab(PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, typeof(ParticleSystem), typeof(ParticleSystemRenderer), typeof(AutoDestroy));
+			var stars = Prefab(PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, typeof(ParticleSystem), typeof(AutoDestroy));
 			var misc = ScriptableObject.CreateInstance<PrefabReference>();
 			misc.name = PrefabReference.FILE_NAME_MISC;
 			misc.references.Add(new PrefabReference.ReferenceEntry { key = PrefabReference.KEY_DEFAULT_CONFIRMATION_PARTICLES, prefab = stars });
 			Resources.Register(misc.name, misc);
-			eatCrumbs = Prefab("EatCrumbs", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+			eatCrumbs = Prefab("EatCrumbs", typeof(ParticleSystem));
 			RegisterCharacterItems();
 		}
 
@@ -229,7 +229,7 @@ namespace Player
 		/// <summary>The bar items used on the character: the doll (ItemEffectCharacter), the comb (Kamm) and the pyjama (Pyjama with its PyjamaUI icon).</summary>
 		static void RegisterCharacterItems()
 		{
-			var hearts = Prefab("Herzen", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+			var hearts = Prefab("Herzen", typeof(ParticleSystem));
 			// the cloud of hearts over the character, gone after a while
 			var heartCloud = Prefab("Herzwolke", typeof(SpriteRenderer), typeof(ItemEffectCharacterSpawnObj), typeof(AutoDestroy));
 			heartCloud.GetComponent<SpriteRenderer>().sprite = Sprite.Placeholder("Herzwolke");
