@@ -66,7 +66,7 @@ namespace Player
 
 			var lawn = New("Lawn", t, typeof(Lawn)).GetComponent<Lawn>();
 			for (int i = 0; i < 3; i++) lawn.PlantSprites.Add(Sprite.Placeholder("grass_" + i));
-			float[] plantX = { -8f, -5.5f, -0.8f, 1.8f, 4.2f };
+			float[] plantX = { -8f, -5.5f, -0.9f, 1.3f, 5.2f };
 			for (int i = 0; i < plantX.Length; i++)
 				PlantObject("Plant" + i, lawn.transform, new Vector3(plantX[i], -1.6f, 0f), lawn.PlantSprites[i % 3], true).GetComponent<Plant>().spriteIdFromLawn = i % 3;
 

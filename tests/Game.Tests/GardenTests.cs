@@ -246,7 +246,7 @@ namespace Game.Tests
 			var can = FromBar<WateringCan>("WateringCan", -7.5f);
 			for (int i = 0; i < 200 && sand.createdObjects.Count < sand.maxObjects; i++) Water(can, sand.transform.position + new Vector3(i % 2 == 0 ? 0f : 1f, 0f, 0f));
 			Assert.Equal(sand.maxObjects, sand.createdObjects.Count);
-			Assert.All(sand.createdObjects, s => Assert.True(sand.GetComponentsInChildren<Collider2D>().Any(c => c.OverlapPoint(s.transform.position))));
+			Assert.All(sand.createdObjects, s => Assert.Contains(sand.GetComponentsInChildren<Collider2D>(), c => c.OverlapPoint(s.transform.position)));
 			Assert.All(sand.createdObjects, s => Assert.NotNull(s.GetComponent<Plant>()));
 
 			var shovel = FromBar<Shovel>("Shovel", -1f);
