@@ -12,6 +12,26 @@ namespace Player
 		public const float AreaWidth = 20f;
 		public const float FloorHeight = 12f;
 
+		/// <summary>The present a visitor brings (Character.GiftPrefab).</summary>
+		static GameObject giftPrefab;
+
+		/// <summary>The wallpaper stamp of the living room's bar: a tap on its slot puts the next pattern on the wall.</summary>
+		public static ItemConfig Stempel;
+
+		static void RegisterRoomAssets()
+		{
+			giftPrefab = NewSprite("Gift", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(SortingComponent), typeof(Gift));
+			var stamp = NewSprite("Stempel", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(PLaceableItem), typeof(SaveableItem));
+			stamp.GetComponent<SaveableItem>().SetEnumType(SaveData.DataType.Stamp);
+			var icon = New("StempelIcon", assets.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(StampUI));
+			icon.GetComponent<RectTransform>().sizeDelta = new Vector2(200f, 200f);
+			icon.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Placeholder("StempelIcon");
+			foreach (var pattern in new[] { "TapeteStreifen", "TapetePunkte", "TapeteBlumen" })
+				icon.GetComponent<StampUI>().MyContext.WallPaper.Add(Sprite.Placeholder(pattern));
+			Stempel = Item("Stempel", stamp, icon, SaveData.DataType.Stamp);
+			Stempel.ItemSprite = null;
+		}
+
 		static void BuildOutside()
 		{
 			var world = New("World", null, typeof(World)).GetComponent<World>();
@@ -55,6 +75,10 @@ namespace Player
 				AddCharacterProps(floor);
 				Furnish(floor);
 			}
+			// the stamp is on the living room's bar beside its wall, and on the kitchen's, the floor the house starts on: the wall
+			// gets its pattern back through the stamp's slot when the room is restored, so the slot must be there by then
+			AddToBar(house.Floors[0], Stempel);
+			AddToBar(house.Floors[1], Stempel);
 		}
 
 		/// <summary>A level: config, ground to place things on, spawn points, the visitor's door and gift place, and the walking path.</summary>
@@ -87,6 +111,8 @@ namespace Player
 			doorAnimator.AddTransition("Closed", "Open", boolName: "open", boolValue: true);
 			doorAnimator.AddTransition("Open", "Closed", boolName: "open", boolValue: false);
 			level.VisitorSpawn = New("VisitorSpawn", go.transform, typeof(Animator), typeof(SortingComponent), typeof(AnimationEvent)).transform;
+			// behind the door: what walks in below the spawn is drawn on the background until it is at the door
+			level.VisitorSpawn.GetComponent<SortingComponent>().SortingLayerName = "Background";
 			VisitorAnimator(level);
 			level.VisitorSpawn.localPosition = new Vector3(-6f, -2f, 0f);
 			level.VisitorGiftPlace = New("VisitorGiftPlace", go.transform).transform;
@@ -150,7 +176,8 @@ namespace Player
 
 		/// <summary>
 		/// The bath's anchor (group "Badezimmer", id 1, where a bath additive dropped in the bathroom goes); once something is
-		/// anchored there it is stepped to the tub's edge and then into the water.
+		/// anchored there it is handed on to the tub's edge and then into the water (a new parent keeps the world position: the
+		/// steps change where it is drawn in the bathroom's hierarchy, not where it stands).
 		/// </summary>
 		static void BuildBathroomAnchor(Level bathroom)
 		{
@@ -160,9 +187,9 @@ namespace Player
 			anchor.anchorID = 1;
 			anchor.sortingComponent = anchor.GetComponent<SortingComponent>();
 			var edge = New("TubEdge", bathroom.transform);
-			edge.transform.localPosition = new Vector3(2.5f, -0.5f, 0f);
+			edge.transform.localPosition = anchor.transform.localPosition;
 			var water = New("TubWater", bathroom.transform);
-			water.transform.localPosition = new Vector3(3f, -1f, 0f);
+			water.transform.localPosition = anchor.transform.localPosition;
 			var steps = anchor.gameObject.AddComponent<HelperSwitchAnchors>();
 			steps.anchorToListenTo = anchor;
 			steps.sortingComponentToUpdate = anchor.sortingComponent;
