@@ -78,6 +78,7 @@ namespace Player
 			BuildStartScreen(startCanvas.transform);
 			var parentCanvas = Canvas("ParentAreaCanvas", 20, RenderMode.ScreenSpaceOverlay);
 			ui.ParentArea = BuildParentArea(parentCanvas.transform);
+			DecorateMain(ui);
 		}
 
 		static void BuildStartScreen(Transform canvas)

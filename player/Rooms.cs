@@ -51,6 +51,7 @@ namespace Player
 				AddItems(area);
 				AddCharacterProps(area);
 				PlantGarden(area);
+				Decorate(area);
 			}
 		}
 
@@ -74,6 +75,7 @@ namespace Player
 				AddItems(floor);
 				AddCharacterProps(floor);
 				Furnish(floor);
+				Decorate(floor);
 			}
 			// the stamp is on the living room's bar beside its wall, and on the kitchen's, the floor the house starts on: the wall
 			// gets its pattern back through the stamp's slot when the room is restored, so the slot must be there by then
