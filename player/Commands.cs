@@ -177,8 +177,8 @@ namespace Player
 			if (group != null && group.alpha < 1f) sb.Append(" alpha=" + F(group.alpha));
 			var animator = t.GetComponent<Animator>();
 			if (animator != null && animator.enabled) sb.Append(" [" + animator.Describe() + "]");
-			var audio = t.GetComponent<AudioSource>();
-			if (audio != null && audio.isPlaying) sb.Append(" playing=" + audio.clip.name);
+			var playing = t.GetComponents<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name).ToArray();
+			if (playing.Length > 0) sb.Append(" playing=" + string.Join(",", playing));
 			return sb.ToString();
 		}
 	}
