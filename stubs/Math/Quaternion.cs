@@ -120,19 +120,6 @@ namespace UnityEngine
 			return Normalized(new Quaternion(a.x * u + b.x * v, a.y * u + b.y * v, a.z * u + b.z * v, a.w * u + b.w * v));
 		}
 
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			double d = Dot(a, b);
-			float sign = 1f;
-			if (d < 0) { d = -d; sign = -1f; }
-			if (d > 0.9995) return LerpUnclamped(a, b, t);
-			double theta = Math.Acos(d), sinTheta = Math.Sin(theta);
-			float u = (float)(Math.Sin((1 - t) * theta) / sinTheta);
-			float v = (float)(Math.Sin(t * theta) / sinTheta) * sign;
-			return Normalized(new Quaternion(a.x * u + b.x * v, a.y * u + b.y * v, a.z * u + b.z * v, a.w * u + b.w * v));
-		}
-
 		static Quaternion Normalized(Quaternion q)
 		{
 			float m = (float)Math.Sqrt(Dot(q, q));

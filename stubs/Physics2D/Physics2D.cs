@@ -51,23 +51,6 @@ namespace UnityEngine
 		}
 		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) { return OverlapPointAll(point, layerMask).FirstOrDefault(); }
 
-		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			var circle = Shape2D.Circle(point, radius);
-			return ByZ(Candidates(layerMask).Where(c => Geometry2D.Overlap(c.WorldShape(), circle)));
-		}
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) { return OverlapCircleAll(point, radius, layerMask).FirstOrDefault(); }
-
-		public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
-		{
-			var rot = Quaternion.Euler(0f, 0f, angle);
-			float hx = size.x / 2f, hy = size.y / 2f;
-			var box = Shape2D.Polygon(new[] { new Vector2(-hx, -hy), new Vector2(hx, -hy), new Vector2(hx, hy), new Vector2(-hx, hy) }
-				.Select(p => point + (Vector2)(rot * new Vector3(p.x, p.y, 0f))).ToArray());
-			return ByZ(Candidates(layerMask).Where(c => Geometry2D.Overlap(c.WorldShape(), box)));
-		}
-		public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) { return OverlapBoxAll(point, size, angle, layerMask).FirstOrDefault(); }
-
 		/// <summary>Hits along the ray, nearest first. A direction with no length in x/y (e.g. Vector3.forward) only finds the colliders holding the origin.</summary>
 		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -90,10 +73,6 @@ namespace UnityEngine
 				});
 			}
 			return hits.OrderBy(h => h.distanceValue).ToArray();
-		}
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
 		}
 	}
 

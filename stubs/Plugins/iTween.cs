@@ -40,7 +40,7 @@ public class iTween : MonoBehaviour
 		if (!fromSet) { from = transform.position; fromSet = true; }
 		elapsed += Time.deltaTime;
 		if (elapsed >= duration) { Finish(); return; }
-		transform.position = Vector3.LerpUnclamped(from, to, EaseOut(elapsed / duration));
+		transform.position = from + (to - from) * EaseOut(elapsed / duration);
 	}
 
 	void Finish()

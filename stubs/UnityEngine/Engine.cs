@@ -350,7 +350,6 @@ namespace UnityEngine
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public class WaitForSecondsRealtime : WaitForSeconds { public WaitForSecondsRealtime(float time) : base(time) { } }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public abstract class CustomYieldInstruction : IEnumerator
 	{

@@ -53,7 +53,6 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { if (oneShot != null) Played.Add(oneShot.name); }
 		public void Stop() { startedAt = -1f; }
 		public void Pause() { paused = true; }
-		public void UnPause() { paused = false; }
 		void OnEnable() { if (playOnAwakeValue) Play(); }
 	}
 
@@ -103,7 +102,6 @@ namespace UnityEngine
 		public int particleCount { get { return particles.Count; } }
 		public bool isPlaying { get { return playingSince >= 0 && (loopValue || Time.time - playingSince < durationValue || particles.Count > 0); } }
 		public bool isStopped { get { return !isPlaying; } }
-		public bool isEmitting { get { return playingSince >= 0; } }
 		public void Play(bool withChildren = true)
 		{
 			playingSince = Time.time;
@@ -140,15 +138,6 @@ namespace UnityEngine
 	}
 
 	public enum KeyCode { None = 0, Escape = 27, Space = 32, A = 97, G = 103, H = 104 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public struct Touch
-	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
-	}
 
 	/// <summary>The input of one finger (or the mouse): the start and the tests feed it, one state per frame.</summary>
 	public static class Input
@@ -156,7 +145,7 @@ namespace UnityEngine
 		static readonly Queue<(Vector2 pos, bool down)> feed = new Queue<(Vector2, bool)>();
 		static readonly HashSet<KeyCode> keysFed = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
 		static bool pressed, wasPressed;
-		static Vector2 position, lastPosition;
+		static Vector2 position;
 		static Input() { Engine.OnReset += () => { feed.Clear(); pressed = wasPressed = false; keysFed.Clear(); keysDown.Clear(); }; }
 
 		/// <summary>Queues the finger's state for a coming frame: at that screen point, touching or not.</summary>
@@ -167,7 +156,6 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			wasPressed = pressed;
-			lastPosition = position;
 			if (feed.Count > 0) { var f = feed.Dequeue(); position = f.pos; pressed = f.down; }
 			keysDown.Clear();
 			keysDown.UnionWith(keysFed);
@@ -179,15 +167,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return button == 0 && !pressed && wasPressed; }
 		public static bool GetMouseButton(int button) { return button == 0 && pressed; }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool touchSupported { get { return true; } }
-		public static bool multiTouchEnabled { get; set; }
-		public static int touchCount { get { return pressed || wasPressed ? 1 : 0; } }
-		public static Touch GetTouch(int index)
-		{
-			var phase = pressed && !wasPressed ? TouchPhase.Began : !pressed ? TouchPhase.Ended : position != lastPosition ? TouchPhase.Moved : TouchPhase.Stationary;
-			return new Touch { fingerId = 0, position = position, deltaPosition = position - lastPosition, phase = phase, tapCount = 1 };
-		}
-		public static Touch[] touches { get { return touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) }; } }
 	}
 }
 

@@ -36,10 +36,6 @@ namespace UnityEngine
 		public Vector2 pivot { get { return rectValue.size / 2f; } }
 		public Texture2D texture { get { return textureValue ?? (textureValue = new Texture2D((int)rectValue.width, (int)rectValue.height)); } }
 		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rectValue.width / pixelsPerUnitValue, rectValue.height / pixelsPerUnitValue, 0.2f)); } }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-		{
-			return new Sprite { textureValue = texture, rectValue = rect, pixelsPerUnitValue = pixelsPerUnit, name = texture?.name };
-		}
 		/// <summary>A blank sprite of 1 x 1 world units with that name.</summary>
 		public static Sprite Placeholder(string name) { return new Sprite { name = name }; }
 	}
@@ -57,14 +53,12 @@ namespace UnityEngine
 		public Material(Material source) { shaderValue = source.shaderValue; name = source.name; foreach (var kv in source.properties) properties[kv.Key] = kv.Value; }
 		public Shader shader { get { return shaderValue; } set { shaderValue = value; } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public void SetTexture(string name, Texture value) { properties[name] = value; }
 		public Texture GetTexture(string name) { return properties.TryGetValue(name, out var v) ? v as Texture : null; }
 		public void SetColor(string name, Color value) { properties[name] = value; }
 		public Color GetColor(string name) { return properties.TryGetValue(name, out var v) && v is Color c ? c : Color.white; }
 		public void SetFloat(string name, float value) { properties[name] = value; }
 		public float GetFloat(string name) { return properties.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-		public bool HasProperty(string name) { return true; }
 	}
 
 	public class Renderer : Component
@@ -75,7 +69,6 @@ namespace UnityEngine
 		[EngineData] public int sortingOrderValue;
 		Material instanceMaterial;
 		public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
-		public bool isVisible { get { return enabledValue && gameObject.activeInHierarchy; } }
 		public Material sharedMaterial { get { return sharedMaterialValue; } set { sharedMaterialValue = value; instanceMaterial = null; } }
 		public Material material
 		{
@@ -149,12 +142,9 @@ namespace UnityEngine
 		public bool orthographic { get { return orthographicValue; } set { orthographicValue = value; } }
 		float aspectValue = -1f;
 		public float aspect { get { return aspectValue > 0 ? aspectValue : (float)Screen.width / Screen.height; } set { aspectValue = value; } }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 		public DepthTextureMode depthTextureMode { get; set; }
 		public bool forceIntoRenderTexture { get; set; }
 		public RenderTexture targetTexture { get; set; }
-		public Color backgroundColor { get; set; }
 
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
@@ -168,9 +158,6 @@ namespace UnityEngine
 			var c = transform.position;
 			return new Vector3((p.x - c.x) * pixelsPerUnit + Screen.width / 2f, (p.y - c.y) * pixelsPerUnit + Screen.height / 2f, p.z - c.z);
 		}
-		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
-		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-		public void Render() { }
 	}
 
 	public class Font : Object
@@ -179,13 +166,11 @@ namespace UnityEngine
 		public Material material { get { return materialValue; } set { materialValue = value; } }
 	}
 	public class AvatarMask : Object { }
-	public class Mesh : Object { }
 
 	public static class Gizmos
 	{
 		public static Color color { get; set; }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawLine(Vector3 from, Vector3 to) { }
 	}
 }
 

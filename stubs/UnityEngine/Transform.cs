@@ -47,21 +47,13 @@ namespace UnityEngine
 			var v = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-		{
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
 		{
 			var q = Quaternion.Euler(eulers);
 			if (relativeTo == Space.Self) localRotationValue = localRotationValue * q;
 			else rotation = q * rotation;
 		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 		public void Rotate(Vector3 axis, float angle) { localRotationValue = localRotationValue * Quaternion.AngleAxis(angle, axis); }
 
 		public Transform parent { get { return parentValue; } set { SetParent(value, true); } }
@@ -109,7 +101,6 @@ namespace UnityEngine
 			parentValue.children.Remove(this);
 			parentValue.children.Insert(Mathf.Clamp(index, 0, parentValue.children.Count), this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentValue) if (t == p) return true; return false; }
 
@@ -148,13 +139,6 @@ namespace UnityEngine
 				if (c != null && !c.Equals(null)) return c;
 			}
 			return default(T);
-		}
-		public new T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			for (var t = this; t != null; t = t.parentValue)
-				if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-			return list.ToArray();
 		}
 	}
 }
