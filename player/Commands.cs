@@ -167,6 +167,8 @@ namespace Player
 			sb.Append(" (" + F(p.x) + ", " + F(p.y) + ")");
 			var sr = t.GetComponent<SpriteRenderer>();
 			if (sr != null && sr.enabled) sb.Append(" sprite=" + (sr.sprite != null ? sr.sprite.name : "none") + (sr.color != Color.white ? " color=" + sr.color : ""));
+			var renderer = t.GetComponent<Renderer>();
+			if (renderer != null && renderer.enabled) sb.Append(" order=" + renderer.sortingLayerName + ":" + renderer.sortingOrder);
 			var image = t.GetComponent<Image>();
 			if (image != null && image.enabled && image.sprite != null) sb.Append(" image=" + image.sprite.name);
 			var text = t.GetComponent<Text>();

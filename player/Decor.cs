@@ -6,7 +6,7 @@ namespace Player
 {
 	/// <summary>
 	/// The decorations: the ambient loop of each scene, the garden's fountain (its splash stops when the garden is left, its
-	/// droplets drip as they fall), a vase with colour variants, a toy car drawn in depth order, the tap sound of the in-game
+	/// droplets drip as they fall), a vase with colour variants, a toy car drawn in depth order, the TextMesh Pro sample's scene, the tap sound of the in-game
 	/// buttons, the settings page's title centred between its buttons, and the sprite loader of scene 0.
 	/// </summary>
 	public static partial class Scenes
@@ -91,11 +91,18 @@ namespace Player
 			var go = NewSprite("Spielzeugauto", level.transform, new Vector3(1f, -2.5f, 0f), typeof(SortingOrder), typeof(SortingComponent), typeof(PivotPoint), typeof(UpdateSortComponent), typeof(PLaceableItem));
 			go.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 1f);
 			go.GetComponent<SortingComponent>().Set("sortingLayerName", "Placeable");
+			go.GetComponent<SpriteRenderer>().sortingLayerName = "Placeable";
 			go.GetComponent<PivotPoint>().Point.X = 0.5f;
 			go.GetComponent<UpdateSortComponent>().Set("sortingComponent", go.GetComponent<SortingComponent>()).Set("usePivotPointInstead", true);
 			var flag = NewSprite("Wimpel", go.transform, new Vector3(0.3f, 0.6f, 0f), typeof(OverrideSorting));
 			flag.GetComponent<OverrideSorting>().AddSorting = 1;
 			flag.GetComponent<OverrideSorting>().LayerName = "Placeable";
+		}
+
+		/// <summary>The TextMesh Pro sample's scene, not part of the game: its Benchmark03 spawns its "@" labels at the origin.</summary>
+		static void BuildBenchmark()
+		{
+			New("Benchmark03", null, typeof(TMPro.Examples.Benchmark03));
 		}
 
 		/// <summary>Scene 0's decorations: the tap sound of the in-game buttons, the settings title, the sprite loader.</summary>

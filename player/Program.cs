@@ -6,13 +6,14 @@ namespace Player
 {
 	/// <summary>
 	/// The start: does the engine's part, as Unity would with the game's scenes: registers the scenes, loads scene 0,
-	/// runs frames and reads typed commands from standard input, one per line, until the input ends.
+	/// runs frames and reads typed commands from standard input, one per line, until the input ends. A scene's name as the
+	/// argument starts in that scene instead, as the editor opens one.
 	/// </summary>
 	public static class Program
 	{
 		public static void Main(string[] args)
 		{
-			Start();
+			Start(args.Length > 0 ? args[0] : null);
 			string line;
 			while ((line = Console.ReadLine()) != null)
 			{
@@ -22,12 +23,12 @@ namespace Player
 			}
 		}
 
-		/// <summary>Registers the game's scenes, loads scene 0 and runs its first frames.</summary>
-		public static void Start()
+		/// <summary>Registers the game's scenes, loads scene 0 (or the named one) and runs its first frames.</summary>
+		public static void Start(string scene = null)
 		{
 			Engine.Reset();
 			Scenes.Register();
-			SceneManager.LoadScene(0);
+			if (scene != null) SceneManager.LoadScene(scene); else SceneManager.LoadScene(0);
 			Engine.Run(0.5f);
 		}
 	}

@@ -231,9 +231,8 @@ public class AudioEffectManager : Singleton<AudioEffectManager>
         {
             var effectToDel = effectsToRemove.Dequeue();
 
-            if (!effectToDel.PlayedOnManager)
+            if (effectToDel.Source != null && !effectToDel.PlayedOnManager)
             {
-                // A source that is already null reaches here and would throw on its gameObject.
                 Destroy(effectToDel.Source.gameObject);
             }
             else

@@ -48,12 +48,12 @@ public class ParticleSound : MonoBehaviour
             m_particles = new ParticleSystem.Particle[particleSystemToUse.main.maxParticles];
         }
 
-        particleSystemToUse.GetParticles(m_particles);
+        int count = particleSystemToUse.GetParticles(m_particles);
 
 
-        int id = 0;
-        foreach (ParticleSystem.Particle particle in m_particles)
+        for (int id = 0; id < count; id++)
         {
+            ParticleSystem.Particle particle = m_particles[id];
             // Ids are buffer slots; a slot that sounded is muted for 7 seconds so one dying
             // particle plays one sound.
             if (!killedParticles.Contains(id) && particle.remainingLifetime > 0 && particle.remainingLifetime < 0.1f)
@@ -62,7 +62,6 @@ public class ParticleSound : MonoBehaviour
                 playAudio.AudioPlay();
                 StartCoroutine(ResetKillableCoroutine(id));
             }
-            id++;
         }
 
 

@@ -336,7 +336,7 @@ namespace UnityEngine
 		bool EnsureInit()
 		{
 			if (initialized) { SyncRun(); return true; }
-			if (destroyed || gameObject == null || !enabledValue || !gameObject.activeInHierarchy) return false;
+			if (destroyed || gameObjectValue == null || !enabledValue || !gameObjectValue.activeInHierarchy) return false;
 			initialized = true;
 			run = new List<LayerRun>();
 			SyncRun();
@@ -391,8 +391,8 @@ namespace UnityEngine
 		{
 			foreach (var a in live.ToList())
 			{
-				if (a.destroyed || a.gameObject == null) { live.Remove(a); continue; }
-				if (!a.isEnabledNow || !a.gameObject.activeInHierarchy) continue;
+				if (a.destroyed || a.gameObjectValue == null) { live.Remove(a); continue; }
+				if (!a.isEnabledNow || !a.gameObjectValue.activeInHierarchy) continue;
 				a.Tick(Time.deltaTime);
 			}
 		}

@@ -22,7 +22,7 @@ namespace UnityEngine
 			{
 				for (var t = transform; t != null; t = t.parentValue)
 				{
-					var rb = t.gameObject.GetComponent<Rigidbody2D>();
+					var rb = t.gameObjectValue.GetComponent<Rigidbody2D>();
 					if (rb != null) return rb;
 				}
 				return null;
@@ -43,7 +43,7 @@ namespace UnityEngine
 		/// <summary>True when the world point lies in the shape; always false while the collider is off.</summary>
 		public bool OverlapPoint(Vector2 point) { return IsLive && Geometry2D.Contains(WorldShape(), point); }
 
-		internal bool IsLive { get { return !destroyed && enabledValue && gameObject != null && gameObject.activeInHierarchy; } }
+		internal bool IsLive { get { return !destroyed && enabledValue && gameObjectValue != null && gameObjectValue.activeInHierarchy; } }
 
 		internal virtual Shape2D WorldShape() { return Shape2D.Polygon(new Vector2[] { World(offsetValue) }); }
 		internal Vector2 World(Vector2 local) { return transform.TransformPoint(new Vector3(local.x, local.y, 0f)); }
@@ -54,7 +54,7 @@ namespace UnityEngine
 		{
 			if (shapeSet) return;
 			shapeSet = true;
-			var sr = gameObject.GetComponent<SpriteRenderer>();
+			var sr = gameObjectValue.GetComponent<SpriteRenderer>();
 			if (sr != null && sr.sprite != null) FitTo(sr.sprite.bounds.size);
 		}
 	}

@@ -38,7 +38,7 @@ namespace UnityEngine
 
 		static IEnumerable<Collider2D> Candidates(int layerMask)
 		{
-			return PhysicsWorld2D.LiveColliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTriggerValue));
+			return PhysicsWorld2D.LiveColliders().Where(c => (layerMask & (1 << c.gameObjectValue.layer)) != 0 && (queriesHitTriggers || !c.isTriggerValue));
 		}
 
 		// results ordered by z, nearest the camera (lowest z) first; equal z keeps creation order
@@ -106,7 +106,7 @@ namespace UnityEngine
 
 		static void Step()
 		{
-			bodies.RemoveAll(b => b.destroyed || b.gameObject == null);
+			bodies.RemoveAll(b => b.destroyed || b.gameObjectValue == null);
 			foreach (var rb in bodies.ToList()) if (!rb.destroyed) rb.Simulate(Engine.FrameTime);
 			UpdateTriggers();
 		}
@@ -155,7 +155,7 @@ namespace UnityEngine
 			if (go == null) return;
 			SendToObject(go, message, other);
 			var rb = self.destroyed ? null : self.attachedRigidbody;
-			if (rb != null && !ReferenceEquals(rb.gameObject, go)) SendToObject(rb.gameObject, message, other);
+			if (rb != null && !ReferenceEquals(rb.gameObjectValue, go)) SendToObject(rb.gameObjectValue, message, other);
 		}
 
 		static void SendToObject(GameObject go, string message, Collider2D other)

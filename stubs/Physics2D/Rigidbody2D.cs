@@ -34,7 +34,7 @@ namespace UnityEngine
 
 		internal void Simulate(float dt)
 		{
-			if (!gameObject.activeInHierarchy)
+			if (!gameObjectValue.activeInHierarchy)
 			{
 				// a body taken out of the world comes back at rest
 				velocityValue = Vector2.zero;

@@ -81,7 +81,7 @@ namespace UnityEngine
 
 		void Drive()
 		{
-			if (!IsAlive(this) || gameObject == null || renderModeValue == RenderMode.WorldSpace || !isRootCanvas) return;
+			if (!IsAlive(this) || gameObjectValue == null || renderModeValue == RenderMode.WorldSpace || !isRootCanvas) return;
 			var rt = transform as RectTransform;
 			if (rt == null) return;
 			float s = scaleFactorValue > 0f ? scaleFactorValue : 1f;
@@ -115,7 +115,7 @@ namespace UnityEngine
 			for (; t != null; t = t.parent)
 			{
 				bool stop = false;
-				foreach (var g in t.gameObject.GetComponents<CanvasGroup>())
+				foreach (var g in t.gameObjectValue.GetComponents<CanvasGroup>())
 				{
 					if (!g.enabled) continue;
 					if (!allows(g)) return false;

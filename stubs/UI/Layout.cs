@@ -21,7 +21,7 @@ namespace UnityEngine.UI
 			for (int i = 0; i < transform.childCount; i++)
 			{
 				var child = transform.GetChild(i) as RectTransform;
-				if (child == null || !child.gameObject.activeSelf) continue;
+				if (child == null || !child.gameObjectValue.activeSelf) continue;
 				float width = child.rect.width * Mathf.Abs(child.localScale.x);
 				child.localPosition = new Vector3(x + width * child.pivot.x, own.rect.center.y, child.localPosition.z);
 				x += width + spacingValue;

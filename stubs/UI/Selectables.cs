@@ -15,7 +15,7 @@ namespace UnityEngine.UI
 		/// <summary>The Graphic the selectable tints; when none was set, the Graphic on the same object (as the editor sets it).</summary>
 		public Graphic targetGraphic
 		{
-			get { if (targetGraphicValue == null && gameObject != null) targetGraphicValue = GetComponent<Graphic>(); return targetGraphicValue; }
+			get { if (targetGraphicValue == null && gameObjectValue != null) targetGraphicValue = GetComponent<Graphic>(); return targetGraphicValue; }
 			set { targetGraphicValue = value; }
 		}
 		public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
@@ -26,7 +26,7 @@ namespace UnityEngine.UI
 		public virtual void OnPointerDown(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left) return;
-			if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+			if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObjectValue, eventData);
 		}
 	}
 

@@ -33,7 +33,7 @@ namespace UnityEngine.EventSystems
 				if (!RectTransformUtility.RectangleContainsScreenPoint(rt, screenPosition, canvas.EventCamera())) continue;
 				var root = canvas.rootCanvas;
 				int overlay = root.renderMode == RenderMode.ScreenSpaceOverlay || (root.renderMode == RenderMode.ScreenSpaceCamera && root.worldCamera == null) ? 1 : 0;
-				hits.Add((g.gameObject, overlay, canvas.SortingCanvas().sortingOrder, order.TryGetValue(rt, out var d) ? d : 0));
+				hits.Add((g.gameObjectValue, overlay, canvas.SortingCanvas().sortingOrder, order.TryGetValue(rt, out var d) ? d : 0));
 			}
 			return hits.OrderByDescending(h => h.overlay).ThenByDescending(h => h.sorting).ThenByDescending(h => h.depth).Select(h => h.go).Distinct().ToList();
 		}
@@ -200,7 +200,7 @@ namespace UnityEngine.EventSystems
 		internal static GameObject GetEventHandler<T>(GameObject go)
 		{
 			for (var t = go != null ? go.transform : null; t != null; t = t.parent)
-				if (Handlers<T>(t.gameObject).Count > 0) return t.gameObject;
+				if (Handlers<T>(t.gameObjectValue).Count > 0) return t.gameObjectValue;
 			return null;
 		}
 

@@ -14,7 +14,7 @@ namespace UnityEngine
 		internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3 position, Quaternion rotation, bool place)
 		{
 			if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject sourceRoot = original as GameObject ?? (original as Component)?.gameObject;
+			GameObject sourceRoot = original as GameObject ?? (original as Component)?.gameObjectValue;
 			if (sourceRoot == null) return CloneAsset(original);
 
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -22,7 +22,7 @@ namespace UnityEngine
 			GameObject copyRoot;
 			try
 			{
-				copyRoot = CopyTree(sourceRoot.transform, map).gameObject;
+				copyRoot = CopyTree(sourceRoot.transform, map).gameObjectValue;
 				foreach (var kv in map.ToList())
 					if (kv.Key is Component src && !(src is Transform)) CopyFields(src, (Component)kv.Value, map);
 				copyRoot.name = sourceRoot.name + "(Clone)";
@@ -42,17 +42,17 @@ namespace UnityEngine
 		static Transform CopyTree(Transform src, Dictionary<object, object> map)
 		{
 			var go = new GameObject(src.GetType(), src.name, null);
-			go.activeSelfValue = src.gameObject.activeSelfValue;
-			go.tag = src.gameObject.tag;
-			go.layer = src.gameObject.layer;
-			map[src.gameObject] = go;
+			go.activeSelfValue = src.gameObjectValue.activeSelfValue;
+			go.tag = src.gameObjectValue.tag;
+			go.layer = src.gameObjectValue.layer;
+			map[src.gameObjectValue] = go;
 			var t = go.transform;
 			map[src] = t;
 			t.localPosition = src.localPosition;
 			t.localRotation = src.localRotation;
 			t.localScale = src.localScale;
 			src.CopyRectTo(t);
-			foreach (var c in src.gameObject.components)
+			foreach (var c in src.gameObjectValue.components)
 			{
 				if (c is Transform || c.destroyed) continue;
 				var copy = (Component)Activator.CreateInstance(c.GetType(), true);

@@ -67,7 +67,7 @@ namespace UnityEngine
 		{
 			if (suspended > 0 || go == null) return;
 			foreach (var t in go.transform.SelfAndDescendants(true).ToList())
-				foreach (var c in t.gameObject.components.ToList())
+				foreach (var c in t.gameObjectValue.components.ToList())
 					Refresh(c);
 		}
 
@@ -76,13 +76,13 @@ namespace UnityEngine
 			if (suspended > 0 || c.destroyed) return;
 			var b = c as Behaviour;
 			if (b == null) return;
-			bool active = c.gameObject.activeInHierarchy;
+			bool active = c.gameObjectValue.activeInHierarchy;
 			if (active && !b.awoken)
 			{
 				b.awoken = true;
 				Send(b, "Awake");
 				if (b.destroyed) return;
-				active = c.gameObject.activeInHierarchy;
+				active = c.gameObjectValue.activeInHierarchy;
 			}
 			bool enable = active && b.enabledValue;
 			if (enable && !b.isEnabledNow)
@@ -159,7 +159,7 @@ namespace UnityEngine
 			{
 				if (go.destroyed || !go.activeInHierarchy) continue;
 				foreach (var c in go.components.ToList())
-					if (c is Behaviour b && !b.destroyed && b.isEnabledNow && b.started && b.gameObject.activeInHierarchy) action(b);
+					if (c is Behaviour b && !b.destroyed && b.isEnabledNow && b.started && b.gameObjectValue.activeInHierarchy) action(b);
 			}
 		}
 
@@ -195,7 +195,7 @@ namespace UnityEngine
 		{
 			if (routine == null) return null;
 			var co = new Coroutine(owner, routine, methodName);
-			if (!owner.gameObject.activeInHierarchy)
+			if (!owner.gameObjectValue.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return co;
@@ -235,23 +235,27 @@ namespace UnityEngine
 		{
 			if (!Object.IsAlive(obj)) return;
 			if (obj is GameObject go) DestroyGameObject(go);
-			else if (obj is Transform t) DestroyGameObject(t.gameObject);
+			else if (obj is Transform t) DestroyGameObject(t.gameObjectValue);
 			else if (obj is Component c) DestroyComponent(c);
 			else obj.destroyed = true;
 		}
 
 		static void DestroyGameObject(GameObject go)
 		{
-			foreach (var t in go.transform.SelfAndDescendants(true).Reverse().ToList())
+			// As in Unity, the whole hierarchy gets its OnDisable and OnDestroy before any of it counts as destroyed.
+			var all = go.transform.SelfAndDescendants(true).Reverse().ToList();
+			foreach (var t in all)
+				foreach (var c in t.gameObjectValue.components.ToList()) DestroyComponent(c, false);
+			foreach (var t in all)
 			{
-				foreach (var c in t.gameObject.components.ToList()) DestroyComponent(c);
-				t.gameObject.destroyed = true;
-				gameObjects.Remove(t.gameObject);
+				foreach (var c in t.gameObjectValue.components) { c.destroyed = true; startQueue.Remove(c as Behaviour); }
+				t.gameObjectValue.destroyed = true;
+				gameObjects.Remove(t.gameObjectValue);
 			}
 			go.transform.parentValue?.children.Remove(go.transform);
 		}
 
-		static void DestroyComponent(Component c)
+		static void DestroyComponent(Component c, bool mark = true)
 		{
 			if (c.destroyed) return;
 			if (c is Behaviour b)
@@ -260,6 +264,7 @@ namespace UnityEngine
 				if (b is MonoBehaviour mb) { foreach (var co in mb.coroutines.ToList()) co.Stop(); mb.invokes.Clear(); }
 				if (b.awoken) Send(b, "OnDestroy");
 			}
+			if (!mark) return;
 			c.destroyed = true;
 			startQueue.Remove(c as Behaviour);
 		}

@@ -48,10 +48,16 @@ namespace UnityEngine
 				return loopValue || Time.time - startedAt < clipValue.length;
 			}
 		}
-		public void Play() { if (clipValue == null) return; startedAt = Time.time; paused = false; Played.Add(clipValue.name); }
+		public void Play() { if (clipValue == null) return; startedAt = Time.time; paused = false; Heard(clipValue); }
 		public void PlayDelayed(float delay) { Play(); startedAt += delay; }
-		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { if (oneShot != null) Played.Add(oneShot.name); }
-		public void Stop() { startedAt = -1f; }
+		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { if (oneShot != null) Heard(oneShot); }
+		public void Stop() { if (isPlaying) Console.WriteLine("Sound " + clipValue.name + " stops (" + name + ")"); startedAt = -1f; }
+		/// <summary>The loudspeaker: a log line and the list of started clips.</summary>
+		void Heard(AudioClip c)
+		{
+			Played.Add(c.name);
+			Console.WriteLine("Sound " + c.name + " starts" + (loopValue && c == clipValue ? ", looping" : "") + (muteValue ? ", muted" : "") + " (" + name + ")");
+		}
 		public void Pause() { paused = true; }
 		void OnEnable() { if (playOnAwakeValue) Play(); }
 	}
@@ -120,7 +126,7 @@ namespace UnityEngine
 		public int GetParticles(Particle[] buffer)
 		{
 			int n = Math.Min(buffer.Length, particles.Count);
-			for (int i = 0; i < buffer.Length; i++) buffer[i] = i < n ? particles[i] : default(Particle);
+			for (int i = 0; i < n; i++) buffer[i] = particles[i];
 			return n;
 		}
 		void Tick()

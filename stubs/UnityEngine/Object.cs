@@ -39,8 +39,8 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
-			var go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.MoveToScene(SceneManager.dontDestroyScene);
+			var go = target as GameObject ?? (target as Component)?.gameObjectValue;
+			if (go != null) go.transform.root.gameObjectValue.MoveToScene(SceneManager.dontDestroyScene);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false, Vector3.zero, Quaternion.identity, false); }
@@ -92,7 +92,7 @@ namespace UnityEngine
 					if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
 		}
 
-		public Scene scene { get { return transform.root.gameObject.sceneValue; } }
+		public Scene scene { get { return transform.root.gameObjectValue.sceneValue; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy
@@ -101,7 +101,7 @@ namespace UnityEngine
 			{
 				if (destroyed || !activeSelfValue) return false;
 				var p = transform.parent;
-				return p == null || p.gameObject.activeInHierarchy;
+				return p == null || p.gameObjectValue.activeInHierarchy;
 			}
 		}
 
@@ -163,21 +163,21 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		internal GameObject gameObjectValue;
-		public GameObject gameObject { get { return gameObjectValue; } }
+		public GameObject gameObject { get { if (destroyed) throw new InvalidOperationException("The " + GetType().Name + " has been destroyed but you are still trying to access it."); return gameObjectValue; } }
 		public Transform transform { get { return gameObjectValue?.transform; } }
 		public override string name { get { return gameObjectValue?.name; } set { if (gameObjectValue != null) gameObjectValue.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-		public bool CompareTag(string t) { return gameObject.tag == t; }
+		public string tag { get { return gameObjectValue.tag; } set { gameObjectValue.tag = value; } }
+		public bool CompareTag(string t) { return gameObjectValue.tag == t; }
 
-		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponent<T>() { return gameObjectValue.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return gameObjectValue.GetComponent(type); }
+		public T[] GetComponents<T>() { return gameObjectValue.GetComponents<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObjectValue.GetComponentInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
 		public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>()); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
+		public T GetComponentInParent<T>() { return gameObjectValue.GetComponentInParent<T>(); }
+		public void SendMessage(string methodName, object value = null) { gameObjectValue.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -196,7 +196,7 @@ namespace UnityEngine
 		internal bool awoken;
 		internal bool started;
 		internal bool isEnabledNow;
-		public bool isActiveAndEnabled { get { return enabledValue && gameObject != null && gameObject.activeInHierarchy; } }
+		public bool isActiveAndEnabled { get { return enabledValue && gameObjectValue != null && gameObjectValue.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour

@@ -79,7 +79,7 @@ namespace UnityEngine
 			}
 			set { instanceMaterial = value; sharedMaterialValue = value; }
 		}
-		public string sortingLayerName { get { return sortingLayerNameValue; } set { sortingLayerNameValue = value; } }
+		public string sortingLayerName { get { return sortingLayerNameValue; } set { sortingLayerNameValue = SortingLayer.IDToName(SortingLayer.NameToID(value)); } }
 		public int sortingLayerID { get { return SortingLayer.NameToID(sortingLayerNameValue); } set { sortingLayerNameValue = SortingLayer.IDToName(value); } }
 		public int sortingOrder { get { return sortingOrderValue; } set { sortingOrderValue = value; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(Vector3.one, transform.lossyScale)); } }
@@ -87,10 +87,11 @@ namespace UnityEngine
 
 	public struct SortingLayer
 	{
-		static readonly List<string> names = new List<string> { "Default" };
-		public static int NameToID(string name) { int i = names.IndexOf(name); if (i < 0) { names.Add(name); i = names.Count - 1; } return i; }
+		// The project's sorting layers, from the back to the front (its tag manager settings); an unknown name is Default.
+		static readonly List<string> names = new List<string> { "Background", "Default", "Placeable", "Foreground" };
+		public static int NameToID(string name) { int i = names.IndexOf(name); return i < 0 ? 1 : i; }
 		public static string IDToName(int id) { return id >= 0 && id < names.Count ? names[id] : "Default"; }
-		public static int GetLayerValueFromName(string name) { return NameToID(name); }
+		public static int GetLayerValueFromName(string name) { return NameToID(name) - 1; }
 	}
 
 	public enum SpriteDrawMode { Simple, Sliced, Tiled }

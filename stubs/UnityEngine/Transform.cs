@@ -71,7 +71,7 @@ namespace UnityEngine
 			parentValue?.children.Remove(this);
 			parentValue = newParent;
 			newParent?.children.Add(this);
-			if (newParent == null) gameObject.sceneValue = SceneManager_Active();
+			if (newParent == null) gameObjectValue.sceneValue = SceneManager_Active();
 			if (worldPositionStays)
 			{
 				position = pos;
@@ -79,7 +79,7 @@ namespace UnityEngine
 				var ps = newParent == null ? Vector3.one : newParent.lossyScale;
 				localScaleValue = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z);
 			}
-			Engine.Refresh(gameObject);
+			Engine.Refresh(gameObjectValue);
 			OnParentChanged();
 		}
 		static SceneManagement.Scene SceneManager_Active() { return SceneManagement.SceneManager.SceneForNewObject(); }
@@ -119,7 +119,7 @@ namespace UnityEngine
 
 		internal IEnumerable<Transform> SelfAndDescendants(bool includeInactive)
 		{
-			if (!includeInactive && !gameObject.activeInHierarchy) yield break;
+			if (!includeInactive && !gameObjectValue.activeInHierarchy) yield break;
 			yield return this;
 			foreach (var c in children.ToList())
 				foreach (var d in c.SelfAndDescendants(includeInactive))
@@ -128,14 +128,14 @@ namespace UnityEngine
 
 		public new T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
-			return SelfAndDescendants(includeInactive).SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
+			return SelfAndDescendants(includeInactive).SelectMany(t => t.gameObjectValue.GetComponents<T>()).ToArray();
 		}
 		public new T GetComponentInParent<T>()
 		{
 			for (var t = this; t != null; t = t.parentValue)
 			{
-				if (!t.gameObject.activeInHierarchy) continue;
-				var c = t.gameObject.GetComponent<T>();
+				if (!t.gameObjectValue.activeInHierarchy) continue;
+				var c = t.gameObjectValue.GetComponent<T>();
 				if (c != null && !c.Equals(null)) return c;
 			}
 			return default(T);

@@ -353,6 +353,7 @@ namespace Game.Tests
 			Commands.Execute("drag Freddy 5 25");   // a broken chair takes nobody
 			Assert.NotEqual("Sitz", Freddy.transform.parent.name);
 
+			Commands.Execute("drag Freddy 6 22");   // he stands in front of the chair
 			Commands.Execute("tap Liegestuhl");
 			Assert.Equal("Reparatur", State("Liegestuhl/Werkzeug"));
 			Engine.Run(2.6f);

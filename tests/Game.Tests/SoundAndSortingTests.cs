@@ -75,6 +75,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ABurstWhoseSourceWasDestroyedElsewhereIsDroppedQuietly()
+		{
+			var audio = Managers();
+			var burst = audio.BurstAudio(new AudioFile(Clip("splash"), AudioType.Effect), true);
+			UnityEngine.Object.Destroy(burst.Source.gameObject);
+			Engine.Run(0.5f);
+			Assert.Empty(audio.PlayingAudioEffects);
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
 		public void SoundSettingsMuteEffectsAndTheSavedSwitchStopsNewOnes()
 		{
 			var audio = Managers();
@@ -315,16 +326,16 @@ namespace Game.Tests
 			var bike = Built<SortingComponent>("Bike", null, s => s.Set("sortingLayerName", "Default"));
 			var frame = NewSprite("Frame", bike.transform);
 			var bell = NewSprite("Bell", bike.transform, typeof(OverrideSorting));
-			bell.GetComponent<OverrideSorting>().LayerName = "UI";
+			bell.GetComponent<OverrideSorting>().LayerName = "Background";
 			var rider = Built<SortingComponent>("Rider", bike.transform, s => s.Set("sortingLayerName", "Placeable"));
 			var body = NewSprite("Body", rider.transform);
 			Engine.Step();
 
-			bike.SortingLayerName = "Front";
+			bike.SortingLayerName = "Foreground";
 			bike.SetDirty();
 			Engine.Step();
-			Assert.Equal(new[] { "Front", "UI", "Front" }, new[] { frame, bell, body }.Select(r => r.sortingLayerName));
-			Assert.Equal("Front", rider.SortingLayerName);
+			Assert.Equal(new[] { "Foreground", "Background", "Foreground" }, new[] { frame, bell, body }.Select(r => r.sortingLayerName));
+			Assert.Equal("Foreground", rider.SortingLayerName);
 
 			rider.transform.SetParent(null);
 			rider.IsNested = false;
@@ -417,10 +428,10 @@ namespace Game.Tests
 		[Fact]
 		public void Benchmark03SpawnsItsLabels()
 		{
-			Built<TMPro.Examples.Benchmark03>("Tmp", null, b => b.NumberOfNPC = 3);
+			Program.Start(Scenes.Benchmark);
 			Built<TMPro.Examples.Benchmark03>("Legacy", null, b => { b.NumberOfNPC = 2; b.SpawnType = 1; b.TheFont = new Font(); });
 			Engine.Step();
-			Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Count(t => t.text == "@"));
+			Assert.Equal(12, UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Count(t => t.text == "@"));
 			Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<TextMesh>().Count(t => t.text == "@"));
 		}
 	}
