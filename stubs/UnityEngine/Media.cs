@@ -30,7 +30,12 @@ namespace UnityEngine
 		bool paused;
 		/// <summary>Every clip started anywhere, in order: the stand-in's loudspeaker.</summary>
 		public static readonly List<string> Played = new List<string>();
-		static AudioSource() { Engine.OnReset += () => Played.Clear(); }
+		static readonly List<AudioSource> sounding = new List<AudioSource>();
+		static AudioSource()
+		{
+			Engine.OnReset += () => { Played.Clear(); sounding.Clear(); };
+			Engine.perFrame.Add(() => { foreach (var a in sounding.Where(a => !a.isPlaying).ToList()) a.Ended(); });
+		}
 
 		public AudioClip clip { get { return clipValue; } set { clipValue = value; } }
 		public bool loop { get { return loopValue; } set { loopValue = value; } }
@@ -48,10 +53,11 @@ namespace UnityEngine
 				return loopValue || Time.time - startedAt < clipValue.length;
 			}
 		}
-		public void Play() { if (clipValue == null) return; startedAt = Time.time; paused = false; Heard(clipValue); }
+		public void Play() { if (clipValue == null) return; startedAt = Time.time; paused = false; Heard(clipValue); if (!sounding.Contains(this)) sounding.Add(this); }
 		public void PlayDelayed(float delay) { Play(); startedAt += delay; }
 		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { if (oneShot != null) Heard(oneShot); }
-		public void Stop() { if (isPlaying) Console.WriteLine("Sound " + clipValue.name + " stops (" + name + ")"); startedAt = -1f; }
+		public void Stop() { Ended(); startedAt = -1f; }
+		void Ended() { if (sounding.Remove(this)) Console.WriteLine("Sound " + clipValue?.name + " stops (" + name + ")"); }
 		/// <summary>The loudspeaker: a log line and the list of started clips.</summary>
 		void Heard(AudioClip c)
 		{
