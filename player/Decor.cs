@@ -6,8 +6,9 @@ namespace Player
 {
 	/// <summary>
 	/// The decorations: the ambient loop of each scene, the garden's fountain (its splash stops when the garden is left, its
-	/// droplets drip as they fall), a vase with colour variants, a toy car drawn in depth order, the TextMesh Pro sample's scene, the tap sound of the in-game
-	/// buttons, the settings page's title centred between its buttons, and the sprite loader of scene 0.
+	/// droplets drip as they fall), a vase with colour variants, a toy car drawn in depth order, the TextMesh Pro sample's
+	/// scene, the tap sound of the in-game buttons, the settings page's title centred between its buttons, and the sprite
+	/// loader of scene 0.
 	/// </summary>
 	public static partial class Scenes
 	{
