@@ -113,6 +113,7 @@ public class BadezusatzUI : ItemUIChild, IPointerClickHandler, IDraggable, IMult
         // The same VariantState instance is shared, so changes on the copy reach the original
         // slot.
         this.variantsConfig = variantsConfigForDrag;
+        SetActveVariant(setup.selectedVariant);
     }
 
     public GameObject CreateDraggable(ItemConfig config)
@@ -122,7 +123,7 @@ public class BadezusatzUI : ItemUIChild, IPointerClickHandler, IDraggable, IMult
         GameObject draggable = Instantiate(config.PrefabIcon, transform);
 
         BadezusatzUI bezeggeschmack = draggable.GetComponent<BadezusatzUI>();
-        // Hands the current state to the drag copy before its Init runs.
+        // Hands the current state to the drag copy, whose Init never runs.
         bezeggeschmack.PrepareForDrag(variantsConfig);
         return draggable;
     }

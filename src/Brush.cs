@@ -85,6 +85,7 @@ public class Brush : PLaceableItem, IColorable
 
     private void DestroyAll()
     {
+        MyUIItem.RemoveItem();
         Destroy(gameObject);
         Destroy(ColorParticle.gameObject);
     }

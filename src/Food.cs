@@ -179,11 +179,12 @@ public class Food : PLaceableItem, IamEatable, IDropOnBucket, IDropOnTable,IOnRe
     }
 
     /// <summary>
-    /// Releases the UI slot on any destruction, including being eaten.
+    /// Releases the UI slot on any destruction, including being eaten; a snapped-back food has
+    /// released it already.
     /// </summary>
     private void OnDestroy()
     {
-        MyUIItem.RemoveItem();
+        if (MyUIItem != null) MyUIItem.RemoveItem();
     }
 
     /// <summary>

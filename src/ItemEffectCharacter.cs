@@ -642,16 +642,6 @@ public class ItemEffectCharacter : PLaceableItem
 
 
 
-    public override void SnapBack()
-    {
-        base.SnapBack();
-        // A snapped-back item is still used up, and its UI entry is removed.
-        MyUIItem.RemoveItem(); //no need to keep comb alive as ui item, shall be consumbale, not reusable
-        MyUIItem = null;
-    }
-
-
-
     public override string GetSortingLayer(bool overlapsUI)
     {
         if (useForegroundLayerUntilPlaced && IsPlaced == false)

@@ -126,11 +126,7 @@ public class ItemUI : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
 
     public void SnapBack()
     {
-        // Only the root image is un-greyed here and NumberOfItems stays as it is; children keep
-        // their grey value.
-        this.GetComponent<Image>().material.SetFloat("_LerpValue", 1);
-
-        canUseItem = true;
+        RemoveItem();
         TriggerRemoveFromSceneEvent();
     }
 
@@ -165,16 +161,17 @@ public class ItemUI : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
     public void OnDrag(PointerEventData eventData)
     {
         if (draggableIcon == null) return;
-        this.draggableIcon.GetComponent<RectTransform>().position = eventData.position;
-        // Spawning waits until the pointer crosses the camera border above the bar; below it the
-        // drag only moves the icon.
-        if (this.draggableIcon.GetComponent<RectTransform>().position.y > Singleton<UIManager>.Instance.InGameUI.ContentBar.CameraMovementBorder.GetWorldRect().y)
+        // The in-game canvas renders with the camera, so UI positions are world points too.
+        Vector3 pos = Camera.main.ScreenToWorldPoint(eventData.position);
+        this.draggableIcon.GetComponent<RectTransform>().position = new Vector3(pos.x, pos.y, this.draggableIcon.GetComponent<RectTransform>().position.z);
+        // Spawning waits until the pointer crosses the top of the camera border (it covers the
+        // bar); below it the drag only moves the icon.
+        if (this.draggableIcon.GetComponent<RectTransform>().position.y > Singleton<UIManager>.Instance.InGameUI.ContentBar.CameraMovementBorder.GetWorldRect().yMax)
         {
             if (ItemConfig.Prefab != null)
             {
                 var parent = GameManager.Instance.LevelManger.ActiveLevel.gameObject.transform;
                 var item = Instantiate(ItemConfig.Prefab, parent);
-                Vector3 pos = Camera.main.ScreenToWorldPoint(eventData.position);
                 if (item.GetComponent<PLaceableItem>() != null)
                 {
                     item.GetComponent<PLaceableItem>().ItemConfig = ItemConfig;
@@ -261,6 +258,8 @@ public class ItemUI : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
         if (draggableIcon != null)
         {
             Destroy(draggableIcon.gameObject);
+            // Let go before it left the bar: nothing was created, the count of the drag goes back.
+            SnapBack();
         }
     }
 

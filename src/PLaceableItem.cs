@@ -99,6 +99,7 @@ public class PLaceableItem : ItemComponent
         if (MyUIItem != null)
         {
             MyUIItem.SnapBack();
+            MyUIItem = null;
         }
         Destroy(gameObject);
     }
@@ -140,14 +141,15 @@ public class PLaceableItem : ItemComponent
     }
 
     /// <summary>
-    /// Once the item has been picked up, it is drawn on the layer GetSortingLayer asks for, unless
-    /// its sorting is controlled from outside. Items that were never carried keep their layer.
+    /// An item of a bar slot, placed or restored, or once picked up, is drawn on the layer
+    /// GetSortingLayer asks for, unless its sorting is controlled from outside. Items placed
+    /// beforehand that were never carried keep their layer.
     /// </summary>
     protected override void LateUpdate()
     {
         base.LateUpdate();
 
-        if (ControlledBySortingComponent || (appliedSortingLayer == null && !IsDragging))
+        if (ControlledBySortingComponent || (appliedSortingLayer == null && !IsDragging && MyUIItem == null))
         {
             return;
         }

@@ -66,6 +66,7 @@ public class Pyjama : PLaceableItem,IDropEffect {
         // because it changes ActivePyjama.
         MyContext.UsePyjama();
 
+        MyUIItem.RemoveItem();
         Destroy(gameObject);
 
         // Each use adds a handler that resets to the default outfit at level cleanup; the lambda

@@ -415,6 +415,8 @@ namespace Game.Tests
 			Assert.Equal((active + 1) % 2, icon.Pyjamas.ActivePyjama);
 			Engine.Step();
 			Assert.Empty(Object.FindObjectsOfType<Pyjama>());
+			Commands.Execute("drag Pyjama 1 1");   // the slot is free again: the other pyjama
+			Assert.Equal("Freddy_" + icon.Pyjamas.CharacterClothName[(active + 1) % 2] + "_Body", freddy.CharacterModel.BodyMaterial.GetTexture("_MainTex").name);
 			Commands.Execute("tap HouseDoor");
 			Engine.Run(3);
 			Assert.Equal("Freddy_Default_Body", freddy.CharacterModel.BodyMaterial.GetTexture("_MainTex").name);

@@ -38,6 +38,24 @@ namespace Game.Tests
 			Commands.Drag(Commands.Find(name), (Vector2)Freddy.transform.position + new Vector2(0f, 0.5f));
 		}
 
+		/// <summary>One finger drags the slot up out of the bar and back down onto it, and lets go there.</summary>
+		static void DragOutAndBack(string name)
+		{
+			var slot = Commands.Find(name);
+			var from = UIInput.ScreenPoint(slot);
+			UIInput.BeginDrag(slot, from);
+			foreach (var p in new[] { from, from + new Vector2(0f, 500f), from })
+			{
+				UIInput.Drag(slot, p);
+				Input.Feed(p, true);
+				Engine.Step();
+			}
+			UIInput.EndDrag(slot, from);
+			Input.Feed(from, false);
+			while (Input.HasPendingInput) Engine.Step();
+			Engine.Step();
+		}
+
 		[Fact]
 		public void D1_BarButtonSlidesTheBarAndTheCameraOpenAndClosed()
 		{
@@ -90,6 +108,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void D3_TheItemIsMadeWhenTheFingerLeavesTheBarAndLetGoOnTheBarNothingIsMade()
+		{
+			OpenBarIn();
+			var slot = Commands.Find("Essen");
+			var from = UIInput.ScreenPoint(slot);
+			UIInput.BeginDrag(slot, from);
+			UIInput.Drag(slot, from + new Vector2(300f, 100f));
+			Engine.Step();
+			Assert.Empty(Object.FindObjectsOfType<Food>());   // still over the bar: only the icon moves, under the finger
+			Assert.Equal((Vector2)Camera.main.ScreenToWorldPoint(from + new Vector2(300f, 100f)), (Vector2)Commands.Find("EssenIcon(Clone)/EssenIcon(Clone)").transform.position);
+			UIInput.Drag(slot, from + new Vector2(300f, 400f));
+			Engine.Step();
+			Assert.Single(Object.FindObjectsOfType<Food>());
+			UIInput.EndDrag(slot, from + new Vector2(300f, 400f));
+			Engine.Run(1);
+
+			Commands.Drag(slot, (Vector2)slot.transform.position + new Vector2(3f, 0.3f));
+			Assert.Single(Object.FindObjectsOfType<Food>());
+			Assert.Equal(1, slot.GetComponent<ItemUI>().NumberOfItems);
+		}
+
+		[Fact]
 		public void D7_FreddyReactsToTheTasteOfTheFoodHeEatsNotOfTheFoodTheSlotShowsNow()
 		{
 			OpenBarIn();
@@ -131,6 +171,20 @@ namespace Game.Tests
 			Engine.Run(3);
 			Assert.Equal(2, Object.FindObjectsOfType<Food>().Count(f => f.IsOnTable));
 			Assert.Equal(2, Commands.Find("Essen").GetComponent<ItemUI>().NumberOfItems);
+		}
+
+		[Fact]
+		public void D4_D13_AMarbleDroppedBackOnTheBarGivesItsUnitBack()
+		{
+			OpenBarIn(1);
+			var slot = Commands.Find("Murmel").GetComponent<ItemUI>();
+			for (int i = 0; i < 3; i++) DragOutAndBack("Murmel");
+			Assert.Equal(0, slot.NumberOfItems);
+			Assert.Empty(Object.FindObjectsOfType<Marble>());
+			Commands.Execute("drag Murmel 0 12");
+			Engine.Run(3.5f);
+			Assert.Equal(0, slot.NumberOfItems);
+			Assert.All(slot.GetComponentsInChildren<Image>(), i => Assert.Equal(1f, i.material.GetFloat("_LerpValue")));
 		}
 
 		[Fact]
@@ -250,6 +304,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void D5_D9_TheDraggedBathAdditiveShowsTheVariantOfItsSlot()
+		{
+			OpenBarIn(2);
+			var slot = Commands.Find("Badezusatz");
+			var variant = slot.GetComponentInChildren<BadezusatzUI>().variantsConfig;
+			UIInput.BeginDrag(slot, UIInput.ScreenPoint(slot));
+			var copy = Commands.Find("BadezusatzIcon(Clone)/BadezusatzIcon(Clone)").GetComponent<Image>();
+			Assert.Equal(variant.variants[variant.selectedVariant].sprite, copy.sprite);
+		}
+
+		[Fact]
 		public void D10_BathToyLandsSplashesIsGoneAfterFiveSecondsAndTheSlotMovesOn()
 		{
 			OpenBarIn(2);
@@ -311,6 +376,10 @@ namespace Game.Tests
 			Assert.NotEqual(colour, slot.Color.ActiveColor);
 			Engine.Run(2);
 			Assert.Empty(Object.FindObjectsOfType<Brush>());
+
+			colour = slot.Color.ActiveColor;   // the slot is free again: a second brush paints in the next colour
+			Commands.Execute("drag Pinsel 0 13");
+			Assert.Equal(colour, Commands.Find("Wand").GetComponent<SpriteRenderer>().color);
 		}
 
 		[Fact]

@@ -150,6 +150,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RestoredWateringCanInFrontOfTheBushIsDrawnAsPlacedAndPickedUp()
+		{
+			StartGarden();
+			FromBar<WateringCan>("WateringCan", -4f);
+			Commands.Execute("tap HouseDoor");
+			Engine.Run(4);
+			Commands.Execute("tap GardenDoor");
+			Engine.Run(4);
+			var can = Object.FindObjectsOfType<WateringCan>().Single();
+			Assert.Equal("Placeable", can.GetComponent<SpriteRenderer>().sortingLayerName);
+			Commands.Drag(can.gameObject, new Vector2(0f, 0.5f));
+			Engine.Run(1);
+			Assert.Equal(0f, can.transform.position.x, 1);
+		}
+
+		[Fact]
 		public void TappedLawnPlantPlaysItsAnimationAndSound()
 		{
 			StartGarden();
