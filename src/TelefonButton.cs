@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.Serialization;
 
 /// <summary>
-/// Call button for one character. Calling works only if the character is purchased or alwaysFree;
-/// otherwise the tap opens the unlock offer.
+/// Call button for one character. Calling works only if the character (or the Bundle) is
+/// purchased or alwaysFree; otherwise the tap opens the unlock offer.
 /// </summary>
 public class TelefonButton : Element {
     #region member
@@ -37,8 +37,8 @@ public class TelefonButton : Element {
             PurchaseLockIcon.SetActive(false);
             return;
         }
-        //check if purchased already
-        purchased = IAP_Singleton<IAP_PurchaseManager>.Instance().IsProductPurchased(IAP_Singleton<IAP_PurchaseManager>.Instance().GetProduct(UnityPurchaseID));
+        //check if purchased already, alone or in the Bundle
+        purchased = IAP_Singleton<IAP_PurchaseManager>.Instance().IsProductPurchased(IAP_Singleton<IAP_PurchaseManager>.Instance().GetProduct(UnityPurchaseID)) || SyteraProductTag.Bundle.IsPurchased();
         if (PurchaseLockIcon != null) {
             PurchaseLockIcon.SetActive(!purchased);
         } else {

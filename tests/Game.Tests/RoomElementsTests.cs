@@ -1,6 +1,7 @@
 using System.Linq;
 using Player;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 namespace Game.Tests
@@ -336,6 +337,21 @@ namespace Game.Tests
 			Assert.Throws<System.ArgumentException>(() => Find("Telefon/Anruf_Citty"));
 			Assert.DoesNotContain("phone_ring", AudioSource.Played);
 			Assert.Null(room.Visitor);
+		}
+
+		[Fact]
+		public void E10_TheBoughtBundleUnlocksTheCallsOfCittyAndDoody()
+		{
+			Floor(1);
+			StoreStandIn.ApproveNextPurchaseForTest();
+			SyteraProductTag.Bundle.Purchase();
+			Engine.Run(0.2f);
+			Assert.Throws<System.ArgumentException>(() => Find("AnrufCitty/Schloss"));
+			Assert.Throws<System.ArgumentException>(() => Find("AnrufDoody/Schloss"));
+			Commands.Execute("tap Telefon");
+			Engine.Run(0.6f);
+			Commands.Execute("tap AnrufDoody");
+			Assert.True(Find("Telefon/Anruf_Doody").activeSelf);
 		}
 
 		[Fact]
