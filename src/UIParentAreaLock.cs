@@ -156,7 +156,7 @@ public class UIParentAreaLock : MonoBehaviour
     private void OnSuccess()
     {
         m_PendingSuccess = false;
-        Clear();
+        Shuffle();
 
         if (OnSolvedEvent != null)
             OnSolvedEvent.Invoke();

@@ -142,6 +142,16 @@ public class UIParentAreaShop : MonoBehaviour
             OnEnable();
     }
 
+    /// <summary>
+    /// The purchase manager outlives scene loads, so a destroyed shop must leave its events.
+    /// </summary>
+    void OnDestroy()
+    {
+        IAP_Singleton<IAP_PurchaseManager>.Instance().OnInitDone -= OnIAPInitialized;
+        IAP_Singleton<IAP_PurchaseManager>.Instance().OnProductStatesChange -= OnIAPStateChanged;
+        IAP_Singleton<IAP_PurchaseManager>.Instance().OnProductPurchased -= OnIAPPurchase;
+    }
+
     public void OnEnable()
     {
         if (!m_Initialized)
@@ -326,15 +336,10 @@ public class UIParentAreaShop : MonoBehaviour
         for (int i = 0; i < this.productDependencies.Count; i++)
         {
             var productDependency = this.productDependencies[i];
-            // One purchased trigger is enough to hide the product, not all triggers of the entry.
             if (productDependency.disablesProducts.Contains(productToCheck))
             {
-                for (int j = 0; j < productDependency.triggerProducts.Count; j++)
-                {
-                    var theTriggerProduct = productDependency.triggerProducts[j];
-                    if (theTriggerProduct.IsPurchased())
-                        return true;
-                }
+                if (productDependency.triggerProducts.All(t => t.IsPurchased()))
+                    return true;
  
             }
                  

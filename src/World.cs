@@ -54,6 +54,7 @@ public class World : MonoBehaviour
             return;
         }
         ShowArea(0, false);
+        IAP_Singleton<IAP_PurchaseManager>.Instance().OnProductStatesChange += OnFakePurchased;
     }
 
     void OnDestroy()
@@ -62,6 +63,7 @@ public class World : MonoBehaviour
         {
             Instance = null;
         }
+        IAP_Singleton<IAP_PurchaseManager>.Instance().OnProductStatesChange -= OnFakePurchased;
     }
 
     /// <summary>
@@ -90,8 +92,8 @@ public class World : MonoBehaviour
     }
 
     /// <summary>
-    /// The purchase has been stored before this is called: a locked area that is now unlocked is
-    /// started. The UIManager hides the lock overlay afterwards.
+    /// Called when a purchase (a real or the fake one) has been stored: a locked area that is now
+    /// unlocked is started and the lock overlay hidden.
     /// </summary>
     public void OnFakePurchased()
     {
@@ -101,6 +103,7 @@ public class World : MonoBehaviour
         }
 
         activeIsLocked = false;
+        Singleton<UIManager>.Instance.SetLocked(false);
         Worlds[activeIndex].StartThisLevel();
         // While the camera still scrolls there, the transition raises the event when it arrives.
         if (transition == null)

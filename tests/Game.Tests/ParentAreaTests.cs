@@ -94,11 +94,15 @@ namespace Game.Tests
 			Assert.NotEqual(before, TextOf("Text_Numbers"));
 			Assert.All(new[] { "Number_1", "Number_2", "Number_3" }, n => Assert.Equal("", TextOf(n)));
 			Assert.False(Shown("Shop"));
+			var solved = TextOf("Text_Numbers");
 			AnswerGate();
 			Assert.Equal("Success", StateOf("Lock"));
 			Engine.Run(1f);
 			Assert.True(Shown("Shop"));
 			Assert.False(Shown("Lock"));
+			Tap("Shop/BtnBack");
+			Tap("ButtonShop");
+			Assert.NotEqual(solved, TextOf("Text_Numbers"));
 		}
 
 		[Fact]
@@ -262,8 +266,8 @@ namespace Game.Tests
 				StoreStandIn.ApproveNextPurchaseForTest();
 				Tap(item + "/BtnBG");
 				Engine.Run(0.2f);
+				Assert.Equal(item == "ItemDoody", Shown("ItemBundle"));
 			}
-			Assert.False(Shown("ItemBundle"));
 			Assert.Equal("ItemsRow", Get("ItemDoody").transform.parent.name);
 			Assert.Equal("ItemsRow", Get("ItemCitty").transform.parent.name);
 			Assert.False(Shown("BundleSpace"));
@@ -385,6 +389,31 @@ namespace Game.Tests
 			Engine.Run(1f);
 			Assert.True(Shown("StartScreen"));
 			Assert.False(Shown("ParentArea"));
+			OpenThroughGate("ButtonShop");
+			Tap("ItemDoody/BtnBG");
+			Engine.Run(0.2f);
+			Assert.True(Shown("IssueDialog"));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void B12_APurchaseFromTheLockedMeadowUnlocksIt()
+		{
+			Program.Start();
+			Tap("ButtonPlay");
+			Engine.Run(3f);
+			Commands.Execute("tap SignToMeadow");
+			Engine.Run(1.5f);
+			Assert.True(UIManager.Instance.IsLocked);
+			OpenThroughGate("ButtonUnlock");
+			StoreStandIn.ApproveNextPurchaseForTest();
+			Tap("ItemCitty/BtnBG");
+			Engine.Run(0.2f);
+			Tap("Shop/BtnBack");
+			Engine.Run(1f);
+			Assert.False(UIManager.Instance.IsLocked);
+			Assert.True(Shown("ContentBar"));
+			Assert.Equal("Meadow", GameManager.Instance.LevelManger.ActiveLevel.name);
 		}
 	}
 }
