@@ -63,9 +63,9 @@ public class UIStartScreen : MonoBehaviour
         m_ParentArea.Init();
         m_ParentArea.OnCloseEvent.RemoveAllListeners();
         // Closing the parent area shows the start screen again, which runs OnEnable and the
-        // pop-in.
+        // pop-in, and tells OnStartScreenActive (the promotion button).
         m_ParentArea.OnCloseEvent.AddListener(() => {
-            gameObject.SetActive(true);
+            SetStartScreenActive(true);
         });
         m_ParentArea.gameObject.SetActive(false);
         m_Initialized = true;

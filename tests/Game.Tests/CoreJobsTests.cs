@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs A1 (start), A4, I4, I5 and D14: the start, the camera, alpha, indexed variants and the UI helpers.</summary>
+	/// <summary>Jobs A1 (start), A3 (the promotion button after the parent area), A4, I4, I5 and D14: the start, the camera, alpha, indexed variants and the UI helpers.</summary>
 	public class CoreJobsTests : GameTest
 	{
 		[Fact]
@@ -15,6 +15,17 @@ namespace Game.Tests
 			Program.Start();
 			Assert.Equal(Scenes.Main, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 			Assert.Equal(DepthTextureMode.Depth, Camera.main.depthTextureMode);
+		}
+
+		[Fact]
+		public void A3_ThePromotionButtonIsBackAfterImprintAndBackWhileItsTimeRuns()
+		{
+			Program.Start();
+			Engine.Run(4f);
+			Commands.Execute("tap ButtonImprint");
+			Commands.Execute("tap Imprint/BtnBack");
+			Engine.Run(0.5f);
+			Assert.True(Commands.Find("ButtonStoerer/Content").activeInHierarchy);
 		}
 
 		[Fact]
