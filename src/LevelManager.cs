@@ -87,7 +87,7 @@ public class LevelManger : MonoBehaviour
 
     /// <summary>
     /// Each loaded scene other than build index 0 is made active in turn, so the last one wins;
-    /// with only the main scene loaded nothing changes and the loading screen stays.
+    /// with only the main scene loaded nothing changes.
     /// </summary>
     private void CheckActiveScene()
     {
@@ -100,7 +100,6 @@ public class LevelManger : MonoBehaviour
                 if (sceneAt.isLoaded)
                 {
                     SceneManager.SetActiveScene(sceneAt);
-                    Singleton<UIManager>.Instance.EnableLoadingScreen(false);
                 }
             }
         }
@@ -350,8 +349,7 @@ public class LevelManger : MonoBehaviour
 
         while (!AsyncOperation.isDone)
         {
-            // Shown again every frame while loading, so a CheckActiveScene call during the load
-            // cannot leave it hidden.
+            // Shown every frame while loading.
             Singleton<UIManager>.Instance.EnableLoadingScreen(true);
 
             yield return null;

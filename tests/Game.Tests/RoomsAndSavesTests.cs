@@ -197,6 +197,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LoadingScreenStaysUpUntilTheRoomIsRestored()
+		{
+			Play();
+			bool shown = false;
+			Singleton<SaveManager>.Instance.OnRestoreStarts += () => shown = Active("LoadingPanel");
+			ToHouse();
+			Assert.True(shown);
+			Assert.False(Active("LoadingPanel"));
+		}
+
+		[Fact]
 		public void FloorsChangeBySwipeFloorButtonOrDroppedCharacter()
 		{
 			Play();
