@@ -41,8 +41,8 @@ public class Plant : Element, IWaterable, IMowing {
 	public Sprite MySprite;
 
 	/// <summary>
-	/// Only the first cut has an effect; isCut blocks repeats until Grow clears it. Without a leaf
-	/// particle the renderer is hidden but the object is never destroyed.
+	/// Only the first cut has an effect; isCut blocks repeats until Grow clears it. The renderer is
+	/// hidden but the object is never destroyed.
 	/// </summary>
 	public void Crush(ParticleSystem leafs = null, AudioClip deleteClip = null) {
 		if (!isCut) {
@@ -54,14 +54,13 @@ public class Plant : Element, IWaterable, IMowing {
 				newLeafs.transform.position = transform.position;
 				newLeafs.Play();
 
-				// The leaves get half a second to play before the plant object, and the leaves
-				// parented to it, are destroyed.
+				// The leaves get half a second to play before they are destroyed.
 				var timer = new Timer()
 				{
 					TimeInMilliseconds = 0.5f
 				};
 				timer.OnTimerFinish += () => {
-					Destroy(gameObject);
+					Destroy(newLeafs.gameObject);
 				};
 				timer.Start();
 			}
@@ -94,11 +93,10 @@ public class Plant : Element, IWaterable, IMowing {
 	private bool playTapSound = true;
 
 	/// <summary>
-	/// Runs once per instance; growDone is never reset here, so watering after a cut does not bring
-	/// the plant back.
+	/// Runs once per instance, and again after each cut.
 	/// </summary>
 	internal void Grow() {
-		if (!growDone) {
+		if (!growDone || isCut) {
 			isCut = false;
 
 			// The grow sound plays only for player-placed plants, not preset or restored ones, and

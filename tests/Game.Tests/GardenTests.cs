@@ -164,6 +164,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MowedLawnPlantStaysHiddenAndWateringBringsItBack()
+		{
+			StartGarden();
+			var plant = Commands.Find("Garden/Lawn/Plant1");
+			var can = FromBar<WateringCan>("WateringCan", -7.5f);
+			Water(can, plant.transform.position);
+			var mower = FromBar<MowingMachine>("Mower", -1f);
+			Commands.Drag(mower.gameObject, new Vector2(-6f, -1.6f));
+			Assert.False(plant.GetComponent<SpriteRenderer>().enabled);
+			Commands.Drag(mower.gameObject, new Vector2(-3f, -1.6f));
+			Engine.Run(1);
+			Assert.True(plant != null);
+			Assert.Null(plant.transform.Find("Leafs(Clone)"));
+			Water(can, plant.transform.position);
+			Assert.True(plant.GetComponent<SpriteRenderer>().enabled);
+		}
+
+		[Fact]
 		public void MowerFollowsTheDragAndCutsThePlantsAndSeedsItPasses()
 		{
 			StartGarden();
@@ -183,7 +201,7 @@ namespace Game.Tests
 			Assert.True(Count("outside_lawnmower_delete") >= 3);
 			Engine.Run(1);
 			Assert.True(seed == null);
-			Assert.Throws<System.ArgumentException>(() => Commands.Find("Garden/Lawn/Plant1"));
+			Assert.False(Commands.Find("Garden/Lawn/Plant1").GetComponent<SpriteRenderer>().enabled);
 			Assert.All(mower.FillElements, f => Assert.False(f.activeSelf));
 		}
 
