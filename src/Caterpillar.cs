@@ -228,8 +228,8 @@ public class Caterpillar : Element
     private void FinishSound()
     {
         GetComponent<PlayAudio>().OnFinishCallBack -= FinishSound;
-        GetComponent<AudioSource>().loop = true;
         GetComponent<PlayAudio>().PlayClip(AudioFly);
+        GetComponent<AudioSource>().loop = true;
     }
 
     public void FinishFlying()
@@ -237,6 +237,8 @@ public class Caterpillar : Element
         // Puts the butterfly back in the place stored before it flew, and sets the feeding count
         // back to zero, so the cycle can start again.
         Buttlerfly.transform.position = butterFlyPosition;
+        GetComponent<PlayAudio>().OnFinishCallBack -= FinishSound;
+        GetComponent<PlayAudio>().AudioStop();
         CaterpillarObject.SetActive(true);
         isFat = false;
 

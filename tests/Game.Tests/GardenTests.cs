@@ -363,7 +363,11 @@ namespace Game.Tests
 			Assert.False(caterpillar.CaterpillarObject.activeSelf);
 			Assert.True(caterpillar.Buttlerfly.activeSelf);
 			Assert.Contains("caterpillar_metamorphose", AudioSource.Played);
-			Engine.Run(3);
+			var sound = caterpillar.GetComponent<AudioSource>();
+			Engine.Run(2);
+			Assert.True(sound.isPlaying && sound.loop && sound.clip.name == "butterfly_fly");
+			Engine.Run(1);
+			Assert.False(sound.isPlaying);
 			Assert.True(caterpillar.CaterpillarObject.activeSelf);
 			Assert.False(caterpillar.IsFat);
 			Assert.False(caterpillar.Buttlerfly.activeSelf);
