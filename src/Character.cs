@@ -104,12 +104,14 @@ public class Character : PlaceableElement {
 	private bool onPath;
 
 	/// <summary>
-	/// Only one running effect is tracked; a second call before the timer ends replaces the
-	/// reference, and the earlier effect is never destroyed.
+	/// Only one running effect is tracked; a second call before the timer ends destroys the
+	/// earlier effect and starts the timer again.
 	/// </summary>
 	public void SetEatEffect(string Effect , string Position) {           
 		EatEffect eF = EatEffects.Find(x => x.Name == Effect);
 		if (eF!=null) {
+			CancelInvoke("DestroyEatEffect");
+			DestroyEatEffect();
 			runningEffect = Instantiate(eF.Effect, GetOffset(Position), Quaternion.identity);
 			runningEffect.transform.SetParent(transform);
 			runningEffect.transform.localScale = Vector3.one;
@@ -479,8 +481,8 @@ public class Character : PlaceableElement {
 		if (Smile != null)
 		{
 			Smile.Smiling = true;
-			// Each call schedules its own stop; an earlier pending stop can end a later smile
-			// early.
+			// A later smile replaces the pending stop of an earlier one.
+			CancelInvoke("StopSmiling");
 			Invoke("StopSmiling" , time);
 		}
 	}

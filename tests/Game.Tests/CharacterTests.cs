@@ -167,6 +167,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void C4_EatingAgainWithinTheEffectTimeReplacesTheCrumbs()
+		{
+			var freddy = Kitchen();
+			Model.Play("Eat", 0, 0f);
+			Engine.Run(0.5f);
+			Model.Play("Eat", 0, 0f);
+			Engine.Step();
+			Assert.Equal(1, Below(freddy, "EatCrumbs(Clone)"));
+			Engine.Run(0.7f);
+			Assert.Equal(1, Below(freddy, "EatCrumbs(Clone)"));
+			Engine.Run(0.5f);
+			Assert.Equal(0, Below(freddy, "EatCrumbs(Clone)"));
+		}
+
+		[Fact]
 		public void C5_StatesPlayTheCharactersSoundsAndALoopEndsWithItsState()
 		{
 			Garden();
@@ -203,6 +218,21 @@ namespace Game.Tests
 			var stars = Object.FindObjectsOfType<ParticleSystem>().Where(p => p.name.StartsWith("ParticleStars")).ToList();
 			Assert.Single(stars);
 			Assert.Equal(freddy.transform.position, stars[0].transform.position);
+			Engine.Run(1.5f);
+			Assert.Equal(0f, Model.GetFloat("MouthPosition"));
+		}
+
+		[Fact]
+		public void C6_ASmileIsNotEndedByTheStopOfAnEarlierOne()
+		{
+			var freddy = Garden();
+			Engine.Run(2.5f);
+			freddy.Level.ConfirmationEffect();
+			Engine.Run(1f);
+			Hold(freddy.transform.position, new Vector2(0f, 2f));
+			Engine.Run(1f);
+			Assert.Equal(1f, Model.GetFloat("MouthPosition"));
+			Release(new Vector2(0f, 2f));
 			Engine.Run(1.5f);
 			Assert.Equal(0f, Model.GetFloat("MouthPosition"));
 		}
