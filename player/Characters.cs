@@ -74,7 +74,8 @@ namespace Player
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatL", OffsetPosition = new Vector3(-0.3f, 0.5f, 0f) });
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatC", OffsetPosition = new Vector3(0f, 0.5f, 0f) });
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatR", OffsetPosition = new Vector3(0.3f, 0.5f, 0f) });
-			character.foodTutorialType = TutorialConfig.TutorialType.Assets;
+			character.foodTutorialType = TutorialConfig.TutorialType.Freddy_Kitchen_Food;
+			character.drinkTutorialType = TutorialConfig.TutorialType.Freddy_Kitchen_Drink;
 			character.itemConfigForFood = Essen;
 			character.itemConfigForDrink = Trinken;
 			character.EatEffects.Add(new Character.EatEffect { Name = "Crumbs", Effect = eatCrumbs, time = 1f });
@@ -302,13 +303,17 @@ namespace Player
 				AddToBar(level, pyjamaItem);
 		}
 
-		/// <summary>The kitchen's tutorial: the bubble over the character asks for food and shows the food the bar slot shows.</summary>
+		/// <summary>The kitchen's tutorial: the bubble over the character asks for food, then for a drink, and shows the food or the drink
+		/// the bar slot shows (steps of their own: Assets is used up when the bar opens).</summary>
 		static void FoodTutorial(Level level)
 		{
 			var manager = level.gameObject.AddComponent<TutorialManager>();
-			var step = new TutorialManager.CharacterTutorialElement { Type = TutorialConfig.TutorialType.Assets };
+			var step = new TutorialManager.CharacterTutorialElement { Type = TutorialConfig.TutorialType.Freddy_Kitchen_Food };
 			foreach (var food in new[] { "Apple", "Peperoni", "Fisch" }) step.Sprites.Add(Sprite.Placeholder("hint_" + food));
 			manager.CharacterTutorialElements.Add(step);
+			var drinkStep = new TutorialManager.CharacterTutorialElement { Type = TutorialConfig.TutorialType.Freddy_Kitchen_Drink };
+			foreach (var drink in new[] { "Milch", "Saft" }) drinkStep.Sprites.Add(Sprite.Placeholder("hint_" + drink));
+			manager.CharacterTutorialElements.Add(drinkStep);
 		}
 
 		/// <summary>"Lukas", the high striker: drop the character on it, tap to hit; the strong hit rings the bell, after a hit the character claps.</summary>

@@ -80,8 +80,8 @@ public class Level : MonoBehaviour {
 
 		StartLevel?.Invoke();
 
-		if (GetComponent<TutorialManager>() != null)
-			Singleton<GameManager>.Instance.ActiveCharacter.Tutorial.Set(GetComponent<TutorialManager>().CharacterTutorialElements, GetComponent<TutorialManager>());
+		var tutorial = GetComponent<TutorialManager>();
+		Singleton<GameManager>.Instance.ActiveCharacter.Tutorial.Set(tutorial != null ? tutorial.CharacterTutorialElements : null, tutorial);
 	}
 
 	/// <summary>

@@ -9,6 +9,8 @@ public class TutorialConfig
         Nothing,
         Assets,
         Citty_Mouse_Lounge_Food,
-        Freddy_Caterpillar_Lounge
+        Freddy_Caterpillar_Lounge,
+        Freddy_Kitchen_Food,
+        Freddy_Kitchen_Drink
     }
 }

@@ -323,7 +323,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void C10_TheBubbleShowsTheBarsFoodAndGoesWhenTheCharacterIsFed()
+		public void C10_TheBubbleShowsTheBarsFoodAndThenItsDrinkWhenTheCharacterIsFed()
 		{
 			var freddy = Kitchen();
 			var bubble = freddy.Tutorial;
@@ -333,9 +333,28 @@ namespace Game.Tests
 			Commands.Execute("tap EssenIcon(Clone)");
 			Assert.Equal("hint_Peperoni", bubble.Icon.sprite.name);
 			OpenBar();
+			Assert.True(bubble.Bubble.activeInHierarchy);
+			Commands.Execute("tap EssenIcon(Clone)");
+			Assert.Equal("hint_Fisch", bubble.Icon.sprite.name);
 			Commands.Execute("drag Essen -2 -1");
+			Assert.Equal(1, PlayerPrefs.GetInt("Tutorial_Freddy_Kitchen_Food"));
+			Assert.True(bubble.Bubble.activeInHierarchy);
+			Assert.Equal("hint_Saft", bubble.Icon.sprite.name);
+			Commands.Execute("tap TrinkenIcon(Clone)");
+			Assert.Equal("hint_Milch", bubble.Icon.sprite.name);
+		}
+
+		[Fact]
+		public void C10_TheKitchensBubbleDoesNotFollowTheCharacterToAnotherFloor()
+		{
+			var bubble = Kitchen().Tutorial;
+			Assert.True(bubble.Bubble.activeInHierarchy);
+			Commands.Execute("tap Kitchen/ButtonUp");
+			Engine.Run(2);
 			Assert.False(bubble.Bubble.activeInHierarchy);
-			Assert.Equal(1, PlayerPrefs.GetInt("Tutorial_Assets"));
+			Commands.Execute("tap LivingRoom/ButtonDown");
+			Engine.Run(2);
+			Assert.True(bubble.Bubble.activeInHierarchy);
 		}
 
 		[Fact]
