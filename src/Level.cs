@@ -80,8 +80,10 @@ public class Level : MonoBehaviour {
 
 		StartLevel?.Invoke();
 
-		var tutorial = GetComponent<TutorialManager>();
-		Singleton<GameManager>.Instance.ActiveCharacter.Tutorial.Set(tutorial != null ? tutorial.CharacterTutorialElements : null, tutorial);
+		if (GetComponent<TutorialManager>() != null)
+			Singleton<GameManager>.Instance.ActiveCharacter.Tutorial.Set(GetComponent<TutorialManager>().CharacterTutorialElements, GetComponent<TutorialManager>());
+		else
+			Singleton<GameManager>.Instance.ActiveCharacter.Tutorial.Set(null, null);
 	}
 
 	/// <summary>
