@@ -103,18 +103,31 @@ namespace Player
 			idle.AddTransition("Any", "Spin", trigger: "PlayRandom", intName: "Random", intValue: 1);
 			idle.AddTransition("Any", "Idle", trigger: "Reset");
 			Murmel = IconItem("Murmel", marble, marbleIcon, SaveData.DataType.NONE_FAILURE, 3);
-			// the run of one marble through the machine: its clip ends with AnimationFinish
+			// the run of one marble through the machine, its clip in stretches: at each switch Lock reads the switches into
+			// Point1/Point2 and holds the switch until Unlock; switch 1 turned leads to Path_3, else switch 2 to Path_1 or
+			// Path_2; each path ends on the track (SetRollngOnTracks) and the clip ends with AnimationFinish
 			marblePath = Prefab("Murmelweg", typeof(Animator), typeof(AudioSource), typeof(SetSorting));
 			var path = marblePath.GetComponent<SetSorting>();
 			path.murbleRollAudioSource = marblePath.GetComponent<AudioSource>();
 			path.murbleRollAudioSource.clip = Clip("murmel_rollt", 3f);
+			path.murbleRollAudioSource.playOnAwake = false;
 			path.murbleRollOnTracks = New("Schiene", marblePath.transform, typeof(AudioSource)).GetComponent<AudioSource>();
 			path.murbleRollOnTracks.clip = Clip("murmel_schiene", 3f);
+			path.murbleRollOnTracks.playOnAwake = false;
 			var run = marblePath.GetComponent<Animator>();
 			run.AddState("Wait", loop: true);
-			run.AddState("Run", length: 3f, nextState: "Done", behaviours: new StateMachineBehaviour[] { ClipEventTo.AtFirstFrame("StartMurbleRollSound"), ClipEvent.Of("AnimationFinish") });
+			run.AddState("Run", length: 0.6f, nextState: "Weiche1", behaviours: new StateMachineBehaviour[] { ClipEventTo.AtFirstFrame("StartMurbleRollSound"), ClipEvent.Of("Lock", 1) });
+			run.AddState("Weiche1", length: 0.3f, behaviours: ClipEvent.Of("Unlock", 1));
+			run.AddState("ZurWeiche2", length: 0.4f, nextState: "Weiche2", behaviours: ClipEvent.Of("Lock", 2));
+			run.AddState("Weiche2", length: 0.3f, behaviours: ClipEvent.Of("Unlock", 2));
+			for (int i = 1; i <= 3; i++) run.AddState("Path_" + i, length: 0.6f, nextState: "Schiene", behaviours: ClipEvent.Of("SetRollngOnTracks", 1));
+			run.AddState("Schiene", length: 0.8f, nextState: "Done", behaviours: new StateMachineBehaviour[] { ClipEvent.Of("SetRollngOnTracks", 0), ClipEvent.Of("AnimationFinish") });
 			run.AddState("Done", loop: true);
 			run.AddTransition("Wait", "Run", trigger: "Start");
+			run.AddTransition("Weiche1", "Path_3", boolName: "Point1", onExitTime: true);
+			run.AddTransition("Weiche1", "ZurWeiche2", boolName: "Point1", boolValue: false, onExitTime: true);
+			run.AddTransition("Weiche2", "Path_1", boolName: "Point2", onExitTime: true);
+			run.AddTransition("Weiche2", "Path_2", boolName: "Point2", boolValue: false, onExitTime: true);
 
 			// bath additive: a consumable that drops into the tub and tints the water
 			var badezusatz = Consumable("Badezusatz", true);

@@ -400,9 +400,22 @@ namespace Game.Tests
 			Assert.Equal(sprite, marble.LeftSprite.sprite);
 			Assert.NotEqual(sprite, slot.MyContext.ActiveSprite);
 			Assert.Contains("murmel_rollt", AudioSource.Played);
+			Engine.Run(0.3f);
+			Commands.Execute("tap Weiche1");   // the marble is at the switch: it holds
+			Assert.True(machine.w1);
+			Engine.Run(0.4f);
+			Assert.Equal("Path_3", Commands.Find("Murmelweg(Clone)").GetComponent<Animator>().CurrentStateName());
+			Assert.DoesNotContain("murmel_schiene", AudioSource.Played);
 			Engine.Run(3);
 			Assert.True(marble == null);
+			Assert.Contains("murmel_schiene", AudioSource.Played);
 			Assert.Equal(0, Commands.Find("Murmel").GetComponent<ItemUI>().NumberOfItems);
+
+			Commands.Execute("tap Weiche1");
+			Assert.False(machine.w1);
+			Commands.Execute("drag Murmel 0 12");
+			Engine.Run(1.9f);
+			Assert.Equal("Path_2", Commands.Find("Murmelweg(Clone)").GetComponent<Animator>().CurrentStateName());
 		}
 
 		[Fact]
