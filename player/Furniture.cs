@@ -356,7 +356,9 @@ namespace Player
 			bed.DreamSequenz = BoolStates(cloud, "dream", "Leer", "Traum");
 			Player(cloud, Clip("dream", 10f)).Loop = true;
 			bed.Dream = BoolStates(NewSprite("Traumbild", cloud.transform, Vector3.zero), "dream", "Leer", "Traum");
+			// the floor's own music: starts with the floor, loops on the music group, stops when the floor is left
 			var music = Player(New("Musik", floor.transform), Clip("bedroom_music", 60f));
+			music.PlayOnLevelStart = music.PlayOnLevelEnd = music.Loop = music.isBackground = true;
 			bed.Set("_useSleepMusic", true).Set("_musicSleep", Clip("sleep_music", 60f)).Set("_audioScriptForMusic", music).Set("_levelForSleepMusic", floor);
 			// a tap on the bed wakes the sleeper (the inspector wires the bed's tap to WakeUp); the next tap makes the bed
 			bed.ClickAction.AddPersistentListener(bed, "WakeUp");

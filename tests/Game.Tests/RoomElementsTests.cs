@@ -118,6 +118,16 @@ namespace Game.Tests
 
 			Commands.Execute("tap Bett");
 			Assert.Equal("Bett_gemacht", Sprite("Bettdecke"));
+
+			Commands.Execute("drag Freddy -3 35");   // asleep, the floor is left: the sleep music stops, the floor's comes back
+			var music = Find("Bedroom/Musik").GetComponent<AudioSource>();
+			Commands.Execute("tap Bedroom/ButtonDown");
+			Engine.Run(2);
+			Assert.False(music.isPlaying);
+			Commands.Execute("tap LivingRoom/ButtonUp");
+			Engine.Run(2);
+			Assert.True(music.isPlaying);
+			Assert.Equal("bedroom_music", music.clip.name);
 		}
 
 		[Fact]

@@ -227,6 +227,28 @@ namespace Game.Tests
 			finally { SoundHelper.SoundEnabled = true; }
 		}
 
+		[Fact]
+		public void H3_TheBedroomMusicStartsWithItsFloorLoopsAsMusicAndStopsWhenTheFloorIsLeft()
+		{
+			Program.Start();
+			Commands.Execute("tap ButtonPlay");
+			Engine.Run(3);
+			Commands.Execute("tap HouseDoor");
+			Engine.Run(3);
+			for (int i = 0; i < 3; i++)
+			{
+				Assert.DoesNotContain("bedroom_music", AudioSource.Played);
+				Commands.Execute("tap " + House.Instance.ActiveLevel.name + "/ButtonUp");
+				Engine.Run(2);
+			}
+			var music = Commands.Find("Bedroom/Musik").GetComponent<AudioSource>();
+			Assert.True(music.isPlaying);
+			Assert.True(music.loop);
+			Assert.Equal("Music", music.outputAudioMixerGroup.name);
+			Commands.Execute("tap Bedroom/ButtonDown");
+			Assert.False(music.isPlaying);
+		}
+
 		// ---- H4 ambient loop
 
 		[Fact]
