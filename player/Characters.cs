@@ -333,6 +333,7 @@ namespace Player
 			lukas.Set("overrideCharacterScale", 1.5f);
 
 			var bell = NewSprite("Glocke", go.transform, new Vector3(0f, 2f, 0f), typeof(Animator));
+			bell.GetComponent<SpriteRenderer>().sortingLayerName = "Placeable";
 			var bellAnimator = bell.GetComponent<Animator>();
 			bellAnimator.AddState("Still", loop: true);
 			bellAnimator.AddState("Ring", length: 1f, nextState: "Still");

@@ -103,7 +103,8 @@ namespace Player
 
 		static GameObject SeedPrefab(string name, Seed.SeedType type, SaveData.DataType saveType)
 		{
-			var go = Placeable(name, name + "_0", typeof(BoxCollider2D), typeof(Animator), typeof(Seed), typeof(SaveableItemSeed));
+			var go = Placeable(name, name + "_0", typeof(BoxCollider2D), typeof(Animator), typeof(SortingComponent), typeof(PivotPoint), typeof(Seed), typeof(SaveableItemSeed));
+			go.GetComponent<PivotPoint>().Point.X = 0.5f;
 			var blossom = NewSprite("Blossom", go.transform, new Vector3(0f, 0.5f, 0f));
 			blossom.SetActive(false);
 			var seed = go.GetComponent<Seed>();
@@ -128,7 +129,8 @@ namespace Player
 
 		static GameObject SandHillPrefab()
 		{
-			var go = Placeable("SandHill", "sandhill_a_0", typeof(BoxCollider2D), typeof(Animator), typeof(SandHill), typeof(SaveableItemSandHill));
+			var go = Placeable("SandHill", "sandhill_a_0", typeof(BoxCollider2D), typeof(Animator), typeof(SortingComponent), typeof(PivotPoint), typeof(SandHill), typeof(SaveableItemSandHill));
+			go.GetComponent<PivotPoint>().Point.X = 0.5f;
 			var hill = go.GetComponent<SandHill>();
 			hill.animator = Anim(go, "Idle");
 			hill.animator.AddState("Throw", 0, 0.3f, false, "Idle");
@@ -268,7 +270,8 @@ namespace Player
 
 		static GameObject PlantObject(string name, Transform parent, Vector3 localPosition, Sprite sprite, bool preset)
 		{
-			var go = New(name, parent, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Animator), typeof(Plant), typeof(SaveableItemPlant));
+			var go = New(name, parent, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Animator), typeof(SortingComponent), typeof(Plant), typeof(SaveableItemPlant));
+			go.GetComponent<SortingComponent>().Set("sortingLayerName", "Placeable");
 			go.transform.localPosition = localPosition;
 			go.GetComponent<SpriteRenderer>().sprite = sprite;
 			go.GetComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);

@@ -23,7 +23,7 @@ namespace Player
 			slotPrefab.GetComponent<RectTransform>().sizeDelta = new Vector2(SlotSize, SlotSize);
 
 			// food: the slot cycles through the kinds of food, each with its taste
-			var food = Prefab("Essen", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Food), typeof(SaveableItemFood));
+			var food = Prefab("Essen", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(SortingComponent), typeof(Food), typeof(SaveableItemFood));
 			food.GetComponent<SpriteRenderer>().sprite = Sprite.Placeholder("Apple");
 			var foodIcon = Icon("EssenIcon", typeof(FoodUI));
 			var foodUi = foodIcon.GetComponent<FoodUI>();

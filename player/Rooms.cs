@@ -21,7 +21,7 @@ namespace Player
 		static void RegisterRoomAssets()
 		{
 			giftPrefab = NewSprite("Gift", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(SortingComponent), typeof(Gift));
-			var stamp = NewSprite("Stempel", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(PLaceableItem), typeof(SaveableItem));
+			var stamp = NewSprite("Stempel", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(SortingComponent), typeof(PLaceableItem), typeof(SaveableItem));
 			stamp.GetComponent<SaveableItem>().SetEnumType(SaveData.DataType.Stamp);
 			var icon = New("StempelIcon", assets.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(StampUI));
 			icon.GetComponent<RectTransform>().sizeDelta = new Vector2(200f, 200f);

@@ -227,7 +227,8 @@ namespace Game.Tests
 			StartGarden();
 			var mower = FromBar<MowingMachine>("Mower", -8.3f);
 			var can = FromBar<WateringCan>("WateringCan", -7.2f);
-			var crops = new[] { -1.5f, -0.5f, 0.7f }.Select(x => RipeSeed("CropSeedIcon(Clone)", can, x)).ToList();
+			// far enough apart that the can, let go beside a crop, is not under the crop before (drawn over it)
+			var crops = new[] { -1.5f, -0.3f, 0.7f }.Select(x => RipeSeed("CropSeedIcon(Clone)", can, x)).ToList();
 			Assert.All(mower.FillElements, f => Assert.False(f.activeSelf));
 			Commands.Drag(mower.gameObject, new Vector2(-2.3f, mower.transform.position.y));
 			Assert.Equal(1, mower.FillElements.Count(f => f.activeSelf));

@@ -424,7 +424,39 @@ namespace Game.Tests
 			Assert.Single(active.GetComponent<SortingComponentManager>().SortingComponents);
 		}
 
+		/// <summary>Starts the game in the garden and drops a flower seed from the bar just below Freddy.</summary>
+		static GameObject SeedBelowFreddy()
+		{
+			Program.Start();
+			Commands.Execute("tap ButtonPlay");
+			Engine.Run(3);
+			Commands.Execute("tap ContentBarButton");
+			Engine.Run(1);
+			Commands.Execute("drag FlowerSeed -2 -2.8");
+			Engine.Run(1);
+			return Commands.Find("Flower(Clone)");
+		}
+
+		[Fact]
+		public void I2_ASeedBelowFreddyIsDrawnInFrontOfHimTheLawnBehindAndThePlantsSaveTheirLevel()
+		{
+			var seed = SeedBelowFreddy();
+			int freddy = Commands.Find("Garden/Freddy").GetComponent<SpriteRenderer>().sortingOrder;
+			Assert.True(seed.GetComponent<SpriteRenderer>().sortingOrder > freddy);
+			Assert.InRange(Commands.Find("Plant2").GetComponent<SpriteRenderer>().sortingOrder, 100, freddy - 1);
+			Assert.Equal("Placeable", Commands.Find("Lukas/Glocke").GetComponent<SpriteRenderer>().sortingLayerName);
+			Assert.DoesNotContain("no sorting component", Logged(() => Commands.Execute("tap HouseDoor")));
+		}
+
 		// ---- I3 pivot point
+
+		[Fact]
+		public void I3_APlacedSeedsPivotLiesAtTheFootOfItsSprite()
+		{
+			var seed = SeedBelowFreddy();
+			var bounds = seed.GetComponent<SpriteRenderer>().bounds;
+			Assert.Equal(new Vector2(bounds.center.x, bounds.min.y), seed.GetComponent<PivotPoint>().Position);
+		}
 
 		[Fact]
 		public void PivotPointLiesOnTheSpritesAndMovesTheObjectWhenSet()
