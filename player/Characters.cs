@@ -74,6 +74,10 @@ namespace Player
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatL", OffsetPosition = new Vector3(-0.3f, 0.5f, 0f) });
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatC", OffsetPosition = new Vector3(0f, 0.5f, 0f) });
 			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "EatR", OffsetPosition = new Vector3(0.3f, 0.5f, 0f) });
+			// the cup at the mouth, on the side the model faces (Drink.Effect)
+			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "DrinkL", OffsetPosition = new Vector3(-0.35f, 0.45f, 0f) });
+			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "DrinkCenter", OffsetPosition = new Vector3(0f, 0.45f, 0f) });
+			character.OffsetPoints.Add(new Character.OffsetPositionPoints { Name = "DrinkR", OffsetPosition = new Vector3(0.35f, 0.45f, 0f) });
 			character.foodTutorialType = TutorialConfig.TutorialType.Assets;
 			character.itemConfigForFood = Essen;
 			character.itemConfigForDrink = Trinken;
@@ -91,6 +95,9 @@ namespace Player
 			renderer.RenderCamera = model.RenderCamera;
 			renderer.SpritePrefab = character;
 			character.CharacterModel = model;
+			// in the pool a model waits inactive until the pool hands its character out (GetCharacterSprite); Freddy's runs from the
+			// start, as the garden greets him (Smile) in the frame it hands him out
+			renderer.gameObject.SetActive(name == Character.CharacterNames.Freddy);
 			return character;
 		}
 
@@ -157,7 +164,7 @@ namespace Player
 			return b;
 		}
 
-		/// <summary>The character animator: base states (idle variants, walk, grab, react, eat, clap, wink, high striker, item effects) and the layers Legs, Mouth and Hairstyle.</summary>
+		/// <summary>The character animator: base states (idle variants, walk, grab, react, eat, drink, clap, wink, seats and sleep, high striker, item effects) and the layers Legs, Mouth and Hairstyle.</summary>
 		static void DescribeCharacterAnimator(Animator a)
 		{
 			a.AddState("Idle", loop: true, behaviours: Behaviour<RandomIdle>(r =>
@@ -196,6 +203,12 @@ namespace Player
 			a.AddState("WakeUp", length: 1f, nextState: "Idle", behaviours: Behaviour<CharacterStateSound>(s => s.stateType = CharacterStateSound.StateAudioType.wakeup));
 			a.AddState("cuddle", length: 1.5f, nextState: "Idle", behaviours: Behaviour<CharacterStateSound>(s => { s.stateType = CharacterStateSound.StateAudioType.happy; s.loop = true; }));
 			a.AddState("Jump", length: 2f, nextState: "Idle", behaviours: Behaviour<ResetCondition>(r => r.BoolName = "Jump"));
+			a.AddState("Drink", length: 1.5f, nextState: "Idle", behaviours: Behaviour<CharacterStateSound>(s => s.stateType = CharacterStateSound.StateAudioType.sip));
+			// seated, bathing, sleeping and cycling the character keeps still (no idle variants that walk it off its seat)
+			a.AddState("Sit", loop: true);
+			a.AddState("SitBath", loop: true);
+			a.AddState("Sleep", loop: true);
+			a.AddState("Cicling", loop: true);
 			a.AddState("LukasIdle", loop: true);
 			a.AddState("LukasBeat", length: 0.6f, nextState: "LukasIdle");
 			// shaking the water off after the bath: the bathtub listens for trigger id 61 to show the splash
@@ -209,6 +222,7 @@ namespace Player
 			a.AddTransition("Any", "cuddle", trigger: "cuddle");
 			a.AddTransition("Any", "LukasBeat", trigger: "LukasBeat");
 			a.AddTransition("Any", "Shake", trigger: "Shake");
+			a.AddTransition("Any", "Drink", trigger: "Drink");
 			a.AddTransition("Idle", "Grimaces", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 0);
 			a.AddTransition("Idle", "Beetle", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 1);
 			a.AddTransition("Idle", "Wink", trigger: "RandomIdle", intName: "RandomIdleAnimation", intValue: 2);
@@ -219,6 +233,15 @@ namespace Player
 			a.AddTransition("Idle", "Jump", boolName: "Jump", boolValue: true);
 			a.AddTransition("Idle", "LukasIdle", boolName: "Lukas", boolValue: true);
 			a.AddTransition("LukasIdle", "Idle", boolName: "Lukas", boolValue: false);
+			a.AddTransition("Idle", "Sit", floatName: "Sit", floatValue: 0.5f);
+			a.AddTransition("Sit", "Idle", floatName: "Sit", floatValue: 0.5f, floatGreater: false);
+			a.AddTransition("Idle", "SitBath", floatName: "SitBath", floatValue: 0.5f);
+			a.AddTransition("SitBath", "Idle", floatName: "SitBath", floatValue: 0.5f, floatGreater: false);
+			a.AddTransition("Idle", "Sleep", boolName: "Sleep", boolValue: true);
+			// waking up (Sleep cleared) goes through WakeUp and its sound
+			a.AddTransition("Sleep", "WakeUp", boolName: "Sleep", boolValue: false);
+			a.AddTransition("Idle", "Cicling", boolName: "Cicling", boolValue: true);
+			a.AddTransition("Cicling", "Idle", boolName: "Cicling", boolValue: false);
 			a.AddLayer("Legs", 0f);
 			a.AddState("Sit", 1, loop: true);
 			a.AddLayer("Mouth", 1f);

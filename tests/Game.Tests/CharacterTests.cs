@@ -75,6 +75,11 @@ namespace Game.Tests
 			Assert.Equal((int)(1024 * 0.6f) / 2, model.Rt.width);
 			Assert.Equal(512, model.Rt.height);
 			Assert.Equal(freddy.transform.localScale.y * 0.6f, freddy.transform.localScale.x, 3);
+			Assert.Empty(Engine.Errors);   // his greeting smiled: his model ran before the garden handed it out
+			// the other models wait inactive in the pool
+			Assert.False(GameManager.Instance.Pool.Citty.gameObject.activeInHierarchy);
+			Assert.False(GameManager.Instance.Pool.Bonnie.gameObject.activeInHierarchy);
+			Assert.False(GameManager.Instance.Pool.Doody.gameObject.activeInHierarchy);
 			// the pool hands out each character and shows or hides its model
 			var doody = GameManager.Instance.Pool.GetCharacterSprite(Character.CharacterNames.Doody, false);
 			Assert.Equal("Doody", doody.name);
@@ -179,6 +184,22 @@ namespace Game.Tests
 			Assert.Equal(1, Below(freddy, "EatCrumbs(Clone)"));
 			Engine.Run(0.5f);
 			Assert.Equal(0, Below(freddy, "EatCrumbs(Clone)"));
+		}
+
+		[Fact]
+		public void C4_ADrinkDroppedOnTheCharacterIsSippedAtHisMouth()
+		{
+			var freddy = Kitchen();
+			OpenBar();
+			AudioSource.Played.Clear();
+			Commands.Execute("drag Trinken -2 -1");
+			Engine.Step();
+			Assert.Equal("Drink", State());
+			Assert.False(Model.GetBool("Drink"));
+			Assert.Contains("Freddy_sip", AudioSource.Played);
+			Assert.Equal((Vector2)freddy.transform.position + new Vector2(0f, 0.45f), (Vector2)Object.FindObjectOfType<Drink>().transform.position);
+			Engine.Run(1.6f);
+			Assert.Equal("Idle", State());
 		}
 
 		[Fact]
@@ -299,6 +320,7 @@ namespace Game.Tests
 			Engine.Run(0.6f);
 			Assert.Equal(1f, Model.GetFloat("Sit"));
 			Assert.Equal(1f, Model.GetLayerWeight(legs));
+			Assert.Equal("Sit", State());
 			model.Sitting(false);
 			Engine.Run(0.6f);
 			Assert.Equal(0f, Model.GetFloat("Sit"));
@@ -306,6 +328,7 @@ namespace Game.Tests
 			model.SittingBathtube(true);
 			Engine.Run(0.6f);
 			Assert.Equal(1f, Model.GetFloat("SitBath"));
+			Assert.Equal("SitBath", State());
 			model.SetRotation(new Vector3(0f, 78f, 0f));
 			Assert.Equal(78f, model.transform.localEulerAngles.y, 1);
 			model.WakeUp();

@@ -267,7 +267,7 @@ namespace Game.Tests
 			Engine.Run(0.3f);
 			var cup = Placed("Saft(Clone)");
 			Assert.StartsWith("state=drink", cup.GetComponent<Animator>().Describe());
-			Assert.Equal((Vector2)Freddy.GetOffset("DrinkR"), (Vector2)cup.transform.position);
+			Assert.Equal((Vector2)Freddy.GetOffset("DrinkCenter"), (Vector2)cup.transform.position);   // Freddy faces the front
 
 			Engine.Run(2);
 			Assert.Throws<System.ArgumentException>(() => Commands.Find("Saft(Clone)"));

@@ -45,6 +45,7 @@ namespace Game.Tests
 			Engine.Run(0.5f);
 			Assert.Equal("Anker", Freddy.transform.parent.name);
 			Assert.Equal(1f, Model.GetFloat("SitBath"));
+			Assert.Equal("SitBath", Model.CurrentStateName());
 			Assert.Contains(AudioSource.Played, c => c.StartsWith("splash_"));
 			Assert.True(Find("FreddyModel/Schaum1").activeInHierarchy);   // foamed up
 
@@ -101,14 +102,19 @@ namespace Game.Tests
 			Commands.Execute("drag Freddy -3 35");
 			Assert.Equal("Schlafplatz", Freddy.transform.parent.name);
 			Assert.True(Model.GetBool("Sleep"));
+			Engine.Step();
+			Assert.Equal("Sleep", Model.CurrentStateName());
 			Assert.False(Anim("Himmel").GetBool("Day"));
 			Assert.Equal("sleep_music", Find("Bedroom/Musik").GetComponent<AudioSource>().clip.name);
 			Engine.Run(3.1f);
 			Assert.Equal("Traum", State("Traumwolke"));
 			Assert.Equal("Traum", State("Traumbild"));
 
+			AudioSource.Played.Clear();
 			Commands.Execute("tap Bett");
 			Engine.Run(0.5f);
+			Assert.Equal("WakeUp", Model.CurrentStateName());
+			Assert.Contains("Freddy_wakeup", AudioSource.Played);
 			Assert.Equal("Bett_zerwuehlt", Sprite("Bettdecke"));
 			Assert.Equal(bedroom.transform, Freddy.transform.parent);
 			Assert.False(Model.GetBool("Sleep"));
@@ -127,6 +133,8 @@ namespace Game.Tests
 			Commands.Execute("drag Freddy 3 35");
 			Assert.Equal("Sattel", Freddy.transform.parent.name);
 			Assert.True(Model.GetBool("Cicling"));
+			Engine.Step();
+			Assert.Equal("Cicling", Model.CurrentStateName());
 			Assert.Equal("Faehrt", State("Rahmen"));
 			for (int i = 0; i < 3; i++) Commands.Execute("tap Pedale");
 			Assert.True(Anim("Rahmen").GetFloat("Speed") > 1.3f);
@@ -388,10 +396,15 @@ namespace Game.Tests
 			Assert.Equal(2.28f, Freddy.OverrideScaling);
 			Engine.Run(0.5f);
 			Assert.Equal(1f, Model.GetFloat("Sit"));
+			Engine.Run(60f);   // no idle walks him off the seat
+			Assert.Equal("Sit", Model.CurrentStateName());
+			Assert.Equal("Sitz", Freddy.transform.parent.name);
+			Assert.Equal(Vector3.zero, Freddy.transform.localPosition);
 			Commands.Execute("drag Freddy -2 10");
 			Engine.Run(0.5f);
 			Assert.Equal(room.transform, Freddy.transform.parent);
 			Assert.Equal(0f, Model.GetFloat("Sit"));
+			Assert.Equal("Idle", Model.CurrentStateName());
 		}
 
 		[Fact]
