@@ -45,4 +45,40 @@ namespace Player
 			if (Deactivate) animator.gameObject.SetActive(false);
 		}
 	}
+
+	/// <summary>Stands in for a clip that moves its object from one local position to another over the clip's length.</summary>
+	public class ClipMove : StateMachineBehaviour
+	{
+		public Vector3 From, To;
+
+		public static ClipMove Of(Vector3 from, Vector3 to)
+		{
+			var m = CreateInstance<ClipMove>();
+			m.From = from;
+			m.To = to;
+			return m;
+		}
+
+		public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { animator.transform.localPosition = From; }
+		public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { animator.transform.localPosition = Vector3.Lerp(From, To, stateInfo.normalizedTime); }
+		public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { animator.transform.localPosition = To; }
+	}
+
+	/// <summary>Stands in for a clip that animates a child's active flag: shown from the clip's first frame, or hidden at its end.</summary>
+	public class ClipShowChild : StateMachineBehaviour
+	{
+		public string Child;
+		public bool Show;
+
+		public static ClipShowChild Of(string child, bool show)
+		{
+			var c = CreateInstance<ClipShowChild>();
+			c.Child = child;
+			c.Show = show;
+			return c;
+		}
+
+		public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { if (Show) animator.transform.Find(Child).gameObject.SetActive(true); }
+		public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { if (!Show) animator.transform.Find(Child).gameObject.SetActive(false); }
+	}
 }

@@ -59,7 +59,6 @@ namespace Player
 			var go = NewSprite(name.ToString(), pool, localPosition, typeof(BoxCollider2D), typeof(SortingComponent), typeof(Character), typeof(Seifenschaum));
 			var sprite = go.GetComponent<SpriteRenderer>();
 			sprite.sharedMaterial = new Material(Shader.Find("Character")) { name = name + "Material" };
-			sprite.enabled = false;
 			go.GetComponent<SortingComponent>().Set("sortingLayerName", "Placeable");
 			var character = go.GetComponent<Character>();
 			character.CharacterName = name;

@@ -21,6 +21,9 @@ namespace Player
 		static void RegisterRoomAssets()
 		{
 			giftPrefab = NewSprite("Gift", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(SortingComponent), typeof(Gift));
+			// carried in behind the door like the visitor, until both come to the front at the door (Level.VisitorOnDoor)
+			giftPrefab.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
+			giftPrefab.GetComponent<SortingComponent>().Set("sortingLayerName", "Background");
 			var stamp = NewSprite("Stempel", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(PLaceableItem), typeof(SaveableItem));
 			stamp.GetComponent<SaveableItem>().SetEnumType(SaveData.DataType.Stamp);
 			var icon = New("StempelIcon", assets.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(StampUI));
@@ -115,8 +118,8 @@ namespace Player
 			level.VisitorSpawn = New("VisitorSpawn", go.transform, typeof(Animator), typeof(SortingComponent), typeof(AnimationEvent)).transform;
 			// behind the door: what walks in below the spawn is drawn on the background until it is at the door
 			level.VisitorSpawn.GetComponent<SortingComponent>().SortingLayerName = "Background";
+			level.VisitorSpawn.localPosition = new Vector3(-6f, -1f, 0f);
 			VisitorAnimator(level);
-			level.VisitorSpawn.localPosition = new Vector3(-6f, -2f, 0f);
 			level.VisitorGiftPlace = New("VisitorGiftPlace", go.transform).transform;
 			level.VisitorGiftPlace.localPosition = new Vector3(-4f, -2.5f, 0f);
 			var path = New("MoveablePath", go.transform, typeof(PathCreator), typeof(FindNearestPointOnPath));
@@ -148,8 +151,9 @@ namespace Player
 		}
 
 		/// <summary>
-		/// The visitor's way in, as the clip on VisitorSpawn plays it: "In" walks through the door (the visitor follows the spawn),
-		/// at the door the visitor and gift come to the front and the door closes, then the visitor joins the level and puts the gift down.
+		/// The visitor's way in, as the clip on VisitorSpawn plays it: "In" walks out of the door (the visitor follows the spawn),
+		/// at the door the visitor and gift come to the front and the door closes, then the visitor walks into the room, joins the
+		/// level and puts the gift down; back in "Empty" the spawn is behind the door again.
 		/// </summary>
 		static void VisitorAnimator(Level level)
 		{
@@ -162,9 +166,10 @@ namespace Player
 			events.Events[2].AddPersistentListener(level, "SetUpdateVisitorsPosition", false);
 			events.Events[2].AddPersistentListener(level, "ReparentVisitor");
 			var animator = level.VisitorSpawn.GetComponent<Animator>();
-			animator.AddState("Empty", loop: true);
-			animator.AddState("WalkIn", 0, 1.5f, false, "Enter", Events(new[] { 0 }, new[] { 1 }));
-			animator.AddState("Enter", 0, 1f, false, "Empty", Events(new int[0], new[] { 2 }));
+			Vector3 door = level.VisitorSpawn.localPosition, step = door + Vector3.down, room = step + new Vector3(1.5f, 0f, 0f);
+			animator.AddState("Empty", 0, 1f, true, null, ClipMove.Of(door, door));
+			animator.AddState("WalkIn", 0, 1.5f, false, "Enter", Events(new[] { 0 }, new[] { 1 }), ClipMove.Of(door, step));
+			animator.AddState("Enter", 0, 1f, false, "Empty", Events(new int[0], new[] { 2 }), ClipMove.Of(step, room));
 			animator.AddTransition("Any", "WalkIn", trigger: "In");
 		}
 

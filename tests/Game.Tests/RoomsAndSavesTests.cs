@@ -247,23 +247,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void VisitorComesThroughTheDoorAndPutsItsGiftDown()
+		public void B4_VisitorComesThroughTheDoorAndPutsItsGiftDown()
 		{
 			Play();
 			ToHouse();
 			var kitchen = Levels.ActiveLevel;
 			var citty = Singleton<GameManager>.Instance.GetCharacterFromPool(Character.CharacterNames.Citty);
 			kitchen.SetVisitor(citty);
+			var door = citty.transform.position;
+			Assert.True(citty.Sprite.enabled);
 			Assert.True(kitchen.Door.DoorIsOpen);
 			Assert.True(citty.IsVisitor);
 			Assert.Same(kitchen.VisitorSpawn, citty.transform.parent);
 			Assert.Equal("Background", citty.GetComponent<SortingComponent>().SortingLayerName);
 			var gift = citty.ActiveGifT;
-			Assert.NotNull(gift);
+			Assert.Equal("Background", gift.GetComponent<SpriteRenderer>().sortingLayerName);   // behind the door with the visitor
 			Engine.Run(1.6f);
 			Assert.False(kitchen.Door.DoorIsOpen);
 			Assert.Equal("Placeable", citty.GetComponent<SortingComponent>().SortingLayerName);
-			Engine.Run(2f);
+			Assert.True(citty.transform.position.y < door.y - 0.9f);   // steps out of the door
+			Engine.Run(0.8f);
+			Assert.True(citty.transform.position.x > door.x + 1.2f);   // and walks into the room
+			Engine.Run(1.2f);
 			Assert.Same(kitchen.transform, citty.transform.parent);
 			Assert.Null(citty.ActiveGifT);
 			Assert.Same(gift.GetComponent<Gift>(), kitchen.Gift);
