@@ -247,15 +247,20 @@ namespace Player
 
 		}
 
-		/// <summary>The phone with a call button per character; Citty and Doody are bought in the shop, Freddy and Bonni are free.</summary>
+		/// <summary>
+		/// The phone with a call button per character in the cloud that opening the phone shows; Citty and Doody are bought in the
+		/// shop, Freddy and Bonni are free. The floor's own character is not offered (EnableButton off).
+		/// </summary>
 		static void FurnishPhone(Level floor, Vector3 localPosition)
 		{
 			var phone = Piece("Telefon", floor.transform, localPosition, new Vector2(1.5f, 1f), typeof(Telefon), typeof(Animator)).GetComponent<Telefon>();
+			var cloud = NewSprite("Wolke", phone.transform, new Vector3(0f, 1.2f, 0f));
+			cloud.SetActive(false);
 			var a = phone.GetComponent<Animator>();
 			a.AddState("Zu", loop: true);
-			a.AddState("Oeffnen", 0, 0.5f, false, "Auf", ClipEvent.Of("CloudAnimationIsFinish"));
+			a.AddState("Oeffnen", 0, 0.5f, false, "Auf", ClipShowChild.Of("Wolke", true), ClipEvent.Of("CloudAnimationIsFinish"));
 			a.AddState("Auf", loop: true);
-			a.AddState("Schliessen", 0, 0.5f, false, "Zu", ClipEvent.Of("AnimationStop"), ClipEvent.Of("SetSequenzFinish"), ClipEvent.Of("CloudAnimationIsFinish"));
+			a.AddState("Schliessen", 0, 0.5f, false, "Zu", ClipEvent.Of("AnimationStop"), ClipEvent.Of("SetSequenzFinish"), ClipEvent.Of("CloudAnimationIsFinish"), ClipShowChild.Of("Wolke", false));
 			a.AddTransition("Zu", "Oeffnen", boolName: "tab", boolValue: true);
 			a.AddTransition("Auf", "Schliessen", boolName: "tab", boolValue: false);
 			phone.animator = a;
@@ -266,11 +271,12 @@ namespace Player
 			for (int i = 0; i < names.Length; i++)
 			{
 				var name = names[i];
-				var button = Piece("Anruf" + name, phone.transform, new Vector3(-1.5f + i, 1.2f, 0f), new Vector2(0.8f, 0.8f), typeof(Animator), typeof(TelefonButton)).GetComponent<TelefonButton>();
+				var button = Piece("Anruf" + name, cloud.transform, new Vector3(-1.5f + i, 0f, 0f), new Vector2(0.8f, 0.8f), typeof(Animator), typeof(TelefonButton)).GetComponent<TelefonButton>();
 				TriggerState(button.gameObject, "tab", "Druecken", 0.3f);
 				button.MyName = name;
 				button.MyTelefon = phone;
-				button.EnableButton = true;
+				button.EnableButton = name != floor.MainCharacter;
+				button.gameObject.SetActive(button.EnableButton);
 				button.UnityPurchaseID = name.ToString();
 				button.Set("alwaysFree", name == Character.CharacterNames.Freddy || name == Character.CharacterNames.Bonni);
 				button.PurchaseLockIcon = NewSprite("Schloss", button.transform, new Vector3(0.3f, -0.3f, 0f));

@@ -300,23 +300,26 @@ namespace Game.Tests
 		public void E10_ACalledCharacterComesToVisitAndIsNotHomeWhileSomeoneVisits()
 		{
 			var room = Floor(1);
+			Assert.StartsWith("no active object", Commands.Execute("tap AnrufBonni"));   // the buttons are in the opened phone
 			Commands.Execute("tap Telefon");
 			Engine.Run(0.6f);
 			Assert.Equal("Auf", State("Telefon"));
+			Assert.Throws<System.ArgumentException>(() => Find("AnrufFreddy"));   // Freddy's own phone does not call him
 			Commands.Execute("tap AnrufBonni");
 			Assert.True(Find("Telefon/Anruf_Bonni").activeSelf);
-			Assert.Throws<System.ArgumentException>(() => Find("Telefon/AnrufFreddy"));
+			Assert.Throws<System.ArgumentException>(() => Find("Telefon/Wolke/AnrufCitty"));
 			Assert.Contains("phone_ring", AudioSource.Played);
 			Engine.Run(3.6f);
 			Assert.Equal("Bonni", room.Visitor.name);
 			Assert.Equal("Zu", State("Telefon"));
-			Assert.True(Find("Telefon/AnrufFreddy").activeSelf);
+			Assert.Throws<System.ArgumentException>(() => Find("AnrufBonni"));
 			Assert.Throws<System.ArgumentException>(() => Find("Telefon/Anruf_Bonni"));
 
 			Commands.Execute("tap Telefon");
 			Engine.Run(0.6f);
-			Commands.Execute("tap AnrufFreddy");
-			Assert.True(Find("Telefon/NichtDa_Freddy").activeSelf);
+			Assert.True(Find("Telefon/Wolke/AnrufCitty").activeSelf);
+			Commands.Execute("tap AnrufBonni");
+			Assert.True(Find("Telefon/NichtDa_Bonni").activeSelf);
 			Engine.Run(3.6f);
 			Assert.Equal("Bonni", room.Visitor.name);
 			Assert.Equal("Zu", State("Telefon"));
@@ -326,11 +329,11 @@ namespace Game.Tests
 		public void E10_ALockedCharactersButtonLeadsToTheParentalGateAndCallsNobody()
 		{
 			var room = Floor(1);
-			Assert.True(Find("AnrufCitty/Schloss").activeSelf);
-			Assert.True(Find("AnrufDoody/Schloss").activeSelf);
-			Assert.Throws<System.ArgumentException>(() => Find("AnrufFreddy/Schloss"));
 			Commands.Execute("tap Telefon");
 			Engine.Run(0.6f);
+			Assert.True(Find("AnrufCitty/Schloss").activeSelf);
+			Assert.True(Find("AnrufDoody/Schloss").activeSelf);
+			Assert.Throws<System.ArgumentException>(() => Find("AnrufBonni/Schloss"));
 			Commands.Execute("tap AnrufCitty");
 			Engine.Run(1);
 			Assert.True(Find("ParentAreaCanvas/ParentArea/Lock").activeInHierarchy);
@@ -346,10 +349,10 @@ namespace Game.Tests
 			StoreStandIn.ApproveNextPurchaseForTest();
 			SyteraProductTag.Bundle.Purchase();
 			Engine.Run(0.2f);
-			Assert.Throws<System.ArgumentException>(() => Find("AnrufCitty/Schloss"));
-			Assert.Throws<System.ArgumentException>(() => Find("AnrufDoody/Schloss"));
 			Commands.Execute("tap Telefon");
 			Engine.Run(0.6f);
+			Assert.Throws<System.ArgumentException>(() => Find("AnrufCitty/Schloss"));
+			Assert.Throws<System.ArgumentException>(() => Find("AnrufDoody/Schloss"));
 			Commands.Execute("tap AnrufDoody");
 			Assert.True(Find("Telefon/Anruf_Doody").activeSelf);
 		}
