@@ -56,7 +56,6 @@ namespace Player
 			var inGameCanvas = Canvas("InGameCanvas", 0, RenderMode.ScreenSpaceCamera);
 			var startCanvas = Canvas("StartMenuCanvas", 10, RenderMode.ScreenSpaceOverlay);
 			var ui = New("UIManager", null, typeof(UIManager)).GetComponent<UIManager>();
-			ui.StartMenuCanvas = startCanvas;
 			ui.InGameCanvas = inGameCanvas;
 			ui.InGameUI = BuildInGameUI(inGameCanvas.transform);
 			ui.ButtonHome = Button("ButtonHome", inGameCanvas.transform, new Vector2(-900f, 680f), ui, "EnableStartMenu");
@@ -75,15 +74,16 @@ namespace Player
 			loading.GetComponent<Image>().sprite = Sprite.Placeholder("loading");
 			ui.LoadingPanel = loading.GetComponent<RectTransform>();
 
-			BuildStartScreen(startCanvas.transform);
+			ui.StartMenuCanvas = BuildStartScreen(startCanvas.transform);
 			var parentCanvas = Canvas("ParentAreaCanvas", 20, RenderMode.ScreenSpaceOverlay);
 			ui.ParentArea = BuildParentArea(parentCanvas.transform);
 			DecorateMain(ui);
 		}
 
-		static void BuildStartScreen(Transform canvas)
+		/// <summary>The start screen is a canvas of its own (UIManager.StartMenuCanvas): the zoom clip hides it, the home button shows it again.</summary>
+		static Canvas BuildStartScreen(Transform canvas)
 		{
-			var screen = New("StartScreen", canvas, typeof(RectTransform), typeof(Animator), typeof(UIStartScreen), typeof(PlayableDirector));
+			var screen = New("StartScreen", canvas, typeof(RectTransform), typeof(Canvas), typeof(Animator), typeof(UIStartScreen), typeof(PlayableDirector));
 			Stretch(screen.GetComponent<RectTransform>());
 			var start = screen.GetComponent<UIStartScreen>();
 			start.Set("playBtnSound", Clip("play"));
@@ -114,6 +114,7 @@ namespace Player
 			content.GetComponent<Animator>().AddState("effect", length: 1f, nextState: "Idle");
 			content.GetComponent<Animator>().AddTransition("Any", "effect", trigger: "effect");
 			stoererBtn.Set("content", content);
+			return screen.GetComponent<Canvas>();
 		}
 
 		static Canvas Canvas(string name, int sortingOrder, RenderMode mode)

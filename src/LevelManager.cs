@@ -194,7 +194,8 @@ public class LevelManger : MonoBehaviour
         // to save or unload.
         if (active != SceneManager.GetSceneByBuildIndex(0))
         {
-            // Asking for the room that is already active does nothing.
+            // Asking for the room that is already active loads nothing; only the loading screen
+            // goes (the start screen's play shows it, and no restore will hide it).
             if (active != SceneManager.GetSceneByBuildIndex(Level))
             {
                 if (ActiveLevel != null)
@@ -221,6 +222,10 @@ public class LevelManger : MonoBehaviour
                         StartCoroutine(LoadNewLeveAsync(Level));
                     }));
                 }
+            }
+            else
+            {
+                Singleton<UIManager>.Instance.EnableLoadingScreen(false);
             }
         }
         else

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs A1 (start), A3 (the promotion button after the parent area), A4, I4, I5 and D14: the start, the camera, alpha, indexed variants and the UI helpers.</summary>
+	/// <summary>Jobs A1 (start), A2 (home and play again), A3 (the promotion button after the parent area), A4, I4, I5 and D14: the start, the camera, alpha, indexed variants and the UI helpers.</summary>
 	public class CoreJobsTests : GameTest
 	{
 		[Fact]
@@ -26,6 +26,30 @@ namespace Game.Tests
 			Commands.Execute("tap Imprint/BtnBack");
 			Engine.Run(0.5f);
 			Assert.True(Commands.Find("ButtonStoerer/Content").activeInHierarchy);
+		}
+
+		[Fact]
+		public void A2_HomeBringsTheStartScreenBackAndItsPlayGoesOutsideAgain()
+		{
+			Program.Start();
+			Commands.Execute("tap ButtonPlay");
+			Engine.Run(3f);
+			Commands.Execute("tap ButtonHome");
+			Engine.Run(0.1f);
+			Assert.Equal("PopIn", Commands.Find("StartScreen").GetComponent<Animator>().CurrentStateName());
+			Engine.Run(1f);
+			Commands.Execute("tap ButtonPlay");   // in the garden already
+			Engine.Run(3f);
+			Assert.Null(GameObject.Find("StartScreen"));
+			Assert.Null(GameObject.Find("LoadingPanel"));
+			Commands.Execute("tap HouseDoor");
+			Engine.Run(3f);
+			Commands.Execute("tap ButtonHome");
+			Engine.Run(1f);
+			Commands.Execute("tap ButtonPlay");   // from the house
+			Engine.Run(3f);
+			Assert.Equal("Garden", Singleton<GameManager>.Instance.LevelManger.ActiveLevel.name);
+			Assert.Null(GameObject.Find("LoadingPanel"));
 		}
 
 		[Fact]
