@@ -21,9 +21,6 @@ namespace Player
 		static void RegisterRoomAssets()
 		{
 			giftPrefab = NewSprite("Gift", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(SortingComponent), typeof(Gift));
-			// carried in behind the door like the visitor, until both come to the front at the door (Level.VisitorOnDoor)
-			giftPrefab.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
-			giftPrefab.GetComponent<SortingComponent>().Set("sortingLayerName", "Background");
 			var stamp = NewSprite("Stempel", assets.transform, Vector3.zero, typeof(BoxCollider2D), typeof(PLaceableItem), typeof(SaveableItem));
 			stamp.GetComponent<SaveableItem>().SetEnumType(SaveData.DataType.Stamp);
 			var icon = New("StempelIcon", assets.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(StampUI));
@@ -33,6 +30,9 @@ namespace Player
 				icon.GetComponent<StampUI>().MyContext.WallPaper.Add(Sprite.Placeholder(pattern));
 			Stempel = Item("Stempel", stamp, icon, SaveData.DataType.Stamp);
 			Stempel.ItemSprite = null;
+			// carried in behind the door like the visitor, until both come to the front at the door (Level.VisitorOnDoor)
+			giftPrefab.GetComponent<SpriteRenderer>().sortingLayerName = "Background";
+			giftPrefab.GetComponent<SortingComponent>().Set("sortingLayerName", "Background");
 		}
 
 		static void BuildOutside()
