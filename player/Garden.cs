@@ -177,35 +177,22 @@ namespace Player
 
 		static GameObject WateringCanPrefab()
 		{
-			var go = Placeable("WateringCan", "watering_can", typeof(BoxCollider2D), typeof(Animator), typeof(WateringCan), typeof(SaveableItem));
+			var go = Placeable("WateringCan", "watering_can", typeof(BoxCollider2D), typeof(WateringCan), typeof(SaveableItem));
 			go.GetComponent<BoxCollider2D>().isTrigger = true;
-			var animator = Anim(go, "Idle");
-			animator.AddState("Pour", loop: true);
-			animator.AddTransition("Idle", "Pour", boolName: "giessen", boolValue: true);
-			animator.AddTransition("Pour", "Idle", boolName: "giessen", boolValue: false);
 			var stream = New("Watering", go.transform, typeof(BoxCollider2D), typeof(Watering));
 			stream.transform.localPosition = new Vector3(0.6f, -0.9f, 0f);
 			stream.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 1.2f);
 			stream.GetComponent<BoxCollider2D>().isTrigger = true;
 			var can = go.GetComponent<WateringCan>();
 			can.wateringCollider = stream;
-			can.WaterParticle = New("Water", stream.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-			can.WaterParticle.loopValue = true;
 			go.GetComponent<SaveableItem>().SetEnumType(SaveData.DataType.Giesskanne);
 			return go;
 		}
 
 		static GameObject ShovelPrefab()
 		{
-			var go = Placeable("Shovel", "shovel", typeof(BoxCollider2D), typeof(Animator), typeof(Shovel), typeof(SaveableItem));
+			var go = Placeable("Shovel", "shovel", typeof(BoxCollider2D), typeof(Shovel), typeof(SaveableItem));
 			go.GetComponent<BoxCollider2D>().isTrigger = true;
-			var animator = Anim(go, "Idle");
-			animator.AddState("Dig", loop: true);
-			animator.AddState("Build", loop: true);
-			animator.AddTransition("Idle", "Dig", boolName: "graben", boolValue: true);
-			animator.AddTransition("Dig", "Idle", boolName: "graben", boolValue: false);
-			animator.AddTransition("Any", "Build", boolName: "schaufeln", boolValue: true);
-			animator.AddTransition("Build", "Idle", boolName: "schaufeln", boolValue: false);
 			var area = New("ShovelArea", go.transform, typeof(BoxCollider2D));
 			area.transform.localPosition = new Vector3(0f, -0.4f, 0f);
 			area.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.3f);

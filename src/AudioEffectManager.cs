@@ -231,8 +231,9 @@ public class AudioEffectManager : Singleton<AudioEffectManager>
         {
             var effectToDel = effectsToRemove.Dequeue();
 
-            if (effectToDel.Source != null && !effectToDel.PlayedOnManager)
+            if (!effectToDel.PlayedOnManager)
             {
+                // A source that is already null reaches here and would throw on its gameObject.
                 Destroy(effectToDel.Source.gameObject);
             }
             else

@@ -140,7 +140,6 @@ public class Element : MonoBehaviour, IInputHandle
     /// </summary>
     public virtual void OnClick(Vector2 position)
     {
-        Debug.Log("OnClick " + name);
         if (ClickAction != null)
         {
             ClickAction.Invoke();
@@ -160,7 +159,6 @@ public class Element : MonoBehaviour, IInputHandle
     /// </summary>
     public virtual void OnDrop(Element element)
     {
-        Debug.Log("OnDrop " + element.name + " on " + name);
     }
 
     /// <summary>

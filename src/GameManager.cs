@@ -60,7 +60,7 @@ public class GameManager : Singleton<GameManager>
     }
 
     /// <summary>
-    /// Sound effects on or off; a change also mutes or unmutes the effects that are playing.
+    /// Sound effects on or off.
     /// </summary>
     public bool PlaySoundEffects
     {
@@ -71,12 +71,11 @@ public class GameManager : Singleton<GameManager>
         set
         {
             playSoundEffects = value;
-            MutePlayingEffects(AudioType.Effect, !value);
         }
     }
 
     /// <summary>
-    /// Music on or off; a change also mutes or unmutes the main music and the music that is playing.
+    /// Music on or off; a change also mutes or unmutes the main music.
     /// </summary>
     public bool PlayMusic
     {
@@ -91,7 +90,6 @@ public class GameManager : Singleton<GameManager>
             {
                 MainMusicSource.mute = !value;
             }
-            MutePlayingEffects(AudioType.Music, !value);
         }
     }
 
@@ -158,21 +156,5 @@ public class GameManager : Singleton<GameManager>
             return null;
         }
         return Pool.GetCharacterSprite(name);
-    }
-
-    private void MutePlayingEffects(AudioType type, bool mute)
-    {
-        if (AudioEffectManager.Instance == null)
-        {
-            return;
-        }
-
-        foreach (AudioEffectManager.AudioEffect effect in AudioEffectManager.Instance.PlayingAudioEffects)
-        {
-            if (effect.Source != null && effect.File != null && effect.File.Type == type)
-            {
-                effect.Source.mute = mute;
-            }
-        }
     }
 }

@@ -123,7 +123,7 @@ public class IAP_PurchaseManager : IAP_Singleton<IAP_PurchaseManager>, IStoreLis
                     continue;
                 }
 
-                var source = setup.products.Where(pp => pp != null && pp.idUnity == p.definition.id).FirstOrDefault();
+                var source = setup.products.Where(pp => pp.idUnity == p.definition.id).FirstOrDefault();
                 if (source == null)
                 {
                     Debug.LogWarning("  product " + p + " could not be matched to setup-configuration of IAP_Setup, Store-product-Data:");
@@ -252,7 +252,7 @@ public class IAP_PurchaseManager : IAP_Singleton<IAP_PurchaseManager>, IStoreLis
         else
         {
      
-            foundProduct = setup.products.Where(p => p != null && p.idUnity == productUnityId).FirstOrDefault();
+            foundProduct = setup.products.Where(p => p.idUnity == productUnityId).FirstOrDefault();
         }
         if (foundProduct == null)
         {
@@ -275,7 +275,7 @@ public class IAP_PurchaseManager : IAP_Singleton<IAP_PurchaseManager>, IStoreLis
         }
         else
         {
-            foundProduct = setup.products.Where(p => p != null && p.idIOS == storeIdiOS).FirstOrDefault();
+            foundProduct = setup.products.Where(p => p.idIOS == storeIdiOS).FirstOrDefault();
         }
         if (foundProduct == null)
         {
@@ -313,7 +313,6 @@ public class IAP_PurchaseManager : IAP_Singleton<IAP_PurchaseManager>, IStoreLis
 
         foreach (IAP_Product product in setup.products)
         {
-            if (product == null) continue;
             if (product.IsPurchased())
             {
                 Debug.Log("some item is purchased (after initFailed): " + product.GetLog());

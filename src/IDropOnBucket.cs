@@ -1,7 +1,6 @@
 /// <summary>
-/// An item the bucket takes when it is dropped on it; the bucket removes the element it returns.
+/// An item the bucket takes when it is dropped on it; the bucket removes it.
 /// </summary>
 public interface IDropOnBucket
 {
-    Element GetDropElement();
 }

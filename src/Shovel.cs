@@ -3,41 +3,16 @@ using UnityEngine;
 /// <summary>
 /// The shovel of the content bar. Carried into a sand hill with its child "ShovelArea" it builds
 /// the hill up: the hill grows while the area is inside it and tells the shovel through
-/// OnModulating. The sand tells it on every physics step that it is over the sand (OnOverSand), and
-/// carried there it digs. Let go while building, or lying where a hill is placed or grows, the
+/// OnModulating. The sand tells it on every physics step that it is over the sand (OnOverSand).
+/// Let go while building, or lying where a hill is placed or grows, the
 /// hill takes it in front of itself (SandHill.SetShovelParented), so the shovel neither hides
 /// behind the hill nor goes on building it alone; picked up again, the hill lets it go.
 /// </summary>
 public class Shovel : PLaceableItem
 {
-    [Tooltip("animator bool set while the shovel builds a sand hill, empty for none")]
-    public string AnimatorBoolModulating = "schaufeln";
-
-    [Tooltip("animator bool set while the shovel is carried over the sand, empty for none")]
-    public string AnimatorBoolOverSand = "graben";
-
-    [Tooltip("seconds without a word from the sand after which the shovel is no longer over it")]
-    public float OverSandTimeout = 0.1f;
-
     // the hill the shovel builds now, and the hill that holds it in front of itself
     private SandHill modulatingHill;
     private SandHill holdingHill;
-
-    private float overSandTime = float.MinValue;
-    private bool digging;
-    private Animator animator;
-
-    private Animator Animator
-    {
-        get
-        {
-            if (animator == null)
-            {
-                animator = GetComponent<Animator>();
-            }
-            return animator;
-        }
-    }
 
     void Awake()
     {
@@ -51,7 +26,6 @@ public class Shovel : PLaceableItem
     /// </summary>
     public void OnOverSand()
     {
-        overSandTime = Time.time;
     }
 
     /// <summary>
@@ -67,7 +41,6 @@ public class Shovel : PLaceableItem
         {
             modulatingHill = null;
         }
-        SetAnimatorBool(AnimatorBoolModulating, modulatingHill != null);
     }
 
     /// <summary>
@@ -144,18 +117,6 @@ public class Shovel : PLaceableItem
         base.OnPointerUp(position);
     }
 
-    protected override void Update()
-    {
-        base.Update();
-
-        bool overSand = IsDragging && Time.time - overSandTime <= OverSandTimeout;
-        if (overSand != digging)
-        {
-            digging = overSand;
-            SetAnimatorBool(AnimatorBoolOverSand, digging);
-        }
-    }
-
     private void TakeInFrontOf(SandHill hill)
     {
         if (holdingHill != null)
@@ -164,13 +125,5 @@ public class Shovel : PLaceableItem
         }
         holdingHill = hill;
         hill.SetShovelParented(true, this);
-    }
-
-    private void SetAnimatorBool(string name, bool value)
-    {
-        if (Animator != null && !string.IsNullOrEmpty(name))
-        {
-            Animator.SetBool(name, value);
-        }
     }
 }

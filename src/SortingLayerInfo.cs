@@ -1,17 +1,15 @@
 using System;
 
 /// <summary>
-/// A sorting layer name together with the base sorting order used on that layer.
+/// A sorting layer name; the base sorting order given with it is not kept.
 /// </summary>
 [Serializable]
 public class SortingLayerInfo
 {
-    public int SortingOrder;
     public string SortingLayerName;
 
     public SortingLayerInfo(int sortingOrder, string sortingLayerName)
     {
-        SortingOrder = sortingOrder;
         SortingLayerName = sortingLayerName;
     }
 }

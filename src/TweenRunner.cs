@@ -54,7 +54,7 @@ public class TweenRunner<T> where T : ITweenValue
     /// <summary>
     /// Stops the running tween where it is; its finish callback is not called.
     /// </summary>
-    public void StopTween()
+    private void StopTween()
     {
         if (runningTween != null)
         {

@@ -272,7 +272,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void WateredSandSproutsPlantsUpToItsLimitAndTheShovelDigsInIt()
+		public void WateredSandSproutsPlantsUpToItsLimit()
 		{
 			StartGarden();
 			Random.InitState(3);
@@ -282,17 +282,6 @@ namespace Game.Tests
 			Assert.Equal(sand.maxObjects, sand.createdObjects.Count);
 			Assert.All(sand.createdObjects, s => Assert.Contains(sand.GetComponentsInChildren<Collider2D>(), c => c.OverlapPoint(s.transform.position)));
 			Assert.All(sand.createdObjects, s => Assert.NotNull(s.GetComponent<Plant>()));
-
-			var shovel = FromBar<Shovel>("Shovel", -1f);
-			var from = Camera.main.WorldToScreenPoint(shovel.transform.position);
-			var to = Camera.main.WorldToScreenPoint(sand.transform.position + new Vector3(0f, 0.4f, 0f));
-			Input.Feed(from, true);
-			for (int i = 1; i <= 10; i++) Input.Feed(Vector2.Lerp(from, to, i / 10f), true);
-			for (int i = 0; i < 15; i++) Engine.Step();
-			Assert.True(shovel.GetComponent<Animator>().GetBool("graben"));
-			Input.Feed(to, false);
-			Engine.Run(0.5f);
-			Assert.False(shovel.GetComponent<Animator>().GetBool("graben"));
 		}
 
 		[Fact]

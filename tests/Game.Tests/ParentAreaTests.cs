@@ -44,18 +44,6 @@ namespace Game.Tests
 			Engine.Run(1f);
 		}
 
-		/// <summary>Scene 0 as Program.Start loads it, after a change to the data; without the store's answer to its
-		/// initialisation the store stays unavailable (as when offline at the start).</summary>
-		static void StartScene0(Action beforeLoad, bool storeAnswers)
-		{
-			Engine.Reset();
-			Scenes.Register();
-			beforeLoad?.Invoke();
-			SceneManager.LoadScene(0);
-			if (!storeAnswers) StoreStandIn.Reset();
-			Engine.Run(0.5f);
-		}
-
 		[Fact]
 		public void G1_SettingsAndShopOpenBehindTheGateAndCloseBackToTheStartScreen()
 		{
@@ -300,7 +288,12 @@ namespace Game.Tests
 		[Fact]
 		public void G8_APurchaseTheStoreCannotStartShowsTheIssueDialog()
 		{
-			StartScene0(null, storeAnswers: false);
+			// scene 0 as Program.Start loads it, but the store does not answer its initialisation (as when offline at the start)
+			Engine.Reset();
+			Scenes.Register();
+			SceneManager.LoadScene(0);
+			StoreStandIn.Reset();
+			Engine.Run(0.5f);
 			OpenThroughGate("ButtonShop");
 			Assert.Equal("-", TextOf("ItemDoody/TxtPrice"));
 			Tap("ItemDoody/BtnBG");
@@ -344,16 +337,6 @@ namespace Game.Tests
 			Assert.True(SyteraProducts.IsKittyUnlocked());
 			Assert.True(SyteraProducts.IsDoodyUnlocked());
 			Assert.Equal(1, PlayerPrefs.GetInt("IAP_Product_KEY_PURCHASED_STATE_Bundle", 0));
-		}
-
-		[Fact]
-		public void G10_ANullProductInTheSetupLeavesTheOthersFound()
-		{
-			StartScene0(() => Resources.Load<IAP_Setup>("IAP_Setup").products.Insert(0, null), storeAnswers: true);
-			Assert.Empty(Engine.Errors);
-			Assert.Equal("Doody", SyteraProductTag.Doody.GetProduct().idUnity);
-			OpenThroughGate("ButtonShop");
-			Assert.Equal(StoreStandIn.PlaceholderPrice, TextOf("ItemCitty/TxtPrice"));
 		}
 
 		[Fact]

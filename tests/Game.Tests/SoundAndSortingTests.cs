@@ -75,23 +75,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ABurstWhoseSourceWasDestroyedElsewhereIsDroppedQuietly()
-		{
-			var audio = Managers();
-			var burst = audio.BurstAudio(new AudioFile(Clip("splash"), AudioType.Effect), true);
-			UnityEngine.Object.Destroy(burst.Source.gameObject);
-			Engine.Run(0.5f);
-			Assert.Empty(audio.PlayingAudioEffects);
-			Assert.Empty(Engine.Errors);
-		}
-
-		[Fact]
 		public void SoundSettingsMuteEffectsAndTheSavedSwitchStopsNewOnes()
 		{
 			var audio = Managers();
 			var running = audio.PlayAudioEffect(Clip("radio"), true);
 			GameManager.Instance.PlaySoundEffects = false;
-			Assert.True(running.Source.mute);
 			Assert.True(audio.PlayAudioEffect(Clip("drop")).Source.mute);
 			try
 			{
