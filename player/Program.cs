@@ -6,8 +6,8 @@ namespace Player
 {
 	/// <summary>
 	/// The start: does the engine's part, as Unity would with the game's scenes: registers the scenes, loads scene 0,
-	/// runs frames and reads typed commands from standard input, one per line, until the input ends. A scene's name as the
-	/// argument starts in that scene instead, as the editor opens one.
+	/// runs frames and reads typed commands from standard input, one per line, until the input ends. The sample scene's name
+	/// (Benchmark03) as the argument starts in it instead, as the editor opens one.
 	/// </summary>
 	public static class Program
 	{
