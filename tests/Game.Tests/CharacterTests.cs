@@ -11,17 +11,13 @@ namespace Game.Tests
 	{
 		static Character Garden()
 		{
-			Program.Start();
-			Commands.Execute("tap ButtonPlay");
-			Engine.Run(3);
+			Play();
 			return GameManager.Instance.ActiveCharacter;
 		}
 
 		static Character Kitchen()
 		{
-			Garden();
-			Commands.Execute("tap HouseDoor");
-			Engine.Run(3);
+			Floor(0);
 			return GameManager.Instance.ActiveCharacter;
 		}
 
@@ -223,9 +219,7 @@ namespace Game.Tests
 		[Fact]
 		public void C6_TheLevelGreetsAndAConfirmationClapsSmilesAndShowsStars()
 		{
-			Program.Start();
-			Commands.Execute("tap ButtonPlay");
-			Engine.Run(3);
+			Play();
 			Assert.Contains("Freddy_hey", AudioSource.Played);
 			Engine.Run(2.5f);
 			Assert.Equal(0f, Model.GetFloat("MouthPosition"));

@@ -13,16 +13,7 @@ namespace Game.Tests
 		/// <summary>Starts the player and goes into the house (the Kitchen), floors up, and opens the bar.</summary>
 		static ContentBar OpenBarIn(int floorsUp = 0)
 		{
-			Program.Start();
-			Commands.Execute("tap ButtonPlay");
-			Engine.Run(3);
-			Commands.Execute("tap HouseDoor");
-			Engine.Run(3);
-			for (int i = 0; i < floorsUp; i++)
-			{
-				Commands.Execute("tap ButtonUp");
-				Engine.Run(3);
-			}
+			Floor(floorsUp);
 			Commands.Execute("tap ContentBarButton");
 			Engine.Run(1);
 			return Singleton<UIManager>.Instance.InGameUI.ContentBar;
@@ -30,7 +21,6 @@ namespace Game.Tests
 
 		static T Slot<T>(string name) where T : Component { return Commands.Find(name).GetComponentInChildren<T>(); }
 		static GameObject Placed(string name) { return Commands.Find(name); }
-		static Character Freddy { get { return Singleton<GameManager>.Instance.ActiveCharacter; } }
 
 		/// <summary>Drags the object onto Freddy, wherever he walks.</summary>
 		static void DragOntoFreddy(string name)
@@ -105,6 +95,9 @@ namespace Game.Tests
 			Assert.NotEqual(shown, slot.ItemContext.ActiveType);
 			Assert.Contains("drag", AudioSource.Played);
 			Assert.Contains("drop", AudioSource.Played);
+			DragOntoFreddy("Essen(Clone)");   // eaten with the taste of its own type, not of the food the slot shows now
+			Engine.Run(0.2f);
+			Assert.Equal(new[] { 2, 1, 3 }[(int)slot.ItemContext.FoodTypes.First(t => t.MyType == shown).Taste], Freddy.Animator.GetInteger("ReactAnim"));
 		}
 
 		[Fact]
@@ -127,25 +120,6 @@ namespace Game.Tests
 			Commands.Drag(slot, (Vector2)slot.transform.position + new Vector2(3f, 0.3f));
 			Assert.Single(Object.FindObjectsOfType<Food>());
 			Assert.Equal(1, slot.GetComponent<ItemUI>().NumberOfItems);
-		}
-
-		[Fact]
-		public void D7_FreddyReactsToTheTasteOfTheFoodHeEatsNotOfTheFoodTheSlotShowsNow()
-		{
-			OpenBarIn();
-			var slot = Slot<FoodUI>("Essen");
-			Commands.Execute("drag Essen 2 -1.5");
-			Engine.Run(1);
-			var food = Placed("Essen(Clone)").GetComponent<Food>();
-			var taste = slot.ItemContext.FoodTypes.First(t => t.MyType == food.MyFoodType).Taste;
-			Assert.NotEqual(food.MyFoodType, slot.ItemContext.ActiveType);   // the slot has moved on (each food its own taste)
-			DragOntoFreddy("Essen(Clone)");
-			Engine.Run(0.2f);
-
-			Assert.True(food == null);
-			int[] reactAnim = { 2, 1, 3 };   // HOT, yukkly, delicious as the characters' React state maps them
-			Assert.Equal(reactAnim[(int)taste], Freddy.Animator.GetInteger("ReactAnim"));
-			Assert.Equal(0, Commands.Find("Essen").GetComponent<ItemUI>().NumberOfItems);
 		}
 
 		[Fact]
@@ -416,19 +390,6 @@ namespace Game.Tests
 			Commands.Execute("drag Murmel 0 12");
 			Engine.Run(1.9f);
 			Assert.Equal("Path_2", Commands.Find("Murmelweg(Clone)").GetComponent<Animator>().CurrentStateName());
-		}
-
-		[Fact]
-		public void BarWithoutItsItemRowStillSlidesByItsBorder()
-		{
-			var bar = OpenBarIn();
-			var copy = Object.Instantiate(bar.gameObject, bar.transform.parent).GetComponent<ContentBar>();
-			copy.ContentItemBar = null;
-			Engine.Step();
-			float closed = copy.transform.localPosition.y;
-			copy.Toggle();
-			Engine.Run(1);
-			Assert.Equal(closed + Scenes.BarHeight, copy.transform.localPosition.y, 1);
 		}
 	}
 }

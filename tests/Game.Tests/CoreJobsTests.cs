@@ -31,9 +31,7 @@ namespace Game.Tests
 		[Fact]
 		public void A2_HomeBringsTheStartScreenBackAndItsPlayGoesOutsideAgain()
 		{
-			Program.Start();
-			Commands.Execute("tap ButtonPlay");
-			Engine.Run(3f);
+			Play();
 			Commands.Execute("tap ButtonHome");
 			Engine.Run(0.1f);
 			Assert.Equal("PopIn", Commands.Find("StartScreen").GetComponent<Animator>().CurrentStateName());

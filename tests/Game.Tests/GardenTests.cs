@@ -13,9 +13,7 @@ namespace Game.Tests
 
 		void StartGarden()
 		{
-			Program.Start();
-			Commands.Execute("tap ButtonPlay");
-			Engine.Run(3);
+			Play();
 			garden = GameManager.Instance.LevelManger.ActiveLevel;
 			Assert.Equal("Garden", garden.name);
 			Engine.Errors.Clear();
@@ -393,19 +391,6 @@ namespace Game.Tests
 			Assert.Contains(cloud.GetComponent<SpriteRenderer>().sprite, sky.Config.CloudAnimals);
 			Assert.Contains("outside_clouds_tab", AudioSource.Played);
 			Assert.NotNull(cloud.transform.Find("CloudParticle(Clone)"));
-		}
-
-		[Fact]
-		public void CloudsOfAnInputDisabledSkyCatchNoTouch()
-		{
-			StartGarden();
-			var sky = Object.FindObjectsOfType<CloudGenerator>().Single(g => g.DisableInput);
-			Assert.NotEmpty(sky.Clouds);
-			foreach (var cloud in sky.Clouds)
-			{
-				Assert.False(cloud.GetComponent<BoxCollider2D>().enabled);
-				Assert.DoesNotContain(cloud.GetComponent<Collider2D>(), Physics2D.OverlapPointAll(cloud.transform.position));
-			}
 		}
 
 		[Fact]

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Player;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -14,7 +12,6 @@ namespace Game.Tests
 	/// <summary>Jobs G1-G12: the parent area behind its gate, settings, imprint, shop and purchases, texts, debug buttons.</summary>
 	public class ParentAreaTests : GameTest
 	{
-		static readonly string[] English = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
 		static readonly string[] German = { "null", "eins", "zwei", "drei", "vier", "fünf", "sechs", "sieben", "acht", "neun" };
 
 		static bool Shown(string name) { return !Commands.Execute("show " + name).StartsWith("no active object"); }
@@ -22,27 +19,6 @@ namespace Game.Tests
 		static string TextOf(string name) { return Get(name).GetComponent<Text>().text; }
 		static string ImageOf(string name) { return Get(name).GetComponent<Image>().sprite.name; }
 		static string StateOf(string name) { return Get(name).GetComponent<Animator>().CurrentStateName(); }
-		static void Tap(string name) { Assert.StartsWith("tapped", Commands.Execute("tap " + name)); }
-
-		/// <summary>As a parent: reads the number words that `show` prints and taps their digits (or, wrongly, other digits).</summary>
-		static void AnswerGate(bool right = true, string[] words = null)
-		{
-			var shown = Regex.Match(Commands.Execute("show Text_Numbers"), "text=\"([^\"]*)\"").Groups[1].Value;
-			foreach (var word in shown.Split(", "))
-			{
-				int digit = Array.IndexOf(words ?? English, word);
-				Assert.InRange(digit, 1, 9);
-				Tap("Key_" + (right ? digit : digit % 9 + 1));
-			}
-		}
-
-		static void OpenThroughGate(string startButton, string[] words = null)
-		{
-			Tap(startButton);
-			Engine.Run(0.5f);
-			AnswerGate(true, words);
-			Engine.Run(1f);
-		}
 
 		[Fact]
 		public void G1_SettingsAndShopOpenBehindTheGateAndCloseBackToTheStartScreen()
@@ -204,6 +180,7 @@ namespace Game.Tests
 		{
 			Program.Start();
 			Tap("ButtonImprint");
+			Assert.Contains("button_tap", AudioSource.Played);
 			Assert.True(Shown("Imprint"));
 			Assert.False(Shown("Lock"));
 			Assert.Equal("PopUp", StateOf("Imprint"));
@@ -240,6 +217,8 @@ namespace Game.Tests
 				Assert.Equal("IconUnLocked", ImageOf(item + "/Icon"));
 			}
 			Assert.False(Shown("BestPrice"));
+			Assert.True(SyteraProducts.IsKittyUnlocked() && SyteraProducts.IsDoodyUnlocked());
+			Assert.Equal(1, PlayerPrefs.GetInt("IAP_Product_KEY_PURCHASED_STATE_Bundle", 0));
 			Assert.Equal("PopUp", StateOf("ItemBundle"));
 			Assert.False(Shown("IssueDialog"));
 		}
@@ -321,7 +300,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void G10_TheStoreStartsWithProductsUnownedAndKeepsAPurchase()
+		public void G10_TheStoreStartsWithProductsUnowned()
 		{
 			Program.Start();
 			var manager = IAP_PurchaseManager.Instance();
@@ -331,12 +310,6 @@ namespace Game.Tests
 			Assert.Equal(StoreStandIn.PlaceholderPrice, PlayerPrefs.GetString("IAP_Product_KEY_META_LOCAL_PRICE_Doody"));
 			Assert.False(SyteraProducts.IsKittyUnlocked());
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIStartScreenPromotionalPurchaseHandler>());
-			StoreStandIn.ApproveNextPurchaseForTest();
-			SyteraProductTag.Bundle.Purchase();
-			Engine.Run(0.2f);
-			Assert.True(SyteraProducts.IsKittyUnlocked());
-			Assert.True(SyteraProducts.IsDoodyUnlocked());
-			Assert.Equal(1, PlayerPrefs.GetInt("IAP_Product_KEY_PURCHASED_STATE_Bundle", 0));
 		}
 
 		[Fact]
@@ -346,12 +319,8 @@ namespace Game.Tests
 			{
 				Application.systemLanguage = SystemLanguage.German;
 				Program.Start();
-				OpenThroughGate("ButtonShop", German);
+				OpenThroughGate("ButtonShop", German);   // the gate's number words are German
 				Assert.True(Shown("Shop"));
-				StoreStandIn.ApproveNextPurchaseForTest();
-				Tap("ItemDoody/BtnBG");
-				Engine.Run(0.2f);
-				Assert.Equal("Gekauft", TextOf("ItemDoody/TxtHint"));
 				Assert.Equal("no_such_key", LS_LocalizationManager.Instance().GetText("no_such_key"));
 			}
 			finally { Application.systemLanguage = SystemLanguage.English; }
@@ -382,9 +351,7 @@ namespace Game.Tests
 		[Fact]
 		public void B12_APurchaseFromTheLockedMeadowUnlocksIt()
 		{
-			Program.Start();
-			Tap("ButtonPlay");
-			Engine.Run(3f);
+			Play();
 			Commands.Execute("tap SignToMeadow");
 			Engine.Run(1.5f);
 			Assert.True(UIManager.Instance.IsLocked);

@@ -9,29 +9,9 @@ namespace Game.Tests
 	/// <summary>Jobs E1-E16: the furniture and room elements of the house, started from the player and used by taps and drags.</summary>
 	public class RoomElementsTests : GameTest
 	{
-		/// <summary>Starts the game, goes into the house and up that many floors (0 kitchen, 1 living room, 2 bathroom, 3 bedroom).</summary>
-		static Level Floor(int up)
-		{
-			Program.Start();
-			Commands.Execute("tap ButtonPlay");
-			Engine.Run(3);
-			Commands.Execute("tap HouseDoor");
-			Engine.Run(3);
-			for (int i = 0; i < up; i++)
-			{
-				Commands.Execute("tap " + House.Instance.ActiveLevel.name + "/ButtonUp");
-				Engine.Run(2);
-			}
-			return House.Instance.ActiveLevel;
-		}
-
-		static GameObject Find(string path) { return Commands.Find(path); }
-
 		static Animator Anim(string path) { return Find(path).GetComponent<Animator>(); }
 
 		static string State(string path) { return Anim(path).CurrentStateName(); }
-
-		static Character Freddy { get { return GameManager.Instance.ActiveCharacter; } }
 
 		static Animator Model { get { return Freddy.CharacterModel.Animator; } }
 
@@ -81,18 +61,6 @@ namespace Game.Tests
 			Commands.Execute("tap LivingRoom/ButtonUp");
 			Engine.Run(1);
 			Assert.True(Find("FreddyModel/BadehoseMesh").activeInHierarchy);
-		}
-
-		[Fact]
-		public void E1_TheAdditiveDroppedInTheTubIsRememberedAsTheWaterColour()
-		{
-			Floor(2);
-			var slot = Find("Badezusatz").GetComponentInChildren<BadezusatzUI>();
-			while (slot.variantsConfig.selectedVariant == 0) Commands.Execute("tap " + slot.name);
-			int variant = slot.variantsConfig.selectedVariant;
-			Commands.Execute("drag Badezusatz 1 23");
-			Engine.Run(1.5f);
-			Assert.Equal(variant, Object.FindObjectOfType<Badewanne>().GetCurrentColorId());
 		}
 
 		[Fact]

@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -13,44 +11,11 @@ namespace Game.Tests
 	/// <summary>Jobs A2, A3, A5, A6 and B1–B12: the start-screen menu, the promotion button, rooms, floors, placement and saves.</summary>
 	public class RoomsAndSavesTests : GameTest
 	{
-		static void Play()
-		{
-			Program.Start();
-			Commands.Execute("tap ButtonPlay");
-			Engine.Run(3f);
-		}
-
-		static void ToHouse()
-		{
-			Commands.Execute("tap HouseDoor");
-			Engine.Run(3f);
-		}
-
-		static GameObject Find(string path) { return Commands.Find(path); }
 		static LevelManger Levels { get { return Singleton<GameManager>.Instance.LevelManger; } }
 		static bool Active(string name) { return GameObject.Find(name) != null; }
 		static bool Content(GameObject button) { return button.transform.Find("Content").gameObject.activeInHierarchy; }
 
-		/// <summary>Runs the action and returns what it printed (warnings included).</summary>
-		static string Log(Action action)
-		{
-			var old = Console.Out;
-			var sw = new StringWriter();
-			Console.SetOut(sw);
-			try { action(); } finally { Console.SetOut(old); }
-			return sw.ToString();
-		}
-
 		static Food[] Foods(string level) { return Find(level).GetComponentsInChildren<Food>().Where(f => f.gameObject.activeInHierarchy).ToArray(); }
-
-		/// <summary>As a parent: reads the number words that `show` prints and taps their digits.</summary>
-		static void AnswerGate()
-		{
-			string[] words = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
-			var shown = Regex.Match(Commands.Execute("show Text_Numbers"), "text=\"([^\"]*)\"").Groups[1].Value;
-			foreach (var word in shown.Split(", ")) Commands.Execute("tap Key_" + Array.IndexOf(words, word));
-			Engine.Run(1f);
-		}
 
 		[Fact]
 		public void PlayPopsOutZoomsAndLoadsTheOutsideRoom()
@@ -100,28 +65,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StartScreenMenuOpensTheParentAreaPagesAndComesBack()
-		{
-			Program.Start();
-			Commands.Execute("tap ButtonImprint");
-			Assert.Contains("button_tap", AudioSource.Played);
-			Assert.False(Active("StartScreen"));
-			Assert.True(Active("Imprint"));
-			Assert.False(Active("Lock"));
-			Commands.Execute("tap Imprint/BtnBack");
-			Engine.Run(1f);
-			Assert.True(Active("StartScreen"));
-			Assert.Equal("Idle", Find("StartScreen").GetComponent<Animator>().CurrentStateName());
-
-			Commands.Execute("tap ButtonSettings");
-			Assert.True(Active("Lock"));
-			Assert.False(Active("Settings"));
-			AnswerGate();
-			Assert.True(Active("Settings"));
-			Assert.False(Active("StartScreen"));
-		}
-
-		[Fact]
 		public void PromotionButtonLeadsToTheShopBehindTheGate()
 		{
 			Program.Start();
@@ -130,6 +73,7 @@ namespace Game.Tests
 			Assert.False(Active("StartScreen"));
 			Assert.True(Active("Lock"));
 			AnswerGate();
+			Engine.Run(1f);
 			Assert.True(Active("Shop"));
 		}
 
@@ -325,6 +269,7 @@ namespace Game.Tests
 			Assert.True(Active("Lock"));
 			Assert.Equal(RenderMode.ScreenSpaceOverlay, ui.InGameCanvas.renderMode);
 			AnswerGate();
+			Engine.Run(1f);
 			Assert.True(Active("Shop"));
 			Commands.Execute("tap Shop/BtnBack");
 			Engine.Run(1f);
@@ -447,7 +392,7 @@ namespace Game.Tests
 			list.elements.Insert(0, unknown);
 			SaveManagerHelper.Save(1, list);
 
-			string log = Log(Play);
+			string log = Logged(Play);
 			Assert.Contains("type: 99 not possible, no prefab found", log);
 			Assert.False(Active("LoadingPanel"));
 			Assert.NotNull(Find("Garden/SandHill").GetComponent<SandHill>());
@@ -462,7 +407,7 @@ namespace Game.Tests
 			Assert.Equal("outside_clouds_tab", AudioReference.GetMiscReferences().GetAudioClip("outside_clouds_tab").name);
 			Assert.Equal("Citty_clap", AudioReference.GetCharacterReferences(Character.CharacterNames.Citty).GetAudioClip("clap").name);
 			Assert.Equal("button_tap", AudioReference.GetDefaultIconBtnSound().name);
-			string log = Log(() => Assert.Null(SpriteReference.GetMiscReferences().GetSprite("iconlocked")));
+			string log = Logged(() => Assert.Null(SpriteReference.GetMiscReferences().GetSprite("iconlocked")));
 			Assert.Contains("no references found for 'iconlocked'", log);
 		}
 
