@@ -15,10 +15,9 @@ namespace Game.Tests
 		static readonly string[] German = { "null", "eins", "zwei", "drei", "vier", "fünf", "sechs", "sieben", "acht", "neun" };
 
 		static bool Shown(string name) { return !Commands.Execute("show " + name).StartsWith("no active object"); }
-		static GameObject Get(string name) { return Commands.Find(name); }
-		static string TextOf(string name) { return Get(name).GetComponent<Text>().text; }
-		static string ImageOf(string name) { return Get(name).GetComponent<Image>().sprite.name; }
-		static string StateOf(string name) { return Get(name).GetComponent<Animator>().CurrentStateName(); }
+		static string TextOf(string name) { return Find(name).GetComponent<Text>().text; }
+		static string ImageOf(string name) { return Find(name).GetComponent<Image>().sprite.name; }
+		static string StateOf(string name) { return Find(name).GetComponent<Animator>().CurrentStateName(); }
 
 		[Fact]
 		public void G1_SettingsAndShopOpenBehindTheGateAndCloseBackToTheStartScreen()
@@ -106,9 +105,9 @@ namespace Game.Tests
 			Tap("ToggleLinks");
 			Assert.True(Shown("TabLinks"));
 			Assert.False(Shown("TabSound"));
-			Assert.Equal("Tab_2", Get("Settings").GetComponent<Animator>().CurrentStateName(1));
-			Assert.Equal(new Color(0xB8 / 255f, 0x88 / 255f, 0x58 / 255f, 1f), Get("ToggleLinks/Sign").GetComponent<Image>().color);
-			Assert.Equal(new Color(0xA0 / 255f, 0x62 / 255f, 0x28 / 255f, 1f), Get("ToggleSound/Sign").GetComponent<Image>().color);
+			Assert.Equal("Tab_2", Find("Settings").GetComponent<Animator>().CurrentStateName(1));
+			Assert.Equal(new Color(0xB8 / 255f, 0x88 / 255f, 0x58 / 255f, 1f), Find("ToggleLinks/Sign").GetComponent<Image>().color);
+			Assert.Equal(new Color(0xA0 / 255f, 0x62 / 255f, 0x28 / 255f, 1f), Find("ToggleSound/Sign").GetComponent<Image>().color);
 			Assert.True(Shown("ToggleLinks/Glow"));
 			Assert.False(Shown("ToggleSound/Glow"));
 			Tap("BtnWebLink");
@@ -184,15 +183,15 @@ namespace Game.Tests
 			Assert.True(Shown("Imprint"));
 			Assert.False(Shown("Lock"));
 			Assert.Equal("PopUp", StateOf("Imprint"));
-			var scroll = Get("ScrollPrivacyPolicy").GetComponent<ScrollRect>();
+			var scroll = Find("ScrollPrivacyPolicy").GetComponent<ScrollRect>();
 			scroll.verticalNormalizedPosition = 0f;
-			Get("ViewPrivacyPolicy/Scrollbar").GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
+			Find("ViewPrivacyPolicy/Scrollbar").GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
 			Tap("Imprint/BtnBack");
 			Assert.True(Shown("StartScreen"));
 			Tap("ButtonImprint");
 			Engine.Run(0.2f);
 			Assert.Equal(1f, scroll.verticalNormalizedPosition, 3);
-			Assert.Equal(Vector2.zero, Get("ViewPrivacyPolicy/Scrollbar").GetComponent<RectTransform>().anchoredPosition);
+			Assert.Equal(Vector2.zero, Find("ViewPrivacyPolicy/Scrollbar").GetComponent<RectTransform>().anchoredPosition);
 		}
 
 		[Fact]
@@ -235,8 +234,8 @@ namespace Game.Tests
 				Engine.Run(0.2f);
 				Assert.Equal(item == "ItemDoody", Shown("ItemBundle"));
 			}
-			Assert.Equal("ItemsRow", Get("ItemDoody").transform.parent.name);
-			Assert.Equal("ItemsRow", Get("ItemCitty").transform.parent.name);
+			Assert.Equal("ItemsRow", Find("ItemDoody").transform.parent.name);
+			Assert.Equal("ItemsRow", Find("ItemCitty").transform.parent.name);
 			Assert.False(Shown("BundleSpace"));
 		}
 
@@ -287,7 +286,7 @@ namespace Game.Tests
 			{
 				Program.Start();
 				OpenThroughGate("ButtonShop");
-				var indicator = Get("BtnRestore/Indicator").transform;
+				var indicator = Find("BtnRestore/Indicator").transform;
 				Tap("BtnRestore");
 				Engine.Run(2f);
 				Assert.NotEqual(Quaternion.identity, indicator.rotation);
