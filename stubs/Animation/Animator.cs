@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator, AnimatorStateInfo, StateMachineBehaviour and RuntimeAnimatorController, written for this project: only what src calls, with the state graph described in code by the start.
+// Stand-in for UnityEngine.Animator, AnimatorStateInfo and StateMachineBehaviour, written for this project: only what src calls, with the state graph described in code by the start.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,24 +10,17 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		int shortHash, fullHash;
-		float normalized, clipLength;
-		bool looping;
+		float normalized;
 
-		internal AnimatorStateInfo(string layerName, string stateName, float normalizedTime, float length, bool loop)
+		internal AnimatorStateInfo(string layerName, string stateName, float normalizedTime)
 		{
 			shortHash = Animator.StringToHash(stateName);
 			fullHash = Animator.StringToHash(layerName + "." + stateName);
 			normalized = normalizedTime;
-			clipLength = length;
-			looping = loop;
 		}
 
 		public int shortNameHash { get { return shortHash; } }
-		public int fullPathHash { get { return fullHash; } }
-		public int nameHash { get { return fullHash; } }
 		public float normalizedTime { get { return normalized; } }
-		public float length { get { return clipLength; } }
-		public bool loop { get { return looping; } }
 		/// <summary>True for the state's own name or its "Layer.State" path.</summary>
 		public bool IsName(string name)
 		{
@@ -44,8 +37,6 @@ namespace UnityEngine
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 	}
 
-	public class RuntimeAnimatorController : Object { }
-
 	public class Animator : Behaviour
 	{
 		[Serializable]
@@ -53,7 +44,6 @@ namespace UnityEngine
 		{
 			public string name;
 			public float length;
-			public bool loop;
 			public string nextState;
 			public List<StateMachineBehaviour> behaviours;
 			// pristine copies the clones of other animators are made from (taken before the first use)
@@ -91,7 +81,6 @@ namespace UnityEngine
 		}
 
 		[EngineData] internal List<Layer> layers = new List<Layer> { new Layer { name = "Base Layer", weight = 1f } };
-		[EngineData] internal RuntimeAnimatorController controller;
 		[EngineData] public bool keepAnimatorStateOnDisable;
 
 		readonly Dictionary<string, Param> parameters = new Dictionary<string, Param>();
@@ -104,15 +93,6 @@ namespace UnityEngine
 		public float speed { get; set; } = 1f;
 		public bool isInitialized { get { return initialized; } }
 		public int layerCount { get { return layers.Count; } }
-		public RuntimeAnimatorController runtimeAnimatorController
-		{
-			get
-			{
-				if (controller == null && layers.Any(l => l.states.Count > 0)) controller = new RuntimeAnimatorController { name = name + " Controller" };
-				return controller;
-			}
-			set { controller = value; }
-		}
 
 		public static int StringToHash(string name)
 		{
@@ -143,7 +123,7 @@ namespace UnityEngine
 			foreach (var b in list) if (ReferenceEquals(b.owner, null)) b.owner = this;
 			layers[layer].states.Add(new State
 			{
-				name = stateName, length = length, loop = loop, nextState = nextState, behaviours = list,
+				name = stateName, length = length, nextState = nextState, behaviours = list,
 				templates = list.Select(b => (StateMachineBehaviour)null).ToList()
 			});
 		}
@@ -272,7 +252,7 @@ namespace UnityEngine
 		AnimatorStateInfo Info(int layer, int state)
 		{
 			var s = layers[layer].states[state];
-			return new AnimatorStateInfo(layers[layer].name, s.name, NormalizedTime(s, run[layer]), s.length, s.loop);
+			return new AnimatorStateInfo(layers[layer].name, s.name, NormalizedTime(s, run[layer]));
 		}
 
 		static float NormalizedTime(State s, LayerRun r) { return s.length > 0f ? r.time / s.length : 1f; }

@@ -20,8 +20,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length => m_keys.Length;
-
 		// Clamped before the first and after the last key; cubic Hermite between neighbouring keys,
 		// using the left key's outTangent and the right key's inTangent (an infinite tangent means a step).
 		public float Evaluate(float time)
@@ -46,12 +44,6 @@ namespace UnityEngine
 			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
 			float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public Bounds(Vector3 center, Vector3 size) { m_center = center; m_extents = size * 0.5f; }
 
 		public Vector3 center { get => m_center; set => m_center = value; }
-		public Vector3 extents { get => m_extents; set => m_extents = value; }
 		public Vector3 size { get => m_extents * 2f; set => m_extents = value * 0.5f; }
 		public Vector3 min { get => m_center - m_extents; set => SetMinMax(value, max); }
 		public Vector3 max { get => m_center + m_extents; set => SetMinMax(min, value); }
@@ -28,23 +27,6 @@ namespace UnityEngine
 			Vector3 lo = min, hi = max;
 			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
 		}
-
-		public void Encapsulate(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			SetMinMax(
-				new Vector3(Math.Min(lo.x, point.x), Math.Min(lo.y, point.y), Math.Min(lo.z, point.z)),
-				new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z)));
-		}
-
-		public void Encapsulate(Bounds bounds)
-		{
-			Encapsulate(bounds.min);
-			Encapsulate(bounds.max);
-		}
-
-		public static bool operator ==(Bounds a, Bounds b) => a.m_center == b.m_center && a.m_extents == b.m_extents;
-		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 
 		public bool Equals(Bounds o) => m_center.Equals(o.m_center) && m_extents.Equals(o.m_extents);
 		public override bool Equals(object other) => other is Bounds b && Equals(b);

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine's Color32 (maths), written for this project: only what src calls.
-using System;
-
 namespace UnityEngine
 {
 	public struct Color32
@@ -13,9 +11,6 @@ namespace UnityEngine
 		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
 		public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-		public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-
-		static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
 
 		public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
 	}

@@ -96,12 +96,6 @@ namespace UnityEngine
 			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
 		}
 
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return d > 0.999999f ? 0f : (float)(2.0 * Math.Acos(d) * 180.0 / Math.PI);
-		}
-
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
 		{
 			Vector3 n = axis.normalized;
@@ -109,22 +103,6 @@ namespace UnityEngine
 			double h = angle * Math.PI / 360.0;
 			float s = (float)Math.Sin(h);
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(h));
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-
-		static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			float sign = Dot(a, b) < 0f ? -1f : 1f;
-			float u = 1f - t, v = t * sign;
-			return Normalized(new Quaternion(a.x * u + b.x * v, a.y * u + b.y * v, a.z * u + b.z * v, a.w * u + b.w * v));
-		}
-
-		static Quaternion Normalized(Quaternion q)
-		{
-			float m = (float)Math.Sqrt(Dot(q, q));
-			if (m < 1e-6f) return identity;
-			return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
 		}
 
 		public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;

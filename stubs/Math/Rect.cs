@@ -9,14 +9,10 @@ namespace UnityEngine
 		float m_x, m_y, m_w, m_h;
 
 		public Rect(float x, float y, float width, float height) { m_x = x; m_y = y; m_w = width; m_h = height; }
-		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
-		public float x { get => m_x; set => m_x = value; }
-		public float y { get => m_y; set => m_y = value; }
 		public float width { get => m_w; set => m_w = value; }
 		public float height { get => m_h; set => m_h = value; }
 
-		public Vector2 position { get => new Vector2(m_x, m_y); set { m_x = value.x; m_y = value.y; } }
 		public Vector2 size { get => new Vector2(m_w, m_h); set { m_w = value.x; m_h = value.y; } }
 		public Vector2 center
 		{
@@ -30,14 +26,10 @@ namespace UnityEngine
 		public float xMax { get => m_x + m_w; set => m_w = value - m_x; }
 		public float yMax { get => m_y + m_h; set => m_h = value - m_y; }
 		public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
-		public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
 
 		public bool Contains(Vector2 point) =>
 			point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 		public bool Contains(Vector3 point) => Contains(new Vector2(point.x, point.y));
-
-		public static bool operator ==(Rect a, Rect b) => a.Equals(b);
-		public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
 
 		public bool Equals(Rect o) => m_x.Equals(o.m_x) && m_y.Equals(o.m_y) && m_w.Equals(o.m_w) && m_h.Equals(o.m_h);
 		public override bool Equals(object other) => other is Rect r && Equals(r);

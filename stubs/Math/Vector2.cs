@@ -19,8 +19,6 @@ namespace UnityEngine
 		public float magnitude => (float)Math.Sqrt(x * x + y * y);
 		public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
 
-		public void Set(float newX, float newY) { x = newX; y = newY; }
-
 		public void Normalize()
 		{
 			float m = magnitude;
@@ -32,27 +30,9 @@ namespace UnityEngine
 		public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
 
-		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-		{
-			Vector2 d = target - current;
-			float dist = d.magnitude;
-			if (dist <= maxDistanceDelta || dist == 0f) return target;
-			return current + d / dist * maxDistanceDelta;
-		}
-
-		public static float Angle(Vector2 from, Vector2 to)
-		{
-			double denom = Math.Sqrt((double)from.sqrMagnitude * to.sqrMagnitude);
-			if (denom < 1e-15) return 0f;
-			double c = Math.Clamp(Dot(from, to) / denom, -1.0, 1.0);
-			return (float)(Math.Acos(c) * 180.0 / Math.PI);
-		}
-
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
 		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
 		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
 		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);

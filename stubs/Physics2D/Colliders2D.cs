@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's 2D colliders (Collider2D, BoxCollider2D, CircleCollider2D, PolygonCollider2D), written for this project: only what src calls.
+// Stand-in for UnityEngine's 2D colliders (Collider2D, BoxCollider2D, PolygonCollider2D), written for this project: only what src calls.
 using System;
 using System.Linq;
 
@@ -78,26 +78,9 @@ namespace UnityEngine
 		internal override void FitTo(Vector2 spriteSize) { sizeValue = spriteSize; }
 	}
 
-	public class CircleCollider2D : Collider2D
-	{
-		[EngineData] internal float radiusValue = 0.5f;
-
-		public float radius { get { return radiusValue; } set { radiusValue = value; shapeSet = true; } }
-
-		internal override Shape2D WorldShape()
-		{
-			var s = transform.lossyScale;
-			return Shape2D.Circle(World(offsetValue), radiusValue * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)));
-		}
-		internal override void FitTo(Vector2 spriteSize) { radiusValue = Mathf.Max(spriteSize.x, spriteSize.y) / 2f; }
-	}
-
 	public class PolygonCollider2D : Collider2D
 	{
 		[EngineData] internal Vector2[] pointsValue = new Vector2[0];
-
-		/// <summary>The outline in the object's local space (offset added); a copy is kept.</summary>
-		public Vector2[] points { get { return (Vector2[])pointsValue.Clone(); } set { pointsValue = value == null ? new Vector2[0] : (Vector2[])value.Clone(); shapeSet = true; } }
 
 		internal override Shape2D WorldShape() { return Shape2D.Polygon(pointsValue.Select(p => World(p + offsetValue)).ToArray()); }
 		internal override void FitTo(Vector2 spriteSize)

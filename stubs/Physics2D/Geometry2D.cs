@@ -1,17 +1,13 @@
-// Stand-in helper for UnityEngine's 2D physics shapes, written for this project: world shapes (polygon or circle) and the point, overlap and ray tests on them.
+// Stand-in helper for UnityEngine's 2D physics shapes, written for this project: world shapes (polygons) and the point, overlap and ray tests on them.
 using System;
 
 namespace UnityEngine
 {
-	/// <summary>A collider's shape in world space: a polygon (points, any winding, may be concave) or a circle.</summary>
+	/// <summary>A collider's shape in world space: a polygon (points, any winding, may be concave).</summary>
 	internal struct Shape2D
 	{
 		public Vector2[] points;
-		public Vector2 center;
-		public float radius;
-		public bool IsCircle { get { return points == null; } }
 		public static Shape2D Polygon(Vector2[] points) { return new Shape2D { points = points }; }
-		public static Shape2D Circle(Vector2 center, float radius) { return new Shape2D { center = center, radius = radius }; }
 	}
 
 	internal static class Geometry2D
@@ -20,12 +16,6 @@ namespace UnityEngine
 
 		public static void Box(Shape2D s, out Vector2 min, out Vector2 max)
 		{
-			if (s.IsCircle)
-			{
-				min = new Vector2(s.center.x - s.radius, s.center.y - s.radius);
-				max = new Vector2(s.center.x + s.radius, s.center.y + s.radius);
-				return;
-			}
 			if (s.points.Length == 0) { min = max = Vector2.zero; return; }
 			min = max = s.points[0];
 			foreach (var p in s.points)
@@ -42,7 +32,6 @@ namespace UnityEngine
 
 		public static bool Contains(Shape2D s, Vector2 p)
 		{
-			if (s.IsCircle) return (p - s.center).sqrMagnitude <= s.radius * s.radius + Eps;
 			var pts = s.points;
 			int n = pts.Length;
 			if (n == 0) return false;
@@ -58,29 +47,12 @@ namespace UnityEngine
 
 		public static bool Overlap(Shape2D a, Shape2D b)
 		{
-			if (a.IsCircle && b.IsCircle)
-			{
-				float r = a.radius + b.radius;
-				return (a.center - b.center).sqrMagnitude <= r * r + Eps;
-			}
-			if (a.IsCircle) return CirclePolygon(a, b);
-			if (b.IsCircle) return CirclePolygon(b, a);
 			if (a.points.Length == 0 || b.points.Length == 0) return false;
 			foreach (var p in a.points) if (Contains(b, p)) return true;
 			foreach (var p in b.points) if (Contains(a, p)) return true;
 			for (int i = 0, j = a.points.Length - 1; i < a.points.Length; j = i++)
 				for (int k = 0, l = b.points.Length - 1; k < b.points.Length; l = k++)
 					if (SegmentsCross(a.points[j], a.points[i], b.points[l], b.points[k])) return true;
-			return false;
-		}
-
-		static bool CirclePolygon(Shape2D c, Shape2D poly)
-		{
-			var pts = poly.points;
-			if (pts.Length == 0) return false;
-			if (Contains(poly, c.center)) return true;
-			for (int i = 0, j = pts.Length - 1; i < pts.Length; j = i++)
-				if (SegmentDistanceSq(c.center, pts[j], pts[i]) <= c.radius * c.radius + Eps) return true;
 			return false;
 		}
 
@@ -104,38 +76,19 @@ namespace UnityEngine
 		}
 
 		/// <summary>Distance along a ray (direction of length 1) to the shape; 0 when the origin is inside; false when missed within maxDistance.</summary>
-		public static bool Ray(Shape2D s, Vector2 origin, Vector2 dir, float maxDistance, out float distance, out Vector2 normal)
+		public static bool Ray(Shape2D s, Vector2 origin, Vector2 dir, float maxDistance, out float distance)
 		{
 			distance = 0f;
-			normal = Vector2.zero;
 			if (Contains(s, origin)) return true;
 			float best = float.PositiveInfinity;
-			if (s.IsCircle)
+			var pts = s.points;
+			for (int i = 0, j = pts.Length - 1; i < pts.Length; j = i++)
 			{
-				var m = origin - s.center;
-				float b = Vector2.Dot(m, dir), c = m.sqrMagnitude - s.radius * s.radius, disc = b * b - c;
-				if (disc >= 0f)
-				{
-					float t = -b - (float)Math.Sqrt(disc);
-					if (t >= 0f) { best = t; normal = (origin + dir * t - s.center).normalized; }
-				}
-			}
-			else
-			{
-				var pts = s.points;
-				for (int i = 0, j = pts.Length - 1; i < pts.Length; j = i++)
-				{
-					Vector2 a = pts[j], e = pts[i] - pts[j];
-					float den = Cross(dir, e);
-					if (Math.Abs(den) < 1e-9f) continue;
-					float t = Cross(a - origin, e) / den, u = Cross(a - origin, dir) / den;
-					if (t >= 0f && u >= -Eps && u <= 1f + Eps && t < best)
-					{
-						best = t;
-						var nrm = new Vector2(e.y, -e.x).normalized;
-						normal = Vector2.Dot(nrm, dir) > 0f ? -nrm : nrm;
-					}
-				}
+				Vector2 a = pts[j], e = pts[i] - pts[j];
+				float den = Cross(dir, e);
+				if (Math.Abs(den) < 1e-9f) continue;
+				float t = Cross(a - origin, e) / den, u = Cross(a - origin, dir) / den;
+				if (t >= 0f && u >= -Eps && u <= 1f + Eps && t < best) best = t;
 			}
 			if (best > maxDistance) return false;
 			distance = best;

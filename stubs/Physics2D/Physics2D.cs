@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Physics2D and RaycastHit2D, written for this project: point, circle, box and ray queries over the live 2D colliders.
+// Stand-in for UnityEngine.Physics2D and RaycastHit2D, written for this project: point and ray queries over the live 2D colliders.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,24 +8,14 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		internal Collider2D colliderValue;
-		internal Vector2 pointValue, normalValue;
-		internal float distanceValue, fractionValue;
+		internal float distanceValue;
 
 		public Collider2D collider { get { return colliderValue; } }
-		public Transform transform { get { return colliderValue != null ? colliderValue.transform : null; } }
-		public Rigidbody2D rigidbody { get { return colliderValue != null ? colliderValue.attachedRigidbody : null; } }
-		public Vector2 point { get { return pointValue; } }
-		public Vector2 normal { get { return normalValue; } }
-		public float distance { get { return distanceValue; } }
-		public float fraction { get { return fractionValue; } }
-		public static implicit operator bool(RaycastHit2D hit) { return hit.colliderValue != null; }
 	}
 
 	public static class Physics2D
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
 		public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 		public static bool queriesHitTriggers { get; set; } = true;
@@ -49,7 +39,6 @@ namespace UnityEngine
 		{
 			return ByZ(Candidates(layerMask).Where(c => Geometry2D.Contains(c.WorldShape(), point)));
 		}
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) { return OverlapPointAll(point, layerMask).FirstOrDefault(); }
 
 		/// <summary>Hits along the ray, nearest first. A direction with no length in x/y (e.g. Vector3.forward) only finds the colliders holding the origin.</summary>
 		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -60,17 +49,13 @@ namespace UnityEngine
 			foreach (var c in Candidates(layerMask))
 			{
 				var shape = c.WorldShape();
-				if (still || !Geometry2D.Ray(shape, origin, dir, distance, out var d, out var n))
+				if (still || !Geometry2D.Ray(shape, origin, dir, distance, out var d))
 				{
-					if (still && queriesStartInColliders && Geometry2D.Contains(shape, origin)) hits.Add(new RaycastHit2D { colliderValue = c, pointValue = origin });
+					if (still && queriesStartInColliders && Geometry2D.Contains(shape, origin)) hits.Add(new RaycastHit2D { colliderValue = c });
 					continue;
 				}
 				if (d == 0f && !queriesStartInColliders) continue;
-				hits.Add(new RaycastHit2D
-				{
-					colliderValue = c, pointValue = origin + dir * d, normalValue = n, distanceValue = d,
-					fractionValue = float.IsPositiveInfinity(distance) ? d : d / Mathf.Max(distance, 1e-6f)
-				});
+				hits.Add(new RaycastHit2D { colliderValue = c, distanceValue = d });
 			}
 			return hits.OrderBy(h => h.distanceValue).ToArray();
 		}

@@ -18,12 +18,6 @@ namespace UnityEngine
 		public RigidbodyType2D bodyType { get { return bodyTypeValue; } set { bodyTypeValue = value; if (value == RigidbodyType2D.Static) velocityValue = Vector2.zero; } }
 		public bool isKinematic { get { return bodyTypeValue == RigidbodyType2D.Kinematic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
 		public float gravityScale { get { return gravityScaleValue; } set { gravityScaleValue = value; } }
-		public Vector2 velocity { get { return velocityValue; } set { if (bodyTypeValue != RigidbodyType2D.Static) velocityValue = value; } }
-		public Vector2 position
-		{
-			get { return transform.position; }
-			set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
-		}
 
 		/// <summary>An impulse changes the velocity at once; a force acts over one frame. Only dynamic bodies respond.</summary>
 		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)

@@ -1,4 +1,4 @@
-// Stand-in for the app store (UnityEngine.Purchasing), written for this project: it answers unpaid; only a test's own call may approve one purchase.
+// Stand-in for the app store (UnityEngine.Purchasing), written for this project: it answers unpaid; only a test's own call may approve one purchase of one product.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,15 +25,7 @@ namespace UnityEngine.Purchasing
 		void InitiatePurchase(Product product);
 	}
 
-	public interface IStoreExtension { }
-	public interface IAppleExtensions : IStoreExtension
-	{
-		void RestoreTransactions(Action<bool> callback);
-	}
-	public interface IExtensionProvider
-	{
-		T GetExtension<T>() where T : IStoreExtension;
-	}
+	public interface IExtensionProvider { }
 
 	public interface IPurchasingModule { }
 	public class StandardPurchasingModule : IPurchasingModule
@@ -44,7 +36,6 @@ namespace UnityEngine.Purchasing
 	}
 
 	public static class GooglePlay { public const string Name = "GooglePlay"; }
-	public static class AppleAppStore { public const string Name = "AppleAppStore"; }
 	public static class MacAppStore { public const string Name = "MacAppStore"; }
 
 	/// <summary>Store-specific product ids: { id, storeName } in a collection initialiser.</summary>
@@ -62,10 +53,9 @@ namespace UnityEngine.Purchasing
 		internal readonly List<ProductDefinition> ordered = new List<ProductDefinition>();
 		ConfigurationBuilder() { }
 		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
-		public ConfigurationBuilder AddProduct(string id, ProductType type) { return AddProduct(id, type, null); }
 		public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
 		{
-			var d = new ProductDefinition(id, id, type);
+			var d = new ProductDefinition(id);
 			products.RemoveWhere(p => p.id == id);
 			ordered.RemoveAll(p => p.id == id);
 			products.Add(d);
@@ -77,10 +67,7 @@ namespace UnityEngine.Purchasing
 	public class ProductDefinition
 	{
 		public string id { get; }
-		public string storeSpecificId { get; }
-		public ProductType type { get; }
-		public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId; this.type = type; }
-		public ProductDefinition(string id, ProductType type) : this(id, id, type) { }
+		public ProductDefinition(string id) { this.id = id; }
 	}
 
 	public class ProductMetadata
@@ -88,11 +75,10 @@ namespace UnityEngine.Purchasing
 		public string localizedPriceString { get; }
 		public string localizedTitle { get; }
 		public string localizedDescription { get; }
-		public string isoCurrencyCode { get; }
 		public decimal localizedPrice { get; }
-		public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+		public ProductMetadata(string priceString, string title, string description, decimal localizedPrice)
 		{
-			localizedPriceString = priceString; localizedTitle = title; localizedDescription = description; isoCurrencyCode = currencyCode; this.localizedPrice = localizedPrice;
+			localizedPriceString = priceString; localizedTitle = title; localizedDescription = description; this.localizedPrice = localizedPrice;
 		}
 	}
 
@@ -127,14 +113,14 @@ namespace UnityEngine.Purchasing
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder) { StoreStandIn.Initialize(listener, builder); }
 	}
 
-	/// <summary>The store of this project: every product unowned, every purchase declined as unpaid, restore restores nothing.</summary>
+	/// <summary>The store of this project: every product unowned, every purchase declined as unpaid.</summary>
 	public static class StoreStandIn
 	{
 		public const string PlaceholderPrice = "0,99 €";
 		class Pending { public int frame; public Action answer; }
 		static readonly List<Pending> pending = new List<Pending>();
 		static readonly List<Product> issued = new List<Product>();
-		static bool approveNext;
+		static string approvedProduct;
 		static int nextTransaction;
 
 		static StoreStandIn()
@@ -143,21 +129,21 @@ namespace UnityEngine.Purchasing
 			Engine.OnReset += Reset;
 		}
 
-		/// <summary>The next InitiatePurchase (only that one) succeeds: ProcessPurchase is called and the product then has a receipt.</summary>
-		public static void ApproveNextPurchaseForTest() { approveNext = true; }
+		/// <summary>The next InitiatePurchase (only that one) succeeds if it buys this product: ProcessPurchase is called and the product then has a receipt; any other clears the approval.</summary>
+		public static void ApproveNextPurchaseForTest(string productId) { approvedProduct = productId; }
 
 		/// <summary>Drops pending answers and a pending approval and clears every receipt; hooked to Engine.OnReset.</summary>
 		public static void Reset()
 		{
 			pending.Clear();
-			approveNext = false;
+			approvedProduct = null;
 			foreach (var p in issued) { p.receipt = null; p.transactionID = null; }
 			issued.Clear();
 		}
 
 		internal static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
-			var products = builder.ordered.Select(d => new Product(d, new ProductMetadata(PlaceholderPrice, d.id, "", "EUR", 0.99m))).ToArray();
+			var products = builder.ordered.Select(d => new Product(d, new ProductMetadata(PlaceholderPrice, d.id, "", 0.99m))).ToArray();
 			issued.AddRange(products);
 			var controller = new Controller(listener, new ProductCollection(products));
 			Later(() => listener.OnInitialized(controller, controller));
@@ -175,7 +161,7 @@ namespace UnityEngine.Purchasing
 			}
 		}
 
-		class Controller : IStoreController, IExtensionProvider, IAppleExtensions
+		class Controller : IStoreController, IExtensionProvider
 		{
 			readonly IStoreListener listener;
 			public ProductCollection products { get; }
@@ -185,9 +171,9 @@ namespace UnityEngine.Purchasing
 			{
 				if (product == null) { Debug.LogWarning("StoreStandIn: InitiatePurchase with no product"); return; }
 				var own = products.WithID(product.definition.id);
+				bool approved = approvedProduct == product.definition.id;
+				approvedProduct = null;
 				if (own == null) { Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable)); return; }
-				bool approved = approveNext;
-				approveNext = false;
 				if (!approved) { Later(() => listener.OnPurchaseFailed(own, PurchaseFailureReason.PaymentDeclined)); return; }
 				Later(() =>
 				{
@@ -196,9 +182,6 @@ namespace UnityEngine.Purchasing
 					listener.ProcessPurchase(new PurchaseEventArgs(own));
 				});
 			}
-
-			public T GetExtension<T>() where T : IStoreExtension { return this is T t ? t : default(T); }
-			public void RestoreTransactions(Action<bool> callback) { Later(() => callback?.Invoke(true)); }
 		}
 	}
 }

@@ -28,9 +28,6 @@ namespace UnityEngine
 		public RenderMode renderMode { get { return renderModeValue; } set { renderModeValue = value; Drive(); } }
 		public Camera worldCamera { get { return worldCameraValue; } set { worldCameraValue = value; Drive(); } }
 		public int sortingOrder { get { return sortingOrderValue; } set { sortingOrderValue = value; } }
-		public bool overrideSorting { get { return overrideSortingValue; } set { overrideSortingValue = value; } }
-		public float planeDistance { get { return planeDistanceValue; } set { planeDistanceValue = value; Drive(); } }
-		public float scaleFactor { get { return scaleFactorValue; } set { scaleFactorValue = value; Drive(); } }
 
 		public bool isRootCanvas { get { return ParentCanvas() == null; } }
 		public Canvas rootCanvas
@@ -107,7 +104,6 @@ namespace UnityEngine
 		public float alpha { get { return alphaValue; } set { alphaValue = Mathf.Clamp01(value); } }
 		public bool interactable { get { return interactableValue; } set { interactableValue = value; } }
 		public bool blocksRaycasts { get { return blocksRaycastsValue; } set { blocksRaycastsValue = value; } }
-		public bool ignoreParentGroups { get { return ignoreParentGroupsValue; } set { ignoreParentGroupsValue = value; } }
 
 		/// <summary>Whether the enabled CanvasGroups on the object and above it all allow the thing asked, up to one that ignores its parents.</summary>
 		internal static bool Allow(Transform t, System.Func<CanvasGroup, bool> allows)

@@ -46,7 +46,6 @@ namespace UnityEngine.EventSystems
 
 		public GameObject currentSelectedGameObject { get { return selected; } }
 		public bool IsPointerOverGameObject() { return UIInput.Raycast(Input.mousePosition) != null; }
-		public bool IsPointerOverGameObject(int pointerId) { return IsPointerOverGameObject(); }
 		public void SetSelectedGameObject(GameObject selected) { this.selected = selected; }
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { this.selected = selected; }
 
@@ -56,16 +55,7 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData
 	{
-		readonly EventSystem eventSystem;
-		public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
-		public bool used { get; private set; }
-		public void Use() { used = true; }
-		public void Reset() { used = false; }
-		public GameObject selectedObject
-		{
-			get { return eventSystem != null ? eventSystem.currentSelectedGameObject : null; }
-			set { if (eventSystem != null) eventSystem.SetSelectedGameObject(value, this); }
-		}
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class PointerEventData : BaseEventData
@@ -76,15 +66,9 @@ namespace UnityEngine.EventSystems
 
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
 		public GameObject pointerDrag { get; set; }
 		public InputButton button { get; set; }
-		public int clickCount { get; set; }
-		public float clickTime { get; set; }
-		public int pointerId { get; set; }
-		public bool useDragThreshold { get; set; } = true;
 		public bool dragging { get; set; }
 		public bool eligibleForClick { get; set; }
 		internal GameObject pointerClick;

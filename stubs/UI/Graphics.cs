@@ -23,7 +23,6 @@ namespace UnityEngine.UI
 		public virtual Material material { get { return materialValue != null ? materialValue : defaultMaterial; } set { materialValue = value; } }
 		public virtual Color color { get { return colorValue; } set { colorValue = value; } }
 		public virtual bool raycastTarget { get { return raycastTargetValue; } set { raycastTargetValue = value; } }
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
 
 		/// <summary>The nearest active and enabled Canvas on the object or above it.</summary>
 		public Canvas canvas
@@ -38,49 +37,25 @@ namespace UnityEngine.UI
 				return null;
 			}
 		}
-
-		public virtual void SetNativeSize() { }
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-
 		[EngineData] internal Sprite spriteValue;
-		[EngineData] internal Sprite overrideSpriteValue;
-		[EngineData] internal Type typeValue;
-		[EngineData] internal float fillAmountValue = 1f;
 		[EngineData] internal bool preserveAspectValue;
 
 		public Sprite sprite { get { return spriteValue; } set { spriteValue = value; } }
-		public Sprite overrideSprite { get { return overrideSpriteValue != null ? overrideSpriteValue : spriteValue; } set { overrideSpriteValue = value; } }
-		public Type type { get { return typeValue; } set { typeValue = value; } }
-		public float fillAmount { get { return fillAmountValue; } set { fillAmountValue = Mathf.Clamp01(value); } }
 		public bool preserveAspect { get { return preserveAspectValue; } set { preserveAspectValue = value; } }
-
-		/// <summary>Sizes the rect to the sprite's pixels (at 100 pixels per unit of the canvas).</summary>
-		public override void SetNativeSize()
-		{
-			var s = overrideSprite;
-			var rt = rectTransform;
-			if (s == null || rt == null) return;
-			rt.anchorMax = rt.anchorMin;
-			rt.sizeDelta = s.rect.size * (100f / (s.pixelsPerUnit > 0f ? s.pixelsPerUnit : 100f));
-		}
 	}
 
 	public class Text : MaskableGraphic
 	{
 		[EngineData] internal string textValue = "";
-		[EngineData] internal Font fontValue;
-		[EngineData] internal int fontSizeValue = 14;
 
 		protected Text() { colorValue = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f); }
 
 		public virtual string text { get { return textValue; } set { textValue = value ?? ""; } }
-		public Font font { get { return fontValue; } set { fontValue = value; } }
-		public int fontSize { get { return fontSizeValue; } set { fontSizeValue = value; } }
 	}
 }

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 		[EngineData] internal bool interactableValue = true;
 		[EngineData] internal Graphic targetGraphicValue;
 
-		public bool interactable { get { return interactableValue; } set { interactableValue = value; } }
 		/// <summary>The Graphic the selectable tints; when none was set, the Graphic on the same object (as the editor sets it).</summary>
 		public Graphic targetGraphic
 		{
@@ -56,7 +55,6 @@ namespace UnityEngine.UI
 		[EngineData] internal RectTransform viewportValue;
 
 		public RectTransform content { get { return contentValue; } set { contentValue = value; } }
-		public RectTransform viewport { get { return viewportValue; } set { viewportValue = value; } }
 
 		RectTransform View { get { return viewportValue != null ? viewportValue : transform as RectTransform; } }
 

@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro (TMP_Text, TextMeshProUGUI, TextMeshPro, TextAlignmentOptions), written for this project:
+// Stand-in for TextMesh Pro (TMP_Text, TextMeshPro, TextAlignmentOptions), written for this project:
 // only what src calls. Nothing is drawn; the text and its settings are kept for the start to read.
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,9 +17,6 @@ namespace TMPro
 		public float fontSize { get { return fontSizeValue; } set { fontSizeValue = value; } }
 		public TextAlignmentOptions alignment { get { return alignmentValue; } set { alignmentValue = value; } }
 	}
-
-	/// <summary>A TextMesh Pro text in a canvas.</summary>
-	public class TextMeshProUGUI : TMP_Text { }
 
 	/// <summary>A TextMesh Pro text in the world, drawn by a MeshRenderer.</summary>
 	[RequireComponent(typeof(MeshRenderer))]

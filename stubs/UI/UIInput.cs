@@ -82,24 +82,13 @@ namespace UnityEngine.EventSystems
 			return handled;
 		}
 
-		/// <summary>A tap at a screen point on whatever UI object is topmost there; false when there is none.</summary>
-		public static bool TapAt(Vector2 screenPosition)
-		{
-			var target = Raycast(screenPosition);
-			return target != null && Tap(target, screenPosition);
-		}
-
 		/// <summary>The finger goes down on the object: the current selection is dropped unless the object selects it again,
 		/// and OnPointerDown reaches the object or its first parent with the handler.</summary>
 		public static PointerEventData PointerDown(GameObject target, Vector2? screenPosition = null)
 		{
 			var pos = screenPosition ?? ScreenPoint(target);
 			var data = touch = NewData(pos);
-			data.pressPosition = pos;
-			data.pointerEnter = target;
 			data.eligibleForClick = true;
-			data.clickCount = 1;
-			data.clickTime = Time.unscaledTime;
 			var es = EventSystem.current;
 			if (GetEventHandler<Selectable>(target) != es.currentSelectedGameObject) es.SetSelectedGameObject(null, data);
 			var pressed = ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
@@ -116,18 +105,6 @@ namespace UnityEngine.EventSystems
 			var data = touch ?? NewData(pos);
 			Move(data, pos);
 			if (data.pointerPress != null) Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
-			return data;
-		}
-
-		/// <summary>OnPointerClick on the object or its first parent with the handler.</summary>
-		public static PointerEventData Click(GameObject target, Vector2? screenPosition = null)
-		{
-			var pos = screenPosition ?? ScreenPoint(target);
-			var data = touch ?? NewData(pos);
-			Move(data, pos);
-			if (data.clickCount == 0) data.clickCount = 1;
-			ExecuteHierarchy<IPointerClickHandler>(target, h => h.OnPointerClick(data));
-			touch = null;
 			return data;
 		}
 
@@ -181,7 +158,7 @@ namespace UnityEngine.EventSystems
 
 		static PointerEventData NewData(Vector2 pos)
 		{
-			return new PointerEventData(EventSystem.current) { position = pos, pressPosition = pos, button = PointerEventData.InputButton.Left, pointerId = 0 };
+			return new PointerEventData(EventSystem.current) { position = pos, button = PointerEventData.InputButton.Left };
 		}
 
 		static void Move(PointerEventData data, Vector2 pos)

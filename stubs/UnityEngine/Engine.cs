@@ -124,8 +124,6 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
 		}
 
-		internal static void QueueStart(Behaviour b) { if (!b.started && !startQueue.Contains(b)) startQueue.Add(b); }
-
 		// ---- frames
 
 		public static void Step()
@@ -286,7 +284,6 @@ namespace UnityEngine
 
 		/// <summary>The app goes to the background (true) or comes back (false).</summary>
 		public static void Pause(bool paused) { ApplicationMessage("OnApplicationPause", paused); }
-		public static void Quit() { ApplicationMessage("OnApplicationQuit", null); }
 	}
 
 	public class YieldInstruction { }
@@ -319,7 +316,6 @@ namespace UnityEngine
 				case WaitForSeconds _: return Time.time + 0.0001f >= waitUntil;
 				case WaitForEndOfFrame _: return false;
 				case Coroutine c: return c.done;
-				case CustomYieldInstruction cy: return !cy.keepWaiting;
 				case AsyncOperation op: return op.isDone;
 				default: return true;
 			}
@@ -356,23 +352,4 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
 }

@@ -12,11 +12,9 @@ namespace UnityEngine
 	{
 		[EngineData] public float lengthValue = 1f;
 		public float length { get { return lengthValue; } }
-		public int samples { get { return (int)(lengthValue * frequency); } }
-		public int frequency { get; private set; } = 44100;
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, lengthValue = (float)lengthSamples / frequency, frequency = frequency };
+			return new AudioClip { name = name, lengthValue = (float)lengthSamples / frequency };
 		}
 	}
 
@@ -24,7 +22,7 @@ namespace UnityEngine
 	{
 		[EngineData] public AudioClip clipValue;
 		[EngineData] public bool loopValue, playOnAwakeValue = true, muteValue;
-		[EngineData] public float volumeValue = 1f, pitchValue = 1f;
+		[EngineData] public float volumeValue = 1f;
 		[EngineData] public AudioMixerGroup outputValue;
 		float startedAt = -1f;
 		bool paused;
@@ -42,9 +40,7 @@ namespace UnityEngine
 		public bool playOnAwake { get { return playOnAwakeValue; } set { playOnAwakeValue = value; } }
 		public bool mute { get { return muteValue; } set { muteValue = value; } }
 		public float volume { get { return volumeValue; } set { volumeValue = Mathf.Clamp01(value); } }
-		public float pitch { get { return pitchValue; } set { pitchValue = value; } }
 		public AudioMixerGroup outputAudioMixerGroup { get { return outputValue; } set { outputValue = value; } }
-		public float time { get { return isPlaying ? Time.time - startedAt : 0f; } set { if (isPlaying) startedAt = Time.time - value; } }
 		public bool isPlaying
 		{
 			get
@@ -54,7 +50,6 @@ namespace UnityEngine
 			}
 		}
 		public void Play() { if (clipValue == null) return; startedAt = Time.time; paused = false; Heard(clipValue); if (!sounding.Contains(this)) sounding.Add(this); }
-		public void PlayDelayed(float delay) { Play(); startedAt += delay; }
 		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { if (oneShot != null) Heard(oneShot); }
 		public void Stop() { Ended(); startedAt = -1f; }
 		void Ended() { if (sounding.Remove(this)) Console.WriteLine("Sound " + clipValue?.name + " stops (" + name + ")"); }
@@ -64,7 +59,6 @@ namespace UnityEngine
 			Played.Add(c.name);
 			Console.WriteLine("Sound " + c.name + " starts" + (loopValue && c == clipValue ? ", looping" : "") + (muteValue ? ", muted" : "") + " (" + name + ")");
 		}
-		public void Pause() { paused = true; }
 		void OnEnable() { if (playOnAwakeValue) Play(); }
 	}
 
@@ -74,8 +68,6 @@ namespace UnityEngine
 		public struct Particle
 		{
 			public float remainingLifetime { get; set; }
-			public float startLifetime { get; set; }
-			public Vector3 position { get; set; }
 		}
 		public struct MainModule
 		{
@@ -89,8 +81,7 @@ namespace UnityEngine
 		}
 		public struct MinMaxGradient
 		{
-			public Color color;
-			public MinMaxGradient(Color color) { this.color = color; }
+			public MinMaxGradient(Color color) { }
 			public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
 		}
 		public struct MinMaxCurve
@@ -102,7 +93,7 @@ namespace UnityEngine
 
 		[EngineData] public int maxParticlesValue = 10, burstValue = 5;
 		[EngineData] public float durationValue = 1f, lifetimeValue = 1f;
-		[EngineData] public bool loopValue, playOnAwakeValue;
+		[EngineData] public bool loopValue;
 		[EngineData] public MinMaxGradient startColorValue = new MinMaxGradient(Color.white);
 		readonly List<Particle> particles = new List<Particle>();
 		float playingSince = -1f;
@@ -110,10 +101,7 @@ namespace UnityEngine
 		static ParticleSystem() { Engine.perFrame.Add(() => { foreach (var p in live.ToList()) p.Tick(); }); }
 
 		public MainModule main { get { return new MainModule(this); } }
-		public float duration { get { return durationValue; } }
-		public int particleCount { get { return particles.Count; } }
 		public bool isPlaying { get { return playingSince >= 0 && (loopValue || Time.time - playingSince < durationValue || particles.Count > 0); } }
-		public bool isStopped { get { return !isPlaying; } }
 		public void Play(bool withChildren = true)
 		{
 			playingSince = Time.time;
@@ -124,11 +112,9 @@ namespace UnityEngine
 		public void Emit(int count)
 		{
 			for (int i = 0; i < count && particles.Count < maxParticlesValue; i++)
-				particles.Add(new Particle { startLifetime = lifetimeValue, remainingLifetime = lifetimeValue, position = transform.position });
+				particles.Add(new Particle { remainingLifetime = lifetimeValue });
 		}
 		public void Stop(bool withChildren = true) { playingSince = -1f; if (withChildren) foreach (var child in GetComponentsInChildren<ParticleSystem>()) if (child != this) child.Stop(false); }
-		public void Clear(bool withChildren = true) { particles.Clear(); }
-		public void Pause() { }
 		public int GetParticles(Particle[] buffer)
 		{
 			int n = Math.Min(buffer.Length, particles.Count);
@@ -162,7 +148,6 @@ namespace UnityEngine
 
 		/// <summary>Queues the finger's state for a coming frame: at that screen point, touching or not.</summary>
 		public static void Feed(Vector2 screenPosition, bool down) { feed.Enqueue((screenPosition, down)); }
-		public static void FeedKey(KeyCode key) { keysFed.Add(key); }
 		public static bool HasPendingInput { get { return feed.Count > 0; } }
 
 		internal static void BeginFrame()
@@ -176,7 +161,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return position; } }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && pressed && !wasPressed; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && !pressed && wasPressed; }
 		public static bool GetMouseButton(int button) { return button == 0 && pressed; }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 	}
@@ -187,29 +171,20 @@ namespace UnityEngine.Audio
 	public class AudioMixerGroup : Object
 	{
 		[EngineData] public AudioMixer audioMixerValue;
-		public AudioMixer audioMixer { get { return audioMixerValue; } }
 	}
 	public class AudioMixer : Object
 	{
 		readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
 		public bool SetFloat(string name, float value) { parameters[name] = value; return true; }
 		public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
-		public bool ClearFloat(string name) { return parameters.Remove(name); }
 	}
 }
 
 namespace UnityEngine.Playables
 {
-	public enum PlayState { Paused, Playing }
 	public class PlayableDirector : Behaviour
 	{
 		[EngineData] public double durationValue = 1.0;
-		float startedAt = -1f;
 		public double duration { get { return durationValue; } }
-		public double time { get { return startedAt < 0 ? 0 : Math.Min(durationValue, Time.time - startedAt); } set { startedAt = Time.time - (float)value; } }
-		public PlayState state { get { return startedAt >= 0 && Time.time - startedAt < durationValue ? PlayState.Playing : PlayState.Paused; } }
-		public void Play() { startedAt = Time.time; }
-		public void Stop() { startedAt = -1f; }
-		public void Pause() { }
 	}
 }

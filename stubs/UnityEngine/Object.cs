@@ -9,8 +9,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52 }
-
 	public class Object
 	{
 		internal bool destroyed;
@@ -19,8 +17,6 @@ namespace UnityEngine
 		readonly int instanceId = ++nextId;
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return instanceId; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		internal static bool IsAlive(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
@@ -36,7 +32,6 @@ namespace UnityEngine
 		public override int GetHashCode() { return instanceId; }
 
 		public static void Destroy(Object obj, float t = 0f) { Engine.ScheduleDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			var go = target as GameObject ?? (target as Component)?.gameObjectValue;
@@ -92,7 +87,6 @@ namespace UnityEngine
 					if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
 		}
 
-		public Scene scene { get { return transform.root.gameObjectValue.sceneValue; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy
@@ -113,8 +107,6 @@ namespace UnityEngine
 			activeSelfValue = value;
 			Engine.Refresh(this);
 		}
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type) { return AddComponentInternal(type, true); }
@@ -142,7 +134,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
-		public Component GetComponent(string typeName) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == typeName); }
 		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
@@ -166,18 +157,13 @@ namespace UnityEngine
 		public GameObject gameObject { get { if (destroyed) throw new InvalidOperationException("The " + GetType().Name + " has been destroyed but you are still trying to access it."); return gameObjectValue; } }
 		public Transform transform { get { return gameObjectValue?.transform; } }
 		public override string name { get { return gameObjectValue?.name; } set { if (gameObjectValue != null) gameObjectValue.name = value; } }
-		public string tag { get { return gameObjectValue.tag; } set { gameObjectValue.tag = value; } }
 		public bool CompareTag(string t) { return gameObjectValue.tag == t; }
 
 		public T GetComponent<T>() { return gameObjectValue.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObjectValue.GetComponent(type); }
 		public T[] GetComponents<T>() { return gameObjectValue.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObjectValue.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
-		public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>()); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
 		public T GetComponentInParent<T>() { return gameObjectValue.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName, object value = null) { gameObjectValue.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -213,15 +199,11 @@ namespace UnityEngine
 			return Engine.StartCoroutine(this, routine, methodName);
 		}
 		public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.Where(c => c.root == routine).ToList()) c.Stop(); }
-		public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
 		public void StopCoroutine(string methodName) { foreach (var c in coroutines.Where(c => c.methodName == methodName).ToList()) c.Stop(); }
-		public void StopAllCoroutines() { foreach (var c in coroutines.ToList()) c.Stop(); }
 
 		public void Invoke(string methodName, float time) { invokes.Add(new Engine.InvokeEntry { method = methodName, at = Time.time + time, rate = -1 }); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { invokes.Add(new Engine.InvokeEntry { method = methodName, at = Time.time + time, rate = repeatRate }); }
-		public void CancelInvoke() { invokes.Clear(); }
 		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
@@ -230,6 +212,5 @@ namespace UnityEngine
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine's art and drawing types (Sprite, Texture, Material, Renderer, SpriteRenderer, Camera, ...),
 // written for this project: blank placeholders that keep what the scripts set, and an orthographic camera that maps
 // screen points to world points.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,8 +19,6 @@ namespace UnityEngine
 	{
 		public RenderTexture(int width, int height, int depth) { widthValue = width; heightValue = height; }
 		public int antiAliasing { get; set; } = 1;
-		public bool Create() { return true; }
-		public void Release() { }
 	}
 
 	/// <summary>A blank placeholder for a piece of art, known by its name.</summary>
@@ -29,12 +26,6 @@ namespace UnityEngine
 	{
 		[EngineData] public Rect rectValue = new Rect(0, 0, 100, 100);
 		[EngineData] public float pixelsPerUnitValue = 100f;
-		[EngineData] public Texture2D textureValue;
-		public Rect rect { get { return rectValue; } }
-		public Rect textureRect { get { return rectValue; } }
-		public float pixelsPerUnit { get { return pixelsPerUnitValue; } }
-		public Vector2 pivot { get { return rectValue.size / 2f; } }
-		public Texture2D texture { get { return textureValue ?? (textureValue = new Texture2D((int)rectValue.width, (int)rectValue.height)); } }
 		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rectValue.width / pixelsPerUnitValue, rectValue.height / pixelsPerUnitValue, 0.2f)); } }
 		/// <summary>A blank sprite of 1 x 1 world units with that name.</summary>
 		public static Sprite Placeholder(string name) { return new Sprite { name = name }; }
@@ -51,8 +42,6 @@ namespace UnityEngine
 		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 		public Material(Shader shader) { shaderValue = shader; name = shader?.name; }
 		public Material(Material source) { shaderValue = source.shaderValue; name = source.name; foreach (var kv in source.properties) properties[kv.Key] = kv.Value; }
-		public Shader shader { get { return shaderValue; } set { shaderValue = value; } }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetTexture(string name, Texture value) { properties[name] = value; }
 		public Texture GetTexture(string name) { return properties.TryGetValue(name, out var v) ? v as Texture : null; }
 		public void SetColor(string name, Color value) { properties[name] = value; }
@@ -80,7 +69,6 @@ namespace UnityEngine
 			set { instanceMaterial = value; sharedMaterialValue = value; }
 		}
 		public string sortingLayerName { get { return sortingLayerNameValue; } set { sortingLayerNameValue = SortingLayer.IDToName(SortingLayer.NameToID(value)); } }
-		public int sortingLayerID { get { return SortingLayer.NameToID(sortingLayerNameValue); } set { sortingLayerNameValue = SortingLayer.IDToName(value); } }
 		public int sortingOrder { get { return sortingOrderValue; } set { sortingOrderValue = value; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(Vector3.one, transform.lossyScale)); } }
 	}
@@ -94,17 +82,14 @@ namespace UnityEngine
 		public static int GetLayerValueFromName(string name) { return NameToID(name) - 1; }
 	}
 
-	public enum SpriteDrawMode { Simple, Sliced, Tiled }
-
 	public class SpriteRenderer : Renderer
 	{
 		[EngineData] public Sprite spriteValue;
 		[EngineData] public Color colorValue = Color.white;
-		[EngineData] public bool flipXValue, flipYValue;
+		[EngineData] public bool flipXValue;
 		public Sprite sprite { get { return spriteValue; } set { spriteValue = value; } }
 		public Color color { get { return colorValue; } set { colorValue = value; } }
 		public bool flipX { get { return flipXValue; } set { flipXValue = value; } }
-		public bool flipY { get { return flipYValue; } set { flipYValue = value; } }
 		public override Bounds bounds
 		{
 			get
@@ -124,7 +109,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		[EngineData] public float orthographicSizeValue = 5f;
-		[EngineData] public bool orthographicValue = true;
 		public static Camera main
 		{
 			get
@@ -140,7 +124,6 @@ namespace UnityEngine
 			}
 		}
 		public float orthographicSize { get { return orthographicSizeValue; } set { orthographicSizeValue = value; } }
-		public bool orthographic { get { return orthographicValue; } set { orthographicValue = value; } }
 		float aspectValue = -1f;
 		public float aspect { get { return aspectValue > 0 ? aspectValue : (float)Screen.width / Screen.height; } set { aspectValue = value; } }
 		public DepthTextureMode depthTextureMode { get; set; }
@@ -170,18 +153,11 @@ namespace UnityEngine
 
 	public static class Gizmos
 	{
-		public static Color color { get; set; }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
 	}
 }
 
 namespace UnityEngine.U2D
 {
-	public class SpriteAtlas : Object
-	{
-		[EngineData] public List<Sprite> sprites = new List<Sprite>();
-		public Sprite GetSprite(string name) { return sprites.Find(s => s.name == name); }
-		public int spriteCount { get { return sprites.Count; } }
-		public int GetSprites(Sprite[] result) { int n = Math.Min(result.Length, sprites.Count); sprites.CopyTo(0, result, 0, n); return n; }
-	}
+	public class SpriteAtlas : Object { }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public TextAsset() { }
 		public TextAsset(string text) { this.text = text; }
 		public string text { get; private set; } = "";
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 	}
 
 	public static class Resources
@@ -32,7 +31,6 @@ namespace UnityEngine
 		public static string Folder { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type type)
 		{
 			if (registered.TryGetValue(path, out var r) && type.IsInstanceOfType(r)) return r;

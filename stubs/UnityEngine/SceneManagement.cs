@@ -11,9 +11,7 @@ namespace UnityEngine
 		internal Action work;
 		internal int framesLeft = 1;
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0.9f; } }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 		event Action<AsyncOperation> completedEvent;
 		public event Action<AsyncOperation> completed
 		{
@@ -41,11 +39,8 @@ namespace UnityEngine.SceneManagement
 		internal Scene(int handle) { this.handle = handle; }
 		internal SceneManager.Entry Entry { get { return SceneManager.EntryOf(handle); } }
 		public string name { get { return Entry?.name; } }
-		public string path { get { return Entry?.path; } }
 		public int buildIndex { get { return Entry?.buildIndex ?? -1; } }
 		public bool isLoaded { get { return Entry?.loaded ?? false; } }
-		public bool IsValid() { return Entry != null; }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
 		public GameObject[] GetRootGameObjects()
 		{
 			var h = handle;
@@ -70,7 +65,7 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		internal class Registered { public string name; public string path; public Action build; }
-		internal class Entry { public string name; public string path; public int buildIndex; public bool loaded; }
+		internal class Entry { public string name; public int buildIndex; public bool loaded; }
 
 		internal static readonly SortedDictionary<int, Registered> registered = new SortedDictionary<int, Registered>();
 		static readonly Dictionary<int, Entry> entries = new Dictionary<int, Entry>();
@@ -91,7 +86,7 @@ namespace UnityEngine.SceneManagement
 			entries.Clear(); loadedOrder.Clear(); operations.Clear();
 			activeHandle = 0; buildingHandle = 0;
 			sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
-			var dd = New("DontDestroyOnLoad", "", -1);
+			var dd = New("DontDestroyOnLoad", -1);
 			dontDestroyScene = new Scene(dd.handle);
 			loadedOrder.Remove(dd.handle);
 		}
@@ -105,9 +100,9 @@ namespace UnityEngine.SceneManagement
 
 		internal static Entry EntryOf(int handle) { return entries.TryGetValue(handle, out var e) ? e : null; }
 
-		static Scene New(string name, string path, int buildIndex)
+		static Scene New(string name, int buildIndex)
 		{
-			var e = new Entry { name = name, path = path, buildIndex = buildIndex };
+			var e = new Entry { name = name, buildIndex = buildIndex };
 			int h = nextHandle++;
 			entries[h] = e;
 			loadedOrder.Add(h);
@@ -117,7 +112,7 @@ namespace UnityEngine.SceneManagement
 		internal static Scene SceneForNewObject()
 		{
 			if (buildingHandle != 0) return new Scene(buildingHandle);
-			if (activeHandle == 0) { var s = New("Untitled", "", -1); activeHandle = s.handle; entries[s.handle].loaded = true; }
+			if (activeHandle == 0) { var s = New("Untitled", -1); activeHandle = s.handle; entries[s.handle].loaded = true; }
 			return new Scene(activeHandle);
 		}
 
@@ -183,7 +178,7 @@ namespace UnityEngine.SceneManagement
 		static Scene Reserve(int buildIndex)
 		{
 			var r = Lookup(buildIndex);
-			return New(r.name, r.path, buildIndex);
+			return New(r.name, buildIndex);
 		}
 
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { LoadNow(sceneBuildIndex, mode, Reserve(sceneBuildIndex)); }
@@ -198,7 +193,6 @@ namespace UnityEngine.SceneManagement
 			operations.Add(op);
 			return op;
 		}
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return LoadSceneAsync(IndexOf(sceneName), mode); }
 
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
 		{
@@ -208,7 +202,6 @@ namespace UnityEngine.SceneManagement
 			operations.Add(op);
 			return op;
 		}
-		public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
 
 		internal static void StepOperations()
 		{

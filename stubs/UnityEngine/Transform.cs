@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		internal Transform parentValue;
@@ -36,8 +34,6 @@ namespace UnityEngine
 		{
 			get { return parentValue == null ? localScaleValue : Vector3.Scale(parentValue.lossyScale, localScaleValue); }
 		}
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
@@ -48,12 +44,6 @@ namespace UnityEngine
 			return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
 		}
 
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-		{
-			var q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotationValue = localRotationValue * q;
-			else rotation = q * rotation;
-		}
 		public void Rotate(Vector3 axis, float angle) { localRotationValue = localRotationValue * Quaternion.AngleAxis(angle, axis); }
 
 		public Transform parent { get { return parentValue; } set { SetParent(value, true); } }
@@ -94,7 +84,6 @@ namespace UnityEngine
 			old.destroyed = true;
 		}
 
-		public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{
 			if (parentValue == null) return;

@@ -230,7 +230,7 @@ namespace Game.Tests
 				Assert.Equal("IconSignNotPurchased", ImageOf(item + "/BtnSign"));
 			}
 			Assert.True(Shown("BestPrice"));
-			StoreStandIn.ApproveNextPurchaseForTest();
+			StoreStandIn.ApproveNextPurchaseForTest("Bundle");
 			Tap("ItemBundle/BtnSign");
 			Engine.Run(0.2f);
 			foreach (var item in new[] { "ItemBundle", "ItemDoody", "ItemCitty" })
@@ -251,7 +251,7 @@ namespace Game.Tests
 			OpenThroughGate("ButtonShop");
 			foreach (var item in new[] { "ItemDoody", "ItemCitty" })
 			{
-				StoreStandIn.ApproveNextPurchaseForTest();
+				StoreStandIn.ApproveNextPurchaseForTest(item.Substring(4));
 				Tap(item + "/BtnBG");
 				Engine.Run(0.2f);
 				Assert.Equal(item == "ItemDoody", Shown("ItemBundle"));
@@ -276,7 +276,7 @@ namespace Game.Tests
 				Tap("BtnOk");
 				Assert.False(Shown("IssueDialog"));
 				Application.internetReachability = NetworkReachability.NotReachable;
-				StoreStandIn.ApproveNextPurchaseForTest();
+				StoreStandIn.ApproveNextPurchaseForTest("Citty");
 				Tap("ItemCitty/BtnBG");
 				Engine.Run(0.2f);
 				Assert.True(Shown("IssueDialog"));
@@ -331,7 +331,7 @@ namespace Game.Tests
 			Assert.Equal(StoreStandIn.PlaceholderPrice, PlayerPrefs.GetString("IAP_Product_KEY_META_LOCAL_PRICE_Doody"));
 			Assert.False(SyteraProducts.IsKittyUnlocked());
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIStartScreenPromotionalPurchaseHandler>());
-			StoreStandIn.ApproveNextPurchaseForTest();
+			StoreStandIn.ApproveNextPurchaseForTest("Bundle");
 			SyteraProductTag.Bundle.Purchase();
 			Engine.Run(0.2f);
 			Assert.True(SyteraProducts.IsKittyUnlocked());
@@ -348,7 +348,7 @@ namespace Game.Tests
 				Program.Start();
 				OpenThroughGate("ButtonShop", German);
 				Assert.True(Shown("Shop"));
-				StoreStandIn.ApproveNextPurchaseForTest();
+				StoreStandIn.ApproveNextPurchaseForTest("Doody");
 				Tap("ItemDoody/BtnBG");
 				Engine.Run(0.2f);
 				Assert.Equal("Gekauft", TextOf("ItemDoody/TxtHint"));
@@ -389,7 +389,7 @@ namespace Game.Tests
 			Engine.Run(1.5f);
 			Assert.True(UIManager.Instance.IsLocked);
 			OpenThroughGate("ButtonUnlock");
-			StoreStandIn.ApproveNextPurchaseForTest();
+			StoreStandIn.ApproveNextPurchaseForTest("Citty");
 			Tap("ItemCitty/BtnBG");
 			Engine.Run(0.2f);
 			Tap("Shop/BtnBack");

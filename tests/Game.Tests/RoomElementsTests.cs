@@ -364,7 +364,7 @@ namespace Game.Tests
 		public void E10_TheBoughtBundleUnlocksTheCallsOfCittyAndDoody()
 		{
 			Floor(1);
-			StoreStandIn.ApproveNextPurchaseForTest();
+			StoreStandIn.ApproveNextPurchaseForTest("Bundle");
 			SyteraProductTag.Bundle.Purchase();
 			Engine.Run(0.2f);
 			Commands.Execute("tap Telefon");
