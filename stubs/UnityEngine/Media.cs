@@ -101,6 +101,7 @@ namespace UnityEngine
 		static ParticleSystem() { Engine.perFrame.Add(() => { foreach (var p in live.ToList()) p.Tick(); }); }
 
 		public MainModule main { get { return new MainModule(this); } }
+		public int particleCount { get { return particles.Count; } }
 		public bool isPlaying { get { return playingSince >= 0 && (loopValue || Time.time - playingSince < durationValue || particles.Count > 0); } }
 		public void Play(bool withChildren = true)
 		{
