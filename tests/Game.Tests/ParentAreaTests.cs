@@ -206,7 +206,7 @@ namespace Game.Tests
 				Assert.Equal("IconSignNotPurchased", ImageOf(item + "/BtnSign"));
 			}
 			Assert.True(Shown("BestPrice"));
-			StoreStandIn.ApproveNextPurchaseForTest();
+			StoreStandIn.ApproveNextPurchaseForTest("Bundle");
 			Tap("ItemBundle/BtnSign");
 			Engine.Run(0.2f);
 			foreach (var item in new[] { "ItemBundle", "ItemDoody", "ItemCitty" })
@@ -229,7 +229,7 @@ namespace Game.Tests
 			OpenThroughGate("ButtonShop");
 			foreach (var item in new[] { "ItemDoody", "ItemCitty" })
 			{
-				StoreStandIn.ApproveNextPurchaseForTest();
+				StoreStandIn.ApproveNextPurchaseForTest(item.Substring(4));
 				Tap(item + "/BtnBG");
 				Engine.Run(0.2f);
 				Assert.Equal(item == "ItemDoody", Shown("ItemBundle"));
@@ -254,7 +254,7 @@ namespace Game.Tests
 				Tap("BtnOk");
 				Assert.False(Shown("IssueDialog"));
 				Application.internetReachability = NetworkReachability.NotReachable;
-				StoreStandIn.ApproveNextPurchaseForTest();
+				StoreStandIn.ApproveNextPurchaseForTest("Citty");
 				Tap("ItemCitty/BtnBG");
 				Engine.Run(0.2f);
 				Assert.True(Shown("IssueDialog"));
@@ -355,7 +355,7 @@ namespace Game.Tests
 			Engine.Run(1.5f);
 			Assert.True(UIManager.Instance.IsLocked);
 			OpenThroughGate("ButtonUnlock");
-			StoreStandIn.ApproveNextPurchaseForTest();
+			StoreStandIn.ApproveNextPurchaseForTest("Citty");
 			Tap("ItemCitty/BtnBG");
 			Engine.Run(0.2f);
 			Tap("Shop/BtnBack");
