@@ -133,11 +133,6 @@ namespace UnityEngine.SceneManagement
 			foreach (var h in loadedOrder) if (entries[h].buildIndex == buildIndex) return new Scene(h);
 			return new Scene(0);
 		}
-		public static Scene GetSceneByName(string name)
-		{
-			foreach (var h in loadedOrder) if (entries[h].name == name) return new Scene(h);
-			return new Scene(0);
-		}
 
 		static Registered Lookup(int buildIndex)
 		{
