@@ -1,7 +1,10 @@
+using System;
 using System.IO;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.RegularExpressions;
 
 public class SaveManagerHelper
 {
@@ -63,9 +66,14 @@ public class SaveManagerHelper
 
         BinaryFormatter binaryFormatter = new BinaryFormatter();
 
-        binaryFormatter.Serialize(fileStream, saveDataList);
-
-        fileStream.Close();
+        try
+        {
+            binaryFormatter.Serialize(fileStream, saveDataList);
+        }
+        finally
+        {
+            fileStream.Close();
+        }
     }
 
     public static SaveDataList Load(int sceneNrToLoad)
@@ -73,6 +81,7 @@ public class SaveManagerHelper
         SaveDataList saveDataList = GetEmptySaveDataList(sceneNrToLoad);
 
         BinaryFormatter binaryFormatter = new BinaryFormatter();
+        binaryFormatter.Binder = new SaveTypesBinder();
 
         string saveFileName = GetPath(sceneNrToLoad);
 
@@ -126,6 +135,30 @@ public class SaveManagerHelper
         };
 
         return saveDataList;
+    }
+
+    /// <summary>
+    /// Admits only the types a save file holds, so a file that names any other type is refused.
+    /// Names are compared without their assembly parts, as a file names the lists' types by mscorlib.
+    /// </summary>
+    class SaveTypesBinder : SerializationBinder
+    {
+        static readonly Type[] saveTypes = { typeof(SaveDataList), typeof(SaveData), typeof(List<SaveData>), typeof(List<bool>), typeof(List<int>), typeof(List<float>), typeof(List<string>) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Array.Find(saveTypes, t => WithoutAssemblies(t.FullName) == WithoutAssemblies(typeName));
+            if (type == null)
+            {
+                throw new SerializationException("type not allowed in a save file: " + typeName);
+            }
+            return type;
+        }
+
+        static string WithoutAssemblies(string typeName)
+        {
+            return Regex.Replace(typeName, @", [^\[\]]*", "");
+        }
     }
 
     private static PLaceableItem[] DebugRemoveWithName(string name, PLaceableItem[] data)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -396,6 +397,22 @@ namespace Game.Tests
 			Assert.Contains("type: 99 not possible, no prefab found", log);
 			Assert.False(Active("LoadingPanel"));
 			Assert.NotNull(Find("Garden/SandHill").GetComponent<SandHill>());
+		}
+
+		/// <summary>A save-data class the game does not have, as a changed save file could name.</summary>
+		[System.Serializable]
+		class ForeignSaveData : SaveData { }
+
+		[Fact]
+		public void SaveFileNamingAnotherTypeIsRefused()
+		{
+			Play();
+			Commands.Execute("pause");
+			Assert.NotEmpty(SaveManagerHelper.Load(1).elements);
+			var foreign = new ForeignSaveData { levelId = "Garden" };
+			foreign.Apply(SaveData.DataType.SandHill, Vector3.zero);
+			SaveManagerHelper.Save(1, new SaveDataList { elements = new List<SaveData> { foreign } });
+			Assert.Throws<SerializationException>(() => SaveManagerHelper.Load(1));
 		}
 
 		[Fact]
