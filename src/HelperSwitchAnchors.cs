@@ -20,7 +20,6 @@ public class HelperSwitchAnchors : MonoBehaviour
         public float delay = 1.0f;
     }
 
-    Transform transformToMove;
     public PlaceAnchor anchorToListenTo;
 
     public PlaceSetup[] places;
@@ -44,7 +43,8 @@ public class HelperSwitchAnchors : MonoBehaviour
     IEnumerator PlaceCoroutine()
     {
         // The anchored object is taken as the anchor's first child; with no child GetChild throws.
-        transformToMove = anchorToListenTo.transform.GetChild(0);
+        // Each run keeps its own object, so a later anchoring does not take over an earlier run.
+        Transform transformToMove = anchorToListenTo.transform.GetChild(0);
 
         for (int i = 0; i < places.Length; i++)
         {

@@ -115,8 +115,13 @@ namespace Game.Tests
 			Assert.Same(anchor.transform, duck.transform.parent);
 			Engine.Run(0.6f);
 			Assert.Equal("TubEdge", duck.transform.parent.name);
+			var frog = Scenes.NewSprite("Frog", Find("Bathroom").transform, Vector3.zero);
+			anchor.SetAnchored(frog);   // while the duck's steps still run
 			Engine.Run(1f);
 			Assert.Equal("TubWater", duck.transform.parent.name);
+			Assert.Equal("TubEdge", frog.transform.parent.name);
+			Engine.Run(1f);
+			Assert.Equal("TubWater", frog.transform.parent.name);
 		}
 
 		[Fact]
