@@ -131,7 +131,8 @@ public class UIManager : Singleton<UIManager>
         ButtonHome.gameObject.SetActive(!locked);
         ButtonBack.gameObject.SetActive(false);
         ButtonBackRight.gameObject.SetActive(false);
-        ButtonBackToFreddy.gameObject.SetActive(locked);
+        if (ButtonBackToFreddy != null)
+            ButtonBackToFreddy.gameObject.SetActive(locked);
 
         if (ButtonBackToFreddy != null && locked && placeBackBtnFreddyToSignsInWorld)
         {
@@ -141,7 +142,7 @@ public class UIManager : Singleton<UIManager>
             Vector3 newPos = ButtonBackToFreddyTransform.position;
 
             bool _isBackTargetLeft = ButtonBackToFreddyTransform.localScale.x < 0;
-            if (backTargetLeft == _isBackTargetLeft)
+            if (backTargetLeft != _isBackTargetLeft)
             {
                 ButtonBackToFreddyTransform.localScale = new Vector3(ButtonBackToFreddyTransform.localScale.x * -1, ButtonBackToFreddyTransform.localScale.y, ButtonBackToFreddy.transform.localScale.z);
             }

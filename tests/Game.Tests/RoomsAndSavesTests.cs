@@ -267,6 +267,7 @@ namespace Game.Tests
 			Assert.False(Active("ContentBar"));
 			Assert.False(Active("ButtonHome"));
 			Assert.Null(ui.ButtonFakePurchase);
+			Assert.True(ui.ButtonBackToFreddy.transform.localScale.x < 0);   // points back to the left, to the garden
 			var sign = Find("Meadow/SignToFreddy").transform.position;
 			Assert.InRange(Vector2.Distance(sign, ui.ButtonBackToFreddy.transform.position), 0.1f, 1f);
 			Assert.Equal("Garden", Levels.ActiveLevel.name);
@@ -289,6 +290,23 @@ namespace Game.Tests
 			Assert.True(Active("ContentBar"));
 			Assert.Equal(0f, Camera.main.transform.position.x);
 			Assert.Equal("Garden", Levels.ActiveLevel.name);
+		}
+
+		[Fact]
+		public void LockWithoutTheBackToFreddyButtonShowsAndLifts()
+		{
+			Play();
+			var ui = Singleton<UIManager>.Instance;
+			ui.ButtonBackToFreddy = null;
+			Commands.Execute("tap SignToMeadow");
+			Engine.Run(1.5f);
+			Assert.True(ui.IsLocked);
+			Assert.Empty(Engine.Errors);
+			ui.OnBackClick();
+			Engine.Run(1.5f);
+			Assert.False(ui.IsLocked);
+			Assert.True(Active("ContentBar"));
+			Assert.Equal(0f, Camera.main.transform.position.x);
 		}
 
 		[Fact]
