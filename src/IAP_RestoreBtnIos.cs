@@ -13,7 +13,7 @@ public class IAP_RestoreBtnIos : MonoBehaviour
     void Awake () 
     {
 
-        if (onlyShowOniOS)
+        if (onlyShowOniOS && Application.platform != RuntimePlatform.IPhonePlayer)
         {
             this.gameObject.SetActive(false);
             return;
