@@ -42,7 +42,7 @@ public class PrefabReference : ScriptableObject
     /// <param name="key">key must be unique</param>
     public GameObject GetPrefab(string key)
     {
-        if (references == null || references.Count < 0)
+        if (references == null || references.Count <= 0)
         {
             Debug.LogWarning("no references prepared, please fix inspector setup for the prefab reference scriptable object");
             return null;
