@@ -66,6 +66,8 @@ public class AudioEffectManager : Singleton<AudioEffectManager>
         source.volume = volumne;
 
         AudioEffect effect = new AudioEffect(source, file);
+        effect.Loop = loop;
+        effect.OnFinish = OnFinish;
 
         effect.Play();
         PlayingAudioEffects.Add(effect);
@@ -231,9 +233,8 @@ public class AudioEffectManager : Singleton<AudioEffectManager>
         {
             var effectToDel = effectsToRemove.Dequeue();
 
-            if (!effectToDel.PlayedOnManager)
+            if (effectToDel.Source != null && !effectToDel.PlayedOnManager)
             {
-                // A source that is already null reaches here and would throw on its gameObject.
                 Destroy(effectToDel.Source.gameObject);
             }
             else

@@ -42,6 +42,24 @@ namespace Game.Tests
 			finally { SoundHelper.SoundEnabled = true; }
 		}
 
+		[Fact]
+		public void H1_ABurstLoopsUntilStoppedThenReportsItsEndAndOneWhoseObjectIsGoneIsDropped()
+		{
+			Play();
+			bool finished = false;
+			var burst = Audio.BurstAudio(new AudioFile(Audio.DropEffect, AudioType.Effect), true, () => finished = true);
+			Engine.Run(2f);
+			Assert.True(burst.Source.isPlaying);
+			burst.Stop();
+			Engine.Step();
+			Assert.True(finished);
+			var gone = Audio.BurstAudio(new AudioFile(Audio.DropEffect, AudioType.Effect), false);
+			UnityEngine.Object.Destroy(gone.Source.gameObject);
+			Engine.Run(0.1f);
+			Assert.DoesNotContain(gone, Audio.PlayingAudioEffects);
+			Assert.Empty(Engine.Errors);
+		}
+
 		// ---- H2 sounds by id
 
 		[Fact]
