@@ -144,8 +144,7 @@ public class PlayAudio : MonoBehaviour
             }
             else
             {
-                // Without a level, falls back to play on awake, though the line below resets it to
-                // false.
+                // Without a level, falls back to play on awake.
                 if (SoundHelper.SoundEnabled)
                 {
                     AudioSource.playOnAwake = true;
@@ -164,7 +163,7 @@ public class PlayAudio : MonoBehaviour
         }
 
         AudioSource.loop = Loop;
-        AudioSource.playOnAwake = false;
+        AudioSource.playOnAwake = PlayOnLevelStart && Level == null && SoundHelper.SoundEnabled;
         AudioSource.clip = AudioClip;
 
         if (isBackground)
@@ -178,6 +177,16 @@ public class PlayAudio : MonoBehaviour
             {
                 AudioSource.outputAudioMixerGroup = AudioEffectManager.Instance.Effect;
             }
+        }
+    }
+
+    void OnDestroy()
+    {
+        // A level that lives on no longer calls this component.
+        if (level != null)
+        {
+            level.StartLevel -= AudioPlay;
+            level.CleanUp -= AudioStop;
         }
     }
 

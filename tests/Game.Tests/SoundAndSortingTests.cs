@@ -94,6 +94,14 @@ namespace Game.Tests
 			Assert.False(music.isPlaying);
 		}
 
+		[Fact]
+		public void H3_APlayerForTheLevelStartOutsideAnyLevelPlaysItsClipOnAwake()
+		{
+			Program.Start();
+			Built<PlayAudio>("Glocke", null, p => { p.PlayOnLevelStart = true; p.AudioClip = AudioClip.Create("bell", 44100, 1, 44100, false); p.gameObject.AddComponent<AudioSource>(); });
+			Assert.Contains("bell", AudioSource.Played);
+		}
+
 		// ---- H4 ambient loop
 
 		[Fact]
