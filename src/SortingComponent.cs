@@ -291,6 +291,11 @@ public class SortingComponent : MonoBehaviour
             {
                 child.ParticleSystem.GetComponent<ParticleSystemRenderer>().sortingLayerName = sortingLayerName;
             }
+
+            if (child.Canvas != null)
+            {
+                child.Canvas.sortingLayerName = sortingLayerName;
+            }
         }
 
 

@@ -14,6 +14,7 @@ namespace UnityEngine
 		[EngineData] internal RenderMode renderModeValue;
 		[EngineData] internal Camera worldCameraValue;
 		[EngineData] internal int sortingOrderValue;
+		[EngineData] internal string sortingLayerNameValue = "Default";
 		[EngineData] internal bool overrideSortingValue;
 		[EngineData] internal float planeDistanceValue = 100f;
 		[EngineData] internal float scaleFactorValue = 1f;
@@ -28,6 +29,7 @@ namespace UnityEngine
 		public RenderMode renderMode { get { return renderModeValue; } set { renderModeValue = value; Drive(); } }
 		public Camera worldCamera { get { return worldCameraValue; } set { worldCameraValue = value; Drive(); } }
 		public int sortingOrder { get { return sortingOrderValue; } set { sortingOrderValue = value; } }
+		public string sortingLayerName { get { return sortingLayerNameValue; } set { sortingLayerNameValue = SortingLayer.IDToName(SortingLayer.NameToID(value)); } }
 
 		public bool isRootCanvas { get { return ParentCanvas() == null; } }
 		public Canvas rootCanvas

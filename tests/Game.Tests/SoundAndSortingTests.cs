@@ -143,17 +143,23 @@ namespace Game.Tests
 		static int Order(string path) { return Commands.Find(path).GetComponent<SpriteRenderer>().sortingOrder; }
 
 		[Fact]
-		public void I1_TheTubNumbersItsPartsAndDrawsFreddyInItsLayerWhileHeSitsInIt()
+		public void I1_TheTubNumbersItsPartsAndDrawsFreddyAndHisCanvasInItsLayerWhileHeSitsInIt()
 		{
 			Floor(2);
 			int tub = Order("Badewanne");
 			Assert.Equal(new[] { 1, 2, 4 }, new[] { "Badewanne/Wasser", "Badewanne/Fass", "Badewanne/WarmKalt" }.Select(p => Order(p) - tub));
+			var bubble = new GameObject("Sprechblase", typeof(Canvas)).GetComponent<Canvas>();
+			bubble.renderMode = RenderMode.WorldSpace;
+			bubble.sortingLayerName = "Placeable";
+			bubble.transform.SetParent(Freddy.transform, false);
 			Commands.Execute("drag Freddy 0.5 22.8");
 			Assert.True(Freddy.GetComponent<SortingComponent>().IsNested);
 			Assert.Equal("Default", Freddy.Sprite.sortingLayerName);
+			Assert.Equal("Default", bubble.sortingLayerName);
 			Commands.Execute("drag Freddy -3 22");
 			Engine.Run(0.2f);
 			Assert.Equal("Placeable", Freddy.Sprite.sortingLayerName);
+			Assert.Equal("Placeable", bubble.sortingLayerName);
 		}
 
 		[Fact]
