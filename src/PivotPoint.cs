@@ -92,6 +92,7 @@ public class PivotPoint : MonoBehaviour, IPivotPoint
 			Debug.Log("NEWPOST: " + new Vector2(x, y) + "GetX: " + x + " GetY: " + y);
 
 			transform.position = value + transform.position.XY() - new Vector2(x, y);
+			CalculateBounds();
 			Debug.Log("NCalcPosition: " + transform.position);
 		}
 	}

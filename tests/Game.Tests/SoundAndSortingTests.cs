@@ -199,11 +199,19 @@ namespace Game.Tests
 		// ---- I3 pivot point
 
 		[Fact]
-		public void I3_APlacedSeedsPivotLiesAtTheFootOfItsSprite()
+		public void I3_APlacedSeedsPivotLiesAtTheFootOfItsSpriteAndSettingItPutsTheFootThere()
 		{
 			var seed = SeedBelowFreddy();
 			var bounds = seed.GetComponent<SpriteRenderer>().bounds;
-			Assert.Equal(new Vector2(bounds.center.x, bounds.min.y), seed.GetComponent<PivotPoint>().Position);
+			var pivot = seed.GetComponent<PivotPoint>();
+			Assert.Equal(new Vector2(bounds.center.x, bounds.min.y), pivot.Position);
+			foreach (var foot in new[] { new Vector2(1f, -3f), new Vector2(2f, -3.5f) })
+			{
+				pivot.Position = foot;
+				Assert.True(foot == pivot.Position);
+			}
+			bounds = seed.GetComponent<SpriteRenderer>().bounds;
+			Assert.True(new Vector2(2f, -3.5f) == new Vector2(bounds.center.x, bounds.min.y));
 		}
 
 		// ---- I6 the TextMesh Pro sample
