@@ -18,12 +18,11 @@ public class AudioFile
 	public AudioFile(AudioClip clip, AudioType Type)
 	{
 		Clip = clip;
+		this.Type = Type;
 
-		// With a null clip, Type is not assigned and stays at the enum's default value.
 		if (clip != null)
 		{
 		ClipName = clip.name;
-		this.Type = Type;
 		}
 	}
 }

@@ -35,9 +35,7 @@ public class AudioReference : ScriptableObject
 
     public AudioClip GetAudioClip(string key)
     {
-        // Count is never negative, so an empty list passes this check and falls through to the key
-        // lookup.
-        if (references == null || references.Count < 0)
+        if (references == null || references.Count <= 0)
         {
             Debug.LogWarning("no references prepared, please fix inspector setup for the audio reference scriptable object");
             return null;
