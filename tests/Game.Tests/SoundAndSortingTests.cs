@@ -42,6 +42,24 @@ namespace Game.Tests
 			finally { SoundHelper.SoundEnabled = true; }
 		}
 
+		[Fact]
+		public void H1_ABurstLoopsUntilStoppedThenReportsItsEndAndOneWhoseObjectIsGoneIsDropped()
+		{
+			Play();
+			bool finished = false;
+			var burst = Audio.BurstAudio(new AudioFile(Audio.DropEffect, AudioType.Effect), true, () => finished = true);
+			Engine.Run(2f);
+			Assert.True(burst.Source.isPlaying);
+			burst.Stop();
+			Engine.Step();
+			Assert.True(finished);
+			var gone = Audio.BurstAudio(new AudioFile(Audio.DropEffect, AudioType.Effect), false);
+			UnityEngine.Object.Destroy(gone.Source.gameObject);
+			Engine.Run(0.1f);
+			Assert.DoesNotContain(gone, Audio.PlayingAudioEffects);
+			Assert.Empty(Engine.Errors);
+		}
+
 		// ---- H2 sounds by id
 
 		[Fact]
@@ -74,6 +92,14 @@ namespace Game.Tests
 			Assert.Equal("Music", music.outputAudioMixerGroup.name);
 			Commands.Execute("tap Bedroom/ButtonDown");
 			Assert.False(music.isPlaying);
+		}
+
+		[Fact]
+		public void H3_APlayerForTheLevelStartOutsideAnyLevelPlaysItsClipOnAwake()
+		{
+			Program.Start();
+			Built<PlayAudio>("Glocke", null, p => { p.PlayOnLevelStart = true; p.AudioClip = AudioClip.Create("bell", 44100, 1, 44100, false); p.gameObject.AddComponent<AudioSource>(); });
+			Assert.Contains("bell", AudioSource.Played);
 		}
 
 		// ---- H4 ambient loop
@@ -117,17 +143,23 @@ namespace Game.Tests
 		static int Order(string path) { return Commands.Find(path).GetComponent<SpriteRenderer>().sortingOrder; }
 
 		[Fact]
-		public void I1_TheTubNumbersItsPartsAndDrawsFreddyInItsLayerWhileHeSitsInIt()
+		public void I1_TheTubNumbersItsPartsAndDrawsFreddyAndHisCanvasInItsLayerWhileHeSitsInIt()
 		{
 			Floor(2);
 			int tub = Order("Badewanne");
 			Assert.Equal(new[] { 1, 2, 4 }, new[] { "Badewanne/Wasser", "Badewanne/Fass", "Badewanne/WarmKalt" }.Select(p => Order(p) - tub));
+			var bubble = new GameObject("Sprechblase", typeof(Canvas)).GetComponent<Canvas>();
+			bubble.renderMode = RenderMode.WorldSpace;
+			bubble.sortingLayerName = "Placeable";
+			bubble.transform.SetParent(Freddy.transform, false);
 			Commands.Execute("drag Freddy 0.5 22.8");
 			Assert.True(Freddy.GetComponent<SortingComponent>().IsNested);
 			Assert.Equal("Default", Freddy.Sprite.sortingLayerName);
+			Assert.Equal("Default", bubble.sortingLayerName);
 			Commands.Execute("drag Freddy -3 22");
 			Engine.Run(0.2f);
 			Assert.Equal("Placeable", Freddy.Sprite.sortingLayerName);
+			Assert.Equal("Placeable", bubble.sortingLayerName);
 		}
 
 		[Fact]
@@ -167,11 +199,19 @@ namespace Game.Tests
 		// ---- I3 pivot point
 
 		[Fact]
-		public void I3_APlacedSeedsPivotLiesAtTheFootOfItsSprite()
+		public void I3_APlacedSeedsPivotLiesAtTheFootOfItsSpriteAndSettingItPutsTheFootThere()
 		{
 			var seed = SeedBelowFreddy();
 			var bounds = seed.GetComponent<SpriteRenderer>().bounds;
-			Assert.Equal(new Vector2(bounds.center.x, bounds.min.y), seed.GetComponent<PivotPoint>().Position);
+			var pivot = seed.GetComponent<PivotPoint>();
+			Assert.Equal(new Vector2(bounds.center.x, bounds.min.y), pivot.Position);
+			foreach (var foot in new[] { new Vector2(1f, -3f), new Vector2(2f, -3.5f) })
+			{
+				pivot.Position = foot;
+				Assert.True(foot == pivot.Position);
+			}
+			bounds = seed.GetComponent<SpriteRenderer>().bounds;
+			Assert.True(new Vector2(2f, -3.5f) == new Vector2(bounds.center.x, bounds.min.y));
 		}
 
 		// ---- I6 the TextMesh Pro sample
