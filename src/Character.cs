@@ -808,8 +808,7 @@ public class Character : PlaceableElement {
 			int i = pathIndex;
 			if (pathIndex != -1) {
 				// at least 3 points away, or as far as a short path allows
-				int minDistance = Mathf.Min(3, Mathf.Max(pathIndex, p.Points.Length - 1 - pathIndex));
-				while (Mathf.Abs(i - pathIndex) < minDistance)
+				while (Mathf.Abs(i - pathIndex) < Mathf.Min(3, Mathf.Max(pathIndex, p.Points.Length - 1 - pathIndex)))
 				{
 					i = Random.Range(0, p.Points.Length);
 				}

@@ -411,7 +411,7 @@ public class ItemEffectCharacter : PLaceableItem
                     }                      
 
 
-                   // With allowOnlyOneInstance, an existing spawn that has the same index is
+                   // With allowOnlyOneInstance, an existing spawn of the same extra is
                    // resumed or paused instead of spawned again.
                    bool allowSpawn=true;
                     //currently just allow 1 spawned object per id
@@ -426,8 +426,9 @@ public class ItemEffectCharacter : PLaceableItem
 							for (int j = 0; j < spawnedObjects.Length; j++)
 							{
 								// The id is the index in spawnExtras, so reordering the array
-								// changes which existing objects match.
-								if (spawnedObjects[j].id == i)
+								// changes which existing objects match; another item's extra at
+								// the same index is told apart by its prefab's name.
+								if (spawnedObjects[j].id == i && spawnedObjects[j].name == extra.prefab.name + "(Clone)")
 								{
 									if (setOn)
 									{

@@ -112,6 +112,12 @@ public class Kamm : PLaceableItem
 		Kill();
 	}
 
+	public override void OnPointerDown(Vector2 position)
+	{
+		base.OnPointerDown(position);
+		lastDragPos = position;
+	}
+
 	public override void OnDrag(Vector2 position)
 	{
 		base.OnDrag(position);

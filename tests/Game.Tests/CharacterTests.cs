@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Player;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -432,12 +433,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void C12_AnotherItemsExtraDoesNotStandInForTheDollsHeartCloud()
+		{
+			var freddy = Garden();
+			// an extra that another item spawned at the same index
+			new GameObject("Noten(Clone)").AddComponent<ItemEffectCharacterSpawnObj>().id = 0;
+			OpenBar();
+			Commands.Execute("drag Puppe -2 -1");
+			Engine.Run(0.3f);
+			Assert.Equal(1, Below(freddy, "Herzwolke(Clone)"));
+		}
+
+		[Fact]
 		public void C12_DraggedOffTheCharacterTheDollsPreviewStops()
 		{
 			var freddy = Garden();
 			OpenBar();
 			Commands.Execute("drag Puppe 0.5 2");
-			Assert.True(Below(freddy, "Herzen(Clone)") <= 1);
+			Assert.Equal(0, Below(freddy, "Herzen(Clone)"));
+			Assert.False(freddy.CharacterModel.transform.Find("PuppeMesh").gameObject.activeSelf);
 			Engine.Run(3f);
 			Assert.Equal(0, Below(freddy, "Herzen(Clone)"));
 			Assert.Equal(0, Slot("Puppe").NumberOfItems);
@@ -500,6 +514,27 @@ namespace Game.Tests
 			Assert.Contains(AudioSource.Played, c => c.StartsWith("kamm"));
 			Assert.Empty(Object.FindObjectsOfType<Kamm>());
 			Assert.Equal(0, Slot("Kamm").NumberOfItems);
+		}
+
+		[Fact]
+		public void C14_ACombTakenOutOfTheBarOverTheCharacterWaitsForASwipe()
+		{
+			var freddy = Garden();
+			OpenBar();
+			float hair = Model.GetFloat("HairStyle");
+			var slot = Commands.Find("Kamm");
+			var from = UIInput.ScreenPoint(slot);
+			UIInput.BeginDrag(slot, from);
+			foreach (var w in new[] { new Vector2(0f, 0.5f), new Vector2(0f, 0.6f) })
+			{
+				var p = (Vector2)Camera.main.WorldToScreenPoint((Vector2)freddy.transform.position + w);
+				UIInput.Drag(slot, p);
+				Input.Feed(p, true);
+				Engine.Step();
+			}
+			Assert.NotNull(Object.FindObjectOfType<Kamm>());
+			Engine.Run(0.5f);
+			Assert.Equal(hair, Model.GetFloat("HairStyle"));
 		}
 
 		[Fact]
