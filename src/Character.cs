@@ -429,9 +429,6 @@ public class Character : PlaceableElement {
 
 
 
-	/// <summary>
-	/// Only the food UI handler is removed here; the drink and star handlers stay subscribed.
-	/// </summary>
 	private void OnDestroy() {
 		if (Tutorial != null) {
 			Tutorial.OnPrepareNextTutorial -= UpdateTutorialSpriteIds;
@@ -439,6 +436,12 @@ public class Character : PlaceableElement {
 
 		if (foodUi != null) {
 			foodUi.OnPostClickOrItemSpriteChanged -= UpdateTutorialSpriteIds;
+		}
+		if (drinkUi != null) {
+			drinkUi.OnPostClickOrItemSpriteChanged -= UpdateTutorialSpriteIds;
+		}
+		if (starUi != null) {
+			starUi.OnPostClickOrItemSpriteChanged -= UpdateTutorialSpriteIds;
 		}
 	}
 

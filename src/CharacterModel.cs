@@ -92,6 +92,7 @@ public class CharacterModel : MonoBehaviour
 
 	public List<CharacterClothSet> Sets = new List<CharacterClothSet>();
 	private List<CharacterAccessoire> all = new List<CharacterAccessoire>();
+	private bool clothTrackerPrepared;
 
 	/// <summary>
 	/// Falls back to "Default"; an unknown name leaves the textures and accessories unchanged.
@@ -100,15 +101,17 @@ public class CharacterModel : MonoBehaviour
 	{
 		DetectSpecialAccesoirs();
 
-		// Every call adds another handler to each Enable delegate, so repeated calls make "all"
-		// receive duplicate adds and removes per toggle.
-		foreach (var s in Accessoires) {
-			s.Enable += (b) => {
-				if (!b)
-					all.Remove(s);
-				else
-					all.Add(s);
-			};
+		// The handlers are added on the first call only, so "all" gets one add or remove per toggle.
+		if (!clothTrackerPrepared) {
+			clothTrackerPrepared = true;
+			foreach (var s in Accessoires) {
+				s.Enable += (b) => {
+					if (!b)
+						all.Remove(s);
+					else
+						all.Add(s);
+				};
+			}
 		}
 
 		var res = Sets.FirstOrDefault(x => x.Name == Name);
@@ -423,10 +426,9 @@ public class CharacterModel : MonoBehaviour
 	public void AnimationFinish(string elem)
 	{
 		var accesoirs = GetAccessoire(elem);
-		if (accesoirs == null)
+		if (accesoirs == null || accesoirs.MeshRenderer == null)
 			return;
 
-		// MeshRenderer is not null-checked here, unlike in SetCharacterAccessoire.
 		accesoirs.MeshRenderer.gameObject.SetActive(false);
 	}
 

@@ -117,6 +117,7 @@ public class ItemEffectCharacter : PLaceableItem
 
 
     ParticleSystem myParticle;
+    System.Action<bool> showParticle;
 
 
 
@@ -350,8 +351,9 @@ public class ItemEffectCharacter : PLaceableItem
         }
         else
         {
-            //effect used when accesoir shal be displayed
-            accessoire.Enable += x =>
+            //effect used when accesoir shal be displayed; one handler per item, removed in DestroyAll
+            accessoire.Enable -= showParticle;
+            showParticle = x =>
             {
 
 				if (myParticle != null)
@@ -362,6 +364,7 @@ public class ItemEffectCharacter : PLaceableItem
               
 
 			};
+            accessoire.Enable += showParticle;
 
 
             if (showAccesoirOnEfectStart || !setOn)
@@ -534,7 +537,9 @@ public class ItemEffectCharacter : PLaceableItem
         
 
         //our effect audio must also break
-            Singleton<GameManager>.Instance.ActiveCharacter.StopLoopingAudio();
+        if(characterForEffect !=null){
+            characterForEffect.StopLoopingAudio();
+        }
 
         //optional extra behaviour, default nothing
         OnStopEffect();
@@ -619,6 +624,10 @@ public class ItemEffectCharacter : PLaceableItem
         if(hideAccesoirAfterEffect && accessoire != null)
         {
             EnableCharacterAccessoire.SetAccesoireEnabled(accessoire, false);
+        }
+        if (accessoire != null)
+        {
+            accessoire.Enable -= showParticle;
         }
 
         // The slot is released once: the OnDestroy that follows DestroyAll or SnapBack comes here again.

@@ -118,6 +118,13 @@ public class PlayAnimation : MonoBehaviour {
 		}
 	}
 
+	void OnDestroy() {
+		if (autoPlayLevelToListenTo != null) {
+			autoPlayLevelToListenTo.CleanUp -= AutoPlayLevelCleanup;
+			autoPlayLevelToListenTo.StartLevel -= AutoPlayLevelStart;
+		}
+	}
+
 	void SetAutoPlay(bool on) {
 		// Stopped by name, which only works because it is also started by name.
 		StopCoroutine("AutoPlayCoroutine");
