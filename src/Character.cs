@@ -429,9 +429,6 @@ public class Character : PlaceableElement {
 
 
 
-	/// <summary>
-	/// Only the food UI handler is removed here; the drink and star handlers stay subscribed.
-	/// </summary>
 	private void OnDestroy() {
 		if (Tutorial != null) {
 			Tutorial.OnPrepareNextTutorial -= UpdateTutorialSpriteIds;
@@ -439,6 +436,12 @@ public class Character : PlaceableElement {
 
 		if (foodUi != null) {
 			foodUi.OnPostClickOrItemSpriteChanged -= UpdateTutorialSpriteIds;
+		}
+		if (drinkUi != null) {
+			drinkUi.OnPostClickOrItemSpriteChanged -= UpdateTutorialSpriteIds;
+		}
+		if (starUi != null) {
+			starUi.OnPostClickOrItemSpriteChanged -= UpdateTutorialSpriteIds;
 		}
 	}
 
@@ -808,8 +811,7 @@ public class Character : PlaceableElement {
 			int i = pathIndex;
 			if (pathIndex != -1) {
 				// at least 3 points away, or as far as a short path allows
-				int minDistance = Mathf.Min(3, Mathf.Max(pathIndex, p.Points.Length - 1 - pathIndex));
-				while (Mathf.Abs(i - pathIndex) < minDistance)
+				while (Mathf.Abs(i - pathIndex) < Mathf.Min(3, Mathf.Max(pathIndex, p.Points.Length - 1 - pathIndex)))
 				{
 					i = Random.Range(0, p.Points.Length);
 				}

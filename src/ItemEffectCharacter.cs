@@ -117,6 +117,7 @@ public class ItemEffectCharacter : PLaceableItem
 
 
     ParticleSystem myParticle;
+    System.Action<bool> showParticle;
 
 
 
@@ -350,8 +351,9 @@ public class ItemEffectCharacter : PLaceableItem
         }
         else
         {
-            //effect used when accesoir shal be displayed
-            accessoire.Enable += x =>
+            //effect used when accesoir shal be displayed; one handler per item, removed in DestroyAll
+            accessoire.Enable -= showParticle;
+            showParticle = x =>
             {
 
 				if (myParticle != null)
@@ -362,6 +364,7 @@ public class ItemEffectCharacter : PLaceableItem
               
 
 			};
+            accessoire.Enable += showParticle;
 
 
             if (showAccesoirOnEfectStart || !setOn)
@@ -411,7 +414,7 @@ public class ItemEffectCharacter : PLaceableItem
                     }                      
 
 
-                   // With allowOnlyOneInstance, an existing spawn that has the same index is
+                   // With allowOnlyOneInstance, an existing spawn of the same extra is
                    // resumed or paused instead of spawned again.
                    bool allowSpawn=true;
                     //currently just allow 1 spawned object per id
@@ -426,8 +429,9 @@ public class ItemEffectCharacter : PLaceableItem
 							for (int j = 0; j < spawnedObjects.Length; j++)
 							{
 								// The id is the index in spawnExtras, so reordering the array
-								// changes which existing objects match.
-								if (spawnedObjects[j].id == i)
+								// changes which existing objects match; another item's extra at
+								// the same index is told apart by its prefab's name.
+								if (spawnedObjects[j].id == i && spawnedObjects[j].name == extra.prefab.name + "(Clone)")
 								{
 									if (setOn)
 									{
@@ -533,7 +537,9 @@ public class ItemEffectCharacter : PLaceableItem
         
 
         //our effect audio must also break
-            Singleton<GameManager>.Instance.ActiveCharacter.StopLoopingAudio();
+        if(characterForEffect !=null){
+            characterForEffect.StopLoopingAudio();
+        }
 
         //optional extra behaviour, default nothing
         OnStopEffect();
@@ -618,6 +624,10 @@ public class ItemEffectCharacter : PLaceableItem
         if(hideAccesoirAfterEffect && accessoire != null)
         {
             EnableCharacterAccessoire.SetAccesoireEnabled(accessoire, false);
+        }
+        if (accessoire != null)
+        {
+            accessoire.Enable -= showParticle;
         }
 
         // The slot is released once: the OnDestroy that follows DestroyAll or SnapBack comes here again.
