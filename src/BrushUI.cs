@@ -54,8 +54,8 @@ public class BrushUI : ItemUIChild, IPointerClickHandler, IDraggable
                 }
 
                 // Picks a start colour different from the current wall, e.g. colours A,B,C with
-                // wall B gives A or C.
-                activeIndex = possibleindex[Random.Range(0, possibleindex.Count)];
+                // wall B gives A or C; when every colour is the wall's, the first.
+                activeIndex = possibleindex.Count > 0 ? possibleindex[Random.Range(0, possibleindex.Count)] : 0;
             }
         }
         else

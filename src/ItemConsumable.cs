@@ -396,9 +396,10 @@ public class ItemConsumable : PLaceableItem
 
     public override void CreateItem(ItemUI item)
     {
-        // The animator is not null-checked here, unlike in the other methods, so this needs an
-        // assigned animator.
-        animator.SetBool(TRIGGER_DRAG, true);
+        if (animator != null)
+        {
+            animator.SetBool(TRIGGER_DRAG, true);
+        }
         base.CreateItem(item);
 
     }

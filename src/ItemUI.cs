@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -25,6 +26,7 @@ public class ItemUI : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
     public Action<bool> OnOutOfStock;
 
     private GameObject lastCreatedObj;
+    private List<Material> greyCopies = new List<Material>();
     public InGameUI InGameUI
     {
         get
@@ -112,12 +114,16 @@ public class ItemUI : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
         if (!ItemConfig.MultiPlaceable && canUseItem || outOfStock)
         {
             if (OnOutOfStock != null) OnOutOfStock(true);
-            // _LerpValue 0 shows the slot grey; children get their own material copies so greying
-            // them leaves other users of the shared material untouched.
+            // _LerpValue 0 shows the slot grey; children get their own material copies (once) so
+            // greying them leaves other users of the shared material untouched.
             this.GetComponent<Image>().material.SetFloat("_LerpValue", 0);
             foreach (Image img in this.GetComponentsInChildren<Image>())
             {
-                img.material = Instantiate(img.material);
+                if (!greyCopies.Contains(img.material))
+                {
+                    img.material = Instantiate(img.material);
+                    greyCopies.Add(img.material);
+                }
                 img.material.SetFloat("_LerpValue", 0);
             }
             canUseItem = false;
@@ -253,8 +259,9 @@ public class ItemUI : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        // lastCreatedObj may be from an earlier drag if this drag never left the bar.
-        CheckForCompleteTutorial(global::ItemConfig.CompletTutorial.CompleteOnEvent.DRAG_END, lastCreatedObj);
+        // Only the object this drag made is marked; a drag that never left the bar made none.
+        if (lastCreatedObj != null) CheckForCompleteTutorial(global::ItemConfig.CompletTutorial.CompleteOnEvent.DRAG_END, lastCreatedObj);
+        lastCreatedObj = null;
         if (draggableIcon != null)
         {
             Destroy(draggableIcon.gameObject);

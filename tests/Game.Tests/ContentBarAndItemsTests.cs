@@ -123,6 +123,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void D3_ATutorialItemMarksOnlyTheItemOfItsOwnDragAndLetGoOverTheBarGivesItsUnitBack()
+		{
+			OpenBarIn();
+			var slot = Commands.Find("Essen");
+			var item = slot.GetComponent<ItemUI>();
+			item.ItemConfig.completesTutorial = new ItemConfig.CompletTutorial { tutorialType = TutorialConfig.TutorialType.Freddy_Kitchen_Food, triggerEvent = ItemConfig.CompletTutorial.CompleteOnEvent.DRAG_END };
+			var from = UIInput.ScreenPoint(slot);
+			UIInput.BeginDrag(slot, from);
+			UIInput.EndDrag(slot, from);   // let go over the bar: nothing was made, nothing to mark
+			Assert.Equal(0, item.NumberOfItems);
+
+			Commands.Execute("drag Essen 2 -1.5");
+			Engine.Run(1);
+			UIInput.BeginDrag(slot, from);
+			UIInput.EndDrag(slot, from);
+			Assert.Single(Placed("Essen(Clone)").GetComponents<TutorialElement>());   // marked by its own drag only
+		}
+
+		[Fact]
 		public void D4_StockRunsOutAtTheLimitComesBackWhenEatenAndIsRestoredWithTheRoom()
 		{
 			OpenBarIn();
@@ -289,6 +308,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void D10_AConsumableWithoutAnAnimatorIsSetUpAndLandsInTheTub()
+		{
+			OpenBarIn(2);
+			var slot = Commands.Find("Badezusatz").GetComponent<ItemUI>();
+			slot.ItemConfig.Prefab.GetComponent<ItemConsumable>().Set("animator", null);
+			Commands.Execute("drag Badezusatz -3 24");
+			Engine.Run(2);
+			var item = Placed("Badezusatz(Clone)").GetComponent<ItemConsumable>();
+			Assert.Same(slot, item.MyUIItem);
+			Assert.Equal("TubWater", item.transform.parent.name);
+		}
+
+		[Fact]
 		public void D10_BathToyLandsSplashesIsGoneAfterFiveSecondsAndTheSlotMovesOn()
 		{
 			OpenBarIn(2);
@@ -354,6 +386,21 @@ namespace Game.Tests
 			colour = slot.Color.ActiveColor;   // the slot is free again: a second brush paints in the next colour
 			Commands.Execute("drag Pinsel 0 13");
 			Assert.Equal(colour, Commands.Find("Wand").GetComponent<SpriteRenderer>().color);
+		}
+
+		[Fact]
+		public void D5_D12_ABrushWhoseOnlyColourIsTheWallsStillShowsIt()
+		{
+			OpenBarIn();
+			var wall = Commands.Find("Wand").GetComponent<SpriteRenderer>().color;
+			var colours = Scenes.Pinsel.PrefabIcon.GetComponent<BrushUI>().Color.Colors;
+			colours.Clear();
+			colours.Add(wall);
+			Commands.Execute("tap ButtonUp");
+			Engine.Run(3);
+			var brush = Slot<BrushUI>("Pinsel");
+			Assert.Equal(wall, brush.Color.ActiveColor);
+			Assert.Equal(wall, brush.BrushTop.color);
 		}
 
 		[Fact]
