@@ -61,8 +61,8 @@ public class BadezusatzUI : ItemUIChild, IPointerClickHandler, IDraggable, IMult
         base.Init(initObj);
         variantsConfig.Next += NextVariant;
         // A random start variant; an empty list makes Range return 0 and SetActveVariant then
-        // fail.
-        variantsConfig.selectedVariant = UnityEngine.Random.Range(0, variantsConfig.variants.Count);
+        // fail. A drag copy shares its slot's state, so it draws none.
+        if (!preparedForDrag) variantsConfig.selectedVariant = UnityEngine.Random.Range(0, variantsConfig.variants.Count);
 
         // A drag copy keeps the variant of the slot it was created from instead of the random
         // pick.

@@ -88,6 +88,12 @@ public class ContentBar : MonoBehaviour
         Hide(false);
     }
 
+    void OnDestroy()
+    {
+        if (Singleton<SaveManager>.Instance != null)
+            Singleton<SaveManager>.Instance.OnItemRestored -= OnItemRestored;
+    }
+
     public void Toggle()
     {
         if (IsExpand)
