@@ -110,14 +110,17 @@ public class Scissors : PlaceableElement
     public Bush bush;
 
     /// <summary>
-    /// This needs bush to be set. Every stop ends by destroying the scissors, so release, drag end
-    /// and moving away each use them up.
+    /// The bush, if one is set, is told that cutting stopped. Every stop ends by destroying the
+    /// scissors, so release, drag end and moving away each use them up.
     /// </summary>
     void StopScissering(){
-        if (bush.Elements != null){
+        if (bush != null && bush.Elements != null){
             bush.GetComponent<BoxCollider2D>().enabled = true;
         }
-        bush.OnCuttinStop();
+        if (bush != null)
+        {
+            bush.OnCuttinStop();
+        }
         if (Animator != null)
         {
             Animator.SetBool(AnimationName, false);

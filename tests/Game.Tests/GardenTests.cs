@@ -317,6 +317,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ScissorsWithoutABushAreUsedUpOnRelease()
+		{
+			StartGarden();
+			var scissors = Object.Instantiate(Commands.Find("Bush").GetComponent<Bush>().Prefab, garden.transform);
+			scissors.transform.position = new Vector3(1f, 0.5f, 0f);
+			Commands.Drag(scissors.gameObject, new Vector2(2f, 0.5f));
+			Engine.Run(0.1f);
+			Assert.True(scissors == null);
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
 		public void TopiaryPiecesFlyOffUnderTheScissorsAndComeBack()
 		{
 			StartGarden();
