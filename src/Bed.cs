@@ -99,10 +99,13 @@ public class Bed : Element
     }
 
     /// <summary>
-    /// The previous parent is stored so the character can be returned to it on removal.
+    /// The previous parent is stored so the character can be returned to it on removal. A second
+    /// character is refused while one sleeps.
     /// </summary>
     public void SetCharacter(Character character)
     {
+        if (isSleeping)
+            return;
         SetPlaySleepMusic(true);
         Bedcover.sprite = BedClean;
         isSleeping = true;

@@ -49,6 +49,9 @@ public class Bike : Element
 
     public void SetCharacter(Character character)
     {
+        // A second rider is refused while one rides.
+        if (HasCharacter)
+            return;
         // Removed again in RemoveCharacter(false), which runs on level cleanup or when the
         // character is moved away.
         this.Level.CleanUp += RemoveCharacter;

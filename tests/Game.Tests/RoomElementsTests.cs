@@ -127,6 +127,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void E2_E3_TheBedAndTheBikeTakeOneCharacterAtATime()
+		{
+			var bedroom = Floor(3);
+			bedroom.SetVisitor(GameManager.Instance.GetCharacterFromPool(Character.CharacterNames.Bonni));
+			Engine.Run(3);
+			var bonni = bedroom.Visitor;
+			Commands.Execute("drag Freddy 3 35");
+			Commands.Execute("drag Bonni 2 34.3");   // on the bike beside the rider
+			Assert.Equal("Sattel", Freddy.transform.parent.name);
+			Assert.Equal(bedroom.transform, bonni.transform.parent);
+
+			Commands.Execute("drag Bonni -3 35");
+			Commands.Execute("drag Freddy -3 35");
+			Assert.Equal("Schlafplatz", bonni.transform.parent.name);
+			Assert.Equal(bedroom.transform, Freddy.transform.parent);
+			Assert.False(Model.GetBool("Sleep"));
+		}
+
+		[Fact]
 		public void E4_TheRadioPlaysMusicAndFreddyDancesUntilItIsSwitchedOff()
 		{
 			Floor(1);
