@@ -69,7 +69,7 @@ public class Bug : MonoBehaviour
         {
             return;
         }
-        Animator.StopPlayback();
+        Animator.Rebind();
         audioSource.Stop();
     }
 

@@ -274,6 +274,7 @@ namespace Game.Tests
 				Engine.Run(0.6f);
 				Assert.Equal("Zu", State("Kommode"));
 				Assert.Contains("drawer_close", AudioSource.Played);
+				Assert.Equal("Idle", bug.GetComponent<Animator>().CurrentStateName());
 			}
 		}
 
