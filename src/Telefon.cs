@@ -79,10 +79,8 @@ public class Telefon : Element {
             
             // find phone sequenz
             this.activeSequenz = this.AllSequenzs.FirstOrDefault(x => x.Character == squenz).SequenzNotHome;
-            // With no not-home object the method ends here, so no close is scheduled and isCalling
-            // stays true.
-            if (this.activeSequenz == null) { return; }
-            this.activeSequenz.gameObject.SetActive(true);
+            // With no not-home object only the sequence is left out; the ring and the close still run.
+            if (this.activeSequenz != null) { this.activeSequenz.gameObject.SetActive(true); }
             //Ruf der nicht abgenommen wird und dann das telefon ausklappt
             audio = this.GetComponent<PlayAudio>();
             audio.AudioClip = this.AUdioRingRing;
@@ -94,6 +92,7 @@ public class Telefon : Element {
                        
         }
         else {
+            isCalling = true;
             PlayCallBlaBla(squenz);
             // find phone sequenz
             this.activeSequenz = this.AllSequenzs.FirstOrDefault(x => x.Character == squenz).SequenzCall;

@@ -312,11 +312,14 @@ namespace Game.Tests
 			Assert.Equal("Auf", State("Telefon"));
 			Assert.Throws<System.ArgumentException>(() => Find("AnrufFreddy"));   // Freddy's own phone does not call him
 			Commands.Execute("tap AnrufBonni");
+			var phone = Find("Telefon").GetComponent<Telefon>();
+			Assert.True(phone.IsCalling);
 			Assert.True(Find("Telefon/Anruf_Bonni").activeSelf);
 			Assert.Throws<System.ArgumentException>(() => Find("Telefon/Wolke/AnrufCitty"));
 			Assert.Contains("phone_ring", AudioSource.Played);
 			Engine.Run(3.6f);
 			Assert.Equal("Bonni", room.Visitor.name);
+			Assert.False(phone.IsCalling);
 			Assert.Equal("Zu", State("Telefon"));
 			Assert.Throws<System.ArgumentException>(() => Find("AnrufBonni"));
 			Assert.Throws<System.ArgumentException>(() => Find("Telefon/Anruf_Bonni"));
