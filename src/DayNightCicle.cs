@@ -4,6 +4,7 @@ using UnityEngine.Events;
 /// <summary>
 /// Invoked with true for day and false for night.
 /// </summary>
+[System.Serializable]
 public class DayChanged : UnityEvent<bool>
 {
 }
