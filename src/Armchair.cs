@@ -68,8 +68,9 @@ public class Armchair : StaticElement
             // 0 clears the armchair's scaling override; rotation returns to the facing 0,180,0.
             character.OverrideScaling = 0;
             character.CharacterModel.SetRotation(new Vector3(0, 180, 0));
-            // The character field is kept, so OnDestroy still calls the release again later.
             character.GetComponent<SortingComponent>().IsNested = false;
+            // Cleared so OnDestroy does not release a character that has already left.
+            character = null;
         }
     }
 

@@ -261,9 +261,8 @@ public class Badewanne : Element
         Color colorTmp = colorStart;
         while (t < 1)
         {
-            // Multiplying by timeScale on top of deltaTime makes the fade respond doubly to slow
-            // motion; at timeScale 0 it stalls.
-            t += Time.deltaTime * (Time.timeScale / durationHalf);
+            // deltaTime already follows timeScale; at timeScale 0 it stalls.
+            t += Time.deltaTime / durationHalf;
             colorTmp = Color.Lerp(colorStart, colorTarget, Mathf.SmoothStep(0f, 1f, t));
             for (int i = 0; i < waterPartsToColor.Length; i++)
             {

@@ -98,9 +98,9 @@ public class LetterBox : MonoBehaviour
         particleRenderer.sortingLayerName = "Foreground";
 
         particle.Play();
-        // The particle is destroyed 2 seconds after it starts playing; calling SetParticle again
-        // before then overwrites the field.
-        Invoke("DestroyParticle", 2);
+        // Each particle is destroyed 2 seconds after it starts playing, also when SetParticle runs
+        // again before then.
+        Destroy(particle.gameObject, 2);
     }
 
     private void DestroyParticle()

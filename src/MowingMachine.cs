@@ -46,9 +46,7 @@ public class MowingMachine : PLaceableItem {
 
     void SetSprite(Sprite sprite)
     {
-        // Remembers the sprite shown before the change so OnPointerUp can restore it; this runs
-        // even when the new sprite is null.
-        lastSprite = Sprite.sprite;
+        // A null sprite leaves the shown one.
         if (sprite!=null)
             Sprite.sprite = sprite;
     }
@@ -189,8 +187,7 @@ public class MowingMachine : PLaceableItem {
         {
             Animator.SetBool("dragdrop", false);
         }        
-        // lastSprite holds whatever was shown before the most recent SetSprite call, which may be
-        // a drag sprite if several were set during one drag.
+        // lastSprite holds the sprite shown before the drag (OnPointerDown).
         SetSprite(lastSprite);
         base.OnPointerUp(position);
     }
@@ -198,6 +195,8 @@ public class MowingMachine : PLaceableItem {
     public override void OnPointerDown(Vector2 position)
     {
         GetComponent<PlayAudio>().AudioPlay();
+        // Remembered so OnPointerUp can restore it after the drag sprites.
+        lastSprite = Sprite.sprite;
 
         if (Animator != null)
         {

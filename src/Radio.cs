@@ -20,6 +20,8 @@ public class Radio : Element {
         if (Level != null)
         {
             Level.CleanUp += DisableEffect;
+            // The level a switch-off restores, also when the radio never ducked it.
+            GameManager.Instance.Mixer.GetFloat("BackgroundMusic", out originalMusicVolume);
         }
     }
 
@@ -112,8 +114,7 @@ public class Radio : Element {
         }
 
         Nodes.Stop();
-        // If the radio was never switched on, originalMusicVolume is still 0, so turning it off
-        // sets the track to 0.
+        // Without a switch-on this is the level read in Start.
         GameManager.Instance.Mixer.SetFloat("BackgroundMusic", originalMusicVolume);
         GetComponent<PlayAudio>().AudioStop();
         GameManager.Instance.PlayMainSound(true);
