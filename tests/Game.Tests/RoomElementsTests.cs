@@ -127,6 +127,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void E2_E3_TheBedAndTheBikeTakeOneCharacterAtATime()
+		{
+			var bedroom = Floor(3);
+			bedroom.SetVisitor(GameManager.Instance.GetCharacterFromPool(Character.CharacterNames.Bonni));
+			Engine.Run(3);
+			var bonni = bedroom.Visitor;
+			Commands.Execute("drag Freddy 3 35");
+			Commands.Execute("drag Bonni 2 34.3");   // on the bike beside the rider
+			Assert.Equal("Sattel", Freddy.transform.parent.name);
+			Assert.Equal(bedroom.transform, bonni.transform.parent);
+
+			Commands.Execute("drag Bonni -3 35");
+			Commands.Execute("drag Freddy -3 35");
+			Assert.Equal("Schlafplatz", bonni.transform.parent.name);
+			Assert.Equal(bedroom.transform, Freddy.transform.parent);
+			Assert.False(Model.GetBool("Sleep"));
+		}
+
+		[Fact]
 		public void E4_TheRadioPlaysMusicAndFreddyDancesUntilItIsSwitchedOff()
 		{
 			Floor(1);
@@ -255,6 +274,7 @@ namespace Game.Tests
 				Engine.Run(0.6f);
 				Assert.Equal("Zu", State("Kommode"));
 				Assert.Contains("drawer_close", AudioSource.Played);
+				Assert.Equal("Idle", bug.GetComponent<Animator>().CurrentStateName());
 			}
 		}
 
@@ -292,11 +312,14 @@ namespace Game.Tests
 			Assert.Equal("Auf", State("Telefon"));
 			Assert.Throws<System.ArgumentException>(() => Find("AnrufFreddy"));   // Freddy's own phone does not call him
 			Commands.Execute("tap AnrufBonni");
+			var phone = Find("Telefon").GetComponent<Telefon>();
+			Assert.True(phone.IsCalling);
 			Assert.True(Find("Telefon/Anruf_Bonni").activeSelf);
 			Assert.Throws<System.ArgumentException>(() => Find("Telefon/Wolke/AnrufCitty"));
 			Assert.Contains("phone_ring", AudioSource.Played);
 			Engine.Run(3.6f);
 			Assert.Equal("Bonni", room.Visitor.name);
+			Assert.False(phone.IsCalling);
 			Assert.Equal("Zu", State("Telefon"));
 			Assert.Throws<System.ArgumentException>(() => Find("AnrufBonni"));
 			Assert.Throws<System.ArgumentException>(() => Find("Telefon/Anruf_Bonni"));
