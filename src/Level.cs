@@ -190,6 +190,10 @@ public class Level : MonoBehaviour {
 	}
 
 	public void VisitorOnDoor() {
+		// A floor left while its visitor walked in has no visitor any more.
+		if (Visitor == null) {
+			return;
+		}
 		Visitor.GetComponent<SortingComponent>().SortingLayerName = "Placeable";
 		Visitor.GetComponent<SortingComponent>().SetDirty();
 		Visitor.ActiveGifT.GetComponent<SortingComponent>().SortingLayerName = "Placeable";

@@ -228,6 +228,11 @@ namespace Game.Tests
 			Assert.Null(kitchen.Visitor);
 			Assert.Same(Singleton<GameManager>.Instance.CharacterPool.transform, citty.transform.parent);
 			Assert.True(gift == null);
+
+			var room = Levels.ActiveLevel;
+			room.SetVisitor(citty);
+			Engine.Run(0.5f);
+			Assert.DoesNotContain("Exception", Logged(() => { Tap(room.name + "/ButtonUp"); Engine.Run(2f); }));   // left while the visitor walks in
 		}
 
 		[Fact]
