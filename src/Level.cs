@@ -329,7 +329,7 @@ public class Level : MonoBehaviour {
 
 	/// <summary>
 	/// Steps down 0.05 units until a spot is placeable; fails at the bottom edge of the camera view
-	/// and returns the input point. The result is one more step below the first free spot found.
+	/// and returns the input point. The result is the first free spot found.
 	/// </summary>
 	public bool FindFreeSpot(Vector2 point, out Vector2 result) {
 		Vector2 resultPoint = point;
@@ -342,7 +342,7 @@ public class Level : MonoBehaviour {
 			}
 		}
 
-		result = resultPoint + Vector2.down * .05f;
+		result = resultPoint;
 		return true;
 	}
 

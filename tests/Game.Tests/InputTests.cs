@@ -25,7 +25,7 @@ namespace Game.Tests
 			Commands.Drag(ball, new Vector2(2f, 2f));
 			Engine.Run(2f);
 			Assert.True(ball.GetComponent<PlaceableElement>().IsPlaced);
-			Assert.True(ball.transform.position.y < -1f, "fell to the ground, at " + ball.transform.position);
+			Assert.Equal(-1f, ball.transform.position.y, 2);   // fell to the ground
 		}
 	}
 }

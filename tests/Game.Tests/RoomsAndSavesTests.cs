@@ -251,7 +251,7 @@ namespace Game.Tests
 			Assert.False(garden.CanPlaceObjAtPos(new Vector2(4f, -2.5f)));
 
 			Assert.True(garden.FindFreeSpot(new Vector2(-3f, 2f), out var spot));
-			Assert.InRange(spot.y, -1.06f, -1.04f);
+			Assert.InRange(spot.y, -1.01f, -0.99f);
 			Assert.False(garden.FindFreeSpot(new Vector2(4f, 2f), out var none));
 			Assert.Equal(new Vector2(4f, 2f), none);
 
