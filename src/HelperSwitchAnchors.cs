@@ -42,9 +42,10 @@ public class HelperSwitchAnchors : MonoBehaviour
 
     IEnumerator PlaceCoroutine()
     {
-        // The anchored object is taken as the anchor's first child; with no child GetChild throws.
-        // Each run keeps its own object, so a later anchoring does not take over an earlier run.
-        Transform transformToMove = anchorToListenTo.transform.GetChild(0);
+        // The anchored object is taken as the anchor's last child, the one SetAnchored has just
+        // parented; with no child GetChild throws. Each run keeps its own object, so a later
+        // anchoring does not take over an earlier run.
+        Transform transformToMove = anchorToListenTo.transform.GetChild(anchorToListenTo.transform.childCount - 1);
 
         for (int i = 0; i < places.Length; i++)
         {

@@ -122,6 +122,14 @@ namespace Game.Tests
 			Assert.Equal("TubEdge", frog.transform.parent.name);
 			Engine.Run(1f);
 			Assert.Equal("TubWater", frog.transform.parent.name);
+
+			var crab = Scenes.NewSprite("Crab", Find("Bathroom").transform, Vector3.zero);
+			anchor.SetAnchored(duck);
+			Engine.Run(0.2f);
+			anchor.SetAnchored(crab);   // while the duck still sits on the anchor
+			Engine.Run(3f);
+			Assert.Equal("TubWater", duck.transform.parent.name);
+			Assert.Equal("TubWater", crab.transform.parent.name);
 		}
 
 		[Fact]
