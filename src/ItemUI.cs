@@ -26,7 +26,7 @@ public class ItemUI : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
     public Action<bool> OnOutOfStock;
 
     private GameObject lastCreatedObj;
-    private List<Material> greyCopies = new List<Material>();
+    private Dictionary<Material, Material> greyCopies = new Dictionary<Material, Material>();
     public InGameUI InGameUI
     {
         get
@@ -114,15 +114,16 @@ public class ItemUI : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
         if (!ItemConfig.MultiPlaceable && canUseItem || outOfStock)
         {
             if (OnOutOfStock != null) OnOutOfStock(true);
-            // _LerpValue 0 shows the slot grey; children get their own material copies (once) so
-            // greying them leaves other users of the shared material untouched.
+            // _LerpValue 0 shows the slot grey; children get a copy of their material (one per
+            // material, reused by each drag icon) so greying them leaves other users of the shared
+            // material untouched.
             this.GetComponent<Image>().material.SetFloat("_LerpValue", 0);
             foreach (Image img in this.GetComponentsInChildren<Image>())
             {
-                if (!greyCopies.Contains(img.material))
+                if (!greyCopies.ContainsValue(img.material))
                 {
-                    img.material = Instantiate(img.material);
-                    greyCopies.Add(img.material);
+                    if (!greyCopies.ContainsKey(img.material)) greyCopies[img.material] = Instantiate(img.material);
+                    img.material = greyCopies[img.material];
                 }
                 img.material.SetFloat("_LerpValue", 0);
             }
