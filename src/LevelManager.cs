@@ -65,7 +65,7 @@ public class LevelManger : MonoBehaviour
         Singleton<UIManager>.Instance.EnableLoadingScreen(true);
     }
 
-    private void SceneManager_sceneUnloaded(Scene arg0)
+    private void SceneManager_sceneUnloaded(Scene scene)
     {
     }
 
@@ -73,15 +73,15 @@ public class LevelManger : MonoBehaviour
     {
     }
 
-    private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+    private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode)
     {
         // Every loaded scene, additive rooms included, becomes the active scene, so new objects
         // are created in it.
-        SceneManager.SetActiveScene(arg0);
+        SceneManager.SetActiveScene(scene);
 
-        if (arg0.name != "_Main_")
+        if (scene.name != "_Main_")
         {
-            Debug.Log("LoadLevel: " + arg0.name);
+            Debug.Log("LoadLevel: " + scene.name);
         }
     }
 
