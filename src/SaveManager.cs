@@ -194,7 +194,7 @@ public class SaveManager : Singleton<SaveManager>
         ItemConfig itemConfig = referenceManger.GetItemConfigurationFor(dataType);
         
         // IsRestorePossible has already made sure restorePrefab is not null.
-        GameObject restoreObj = (GameObject)Instantiate(restorePrefab);
+        GameObject restoreObj = Instantiate(restorePrefab);
         restoreObj.name = restorePrefab.name;
         restoreObj.transform.position = saveData.GetPosition();
 

@@ -86,7 +86,7 @@ public class SaveReferenceManager : MonoBehaviour
                 return null;
             }
 
-            Seed.SeedType seedType = (Seed.SeedType)SaveableItemSeed.GetSeedType(saveData);
+            Seed.SeedType seedType = SaveableItemSeed.GetSeedType(saveData);
 
             int prefabId = (int)seedType - 1;           // prefab enum start with 'Default' , SeedType.Rasberry returns 1 so prefab id is 0
 
