@@ -222,9 +222,8 @@ public class Level : MonoBehaviour {
 	}
 
 	private IEnumerator ResetCharacter(Character character, float time) {
-		Character CharactertoCleanup = character;
 		yield return new WaitForSeconds(time);
-		CleanUpCharacter(CharactertoCleanup);
+		CleanUpCharacter(character);
 	}
 
 	private void CleanUpCharacter(Character character) {
