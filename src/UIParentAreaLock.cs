@@ -180,7 +180,7 @@ public class UIParentAreaLock : MonoBehaviour
         UpdateSolution();
     }
 
-    public void ShuffleDelayed(float delay = 0.75f)
+    public void ShuffleDelayed(float delay = ANIM_DELAY_SHUFFLE)
     {
         m_PendingShuffle = true;
         Invoke("Shuffle", delay);
