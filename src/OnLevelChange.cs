@@ -64,8 +64,8 @@ public class OnLevelChange : MonoBehaviour
             }
             else
             {
-                bool expected = optionalAnimatorWithCondition.GetBool(optionalAnimatorBoolName);
-                if (expected == optionalBoolStateMusteBeTrue)
+                bool boolState = optionalAnimatorWithCondition.GetBool(optionalAnimatorBoolName);
+                if (boolState == optionalBoolStateMusteBeTrue)
                 {
                     fail = false;
                 }
