@@ -346,8 +346,8 @@ public class IAP_PurchaseManager : IAP_Singleton<IAP_PurchaseManager>, IStoreLis
         {
             if (OnPurchaseCanceledByUser != null)
             {
-                IAP_Product cancI = GetProduct(product.definition.id);
-                OnPurchaseCanceledByUser(cancI);
+                IAP_Product canceledProduct = GetProduct(product.definition.id);
+                OnPurchaseCanceledByUser(canceledProduct);
             }
             return;
         }

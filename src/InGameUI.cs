@@ -14,10 +14,10 @@ public class InGameUI : MonoBehaviour
 
         if (level.Config != null)
         {
-            List<ItemConfig> list = level.Config.NavigationBar.Select(x => x).Where(
+            List<ItemConfig> enabledItems = level.Config.NavigationBar.Select(x => x).Where(
                 y => level.Config.EnableItem[level.Config.NavigationBar.IndexOf(y)]).ToList();
 
-            ContentBar.CreateItems(list);
+            ContentBar.CreateItems(enabledItems);
         }
         else
         {

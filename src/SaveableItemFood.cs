@@ -84,8 +84,8 @@ public class SaveableItemFood : SaveableItem
                         }
                         else
                         {
-                            var res = targetTable.PlaceAtSport(targetFood.gameObject.GetComponent<Element>(), foodSpotIndex);
-                            if (!res)
+                            var placed = targetTable.PlaceAtSport(targetFood.gameObject.GetComponent<Element>(), foodSpotIndex);
+                            if (!placed)
                             {
                                 Debug.LogWarning("<color=magenta>SaveStuff</color> food " + targetFood.gameObject.name + ", Type: " + foodType + " IsOnTable: " + targetFood.IsOnTable + " but table with name " + placeObjectName + " failed to place item at sport " + foodSpotIndex);
                             }
