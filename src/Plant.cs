@@ -57,7 +57,7 @@ public class Plant : Element, IWaterable, IMowing {
 				// The leaves get half a second to play before they are destroyed.
 				var timer = new Timer()
 				{
-					TimeInMilliseconds = 0.5f
+					TimeInSeconds = 0.5f
 				};
 				timer.OnTimerFinish += () => {
 					Destroy(newLeafs.gameObject);

@@ -7,7 +7,7 @@ using UnityEngine;
 /// iterator is created once, so a finished timer cannot be restarted with Start.
 /// </summary>
 public class Timer {
-	public float TimeInMilliseconds;
+	public float TimeInSeconds;
 	private float startTime;
 	private IEnumerator timerRoutine;
 	private bool stop;
@@ -31,8 +31,7 @@ public class Timer {
 	}
 
 	private IEnumerator runTimer() {
-		// Despite the field name, the bound is compared against Time.time, so it is in seconds.
-		while (Time.time < startTime + TimeInMilliseconds && !stop) {
+		while (Time.time < startTime + TimeInSeconds && !stop) {
 			ElapsedTime?.Invoke(Time.time - startTime);
 			yield return null;
 		}

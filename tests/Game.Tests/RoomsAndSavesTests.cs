@@ -84,7 +84,7 @@ namespace Game.Tests
 			Play();
 			var elapsed = new List<float>();
 			int finished = 0;
-			var timer = new Timer { TimeInMilliseconds = 0.5f };
+			var timer = new Timer { TimeInSeconds = 0.5f };
 			timer.ElapsedTime += elapsed.Add;
 			timer.OnTimerFinish += () => finished++;
 			timer.Start();
@@ -94,7 +94,7 @@ namespace Game.Tests
 			Assert.Equal(1, finished);
 			Assert.InRange(elapsed.Last(), 0.4f, 0.5f);
 
-			var stopped = new Timer { TimeInMilliseconds = 0.5f };
+			var stopped = new Timer { TimeInSeconds = 0.5f };
 			stopped.OnTimerFinish += () => finished++;
 			stopped.Start();
 			Engine.Run(0.2f);
