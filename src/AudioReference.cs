@@ -42,21 +42,21 @@ public class AudioReference : ScriptableObject
         }
 
         // When keys repeat, the first entry in list order wins.
-        var clip = references.Where(r => r.key == key).FirstOrDefault();
+        var entry = references.Where(r => r.key == key).FirstOrDefault();
 
-        if (clip == null)
+        if (entry == null)
         {
             Debug.LogWarning("no references found for '" + key + "', please fix inspector setup for the audio reference scriptable object");
             return null;
         }
 
-        if (clip.clip == null)
+        if (entry.clip == null)
         {
             Debug.LogWarning("referenced audio clip for '" + key + "' is null, please fix inspector setup for the audio reference scriptable object");
             return null;
         }
 
-        return clip.clip;
+        return entry.clip;
     }
 
     /// <summary>
