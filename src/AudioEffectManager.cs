@@ -292,9 +292,9 @@ public class AudioEffectManager : Singleton<AudioEffectManager>
             }
         }
 
-        void SettingChaged(bool changed)
+        void SettingChaged(bool enabled)
         {
-            Source.mute = !changed;
+            Source.mute = !enabled;
         }
 
         public void Stop()
