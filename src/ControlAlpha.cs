@@ -14,8 +14,8 @@ public class ControlAlpha : MonoBehaviour
 
     void Update()
     {
-        var SpriteRenders = GetComponentsInChildren<SpriteRenderer>();
-        foreach (var spriteRenderer in SpriteRenders)
+        var spriteRenderers = GetComponentsInChildren<SpriteRenderer>();
+        foreach (var spriteRenderer in spriteRenderers)
         {
             spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, alpha);
         }
