@@ -88,12 +88,12 @@ public class SetSorting : MonoBehaviour
     /// </summary>
     public void SetRollngOnTracks(int onValue)
     {
-        bool drhoup = onValue == 1 ? true : false;
-        if (drhoup && !SoundHelper.SoundEnabled)
+        bool on = onValue == 1 ? true : false;
+        if (on && !SoundHelper.SoundEnabled)
         {
             return;
         }
-        if (drhoup)
+        if (on)
         {
             SetMurbleRollSound(false);
             murbleRollOnTracks.Play();
