@@ -100,16 +100,16 @@ public class SortingComponent : MonoBehaviour
     private Level FindParent()
     {
         Level level = null;
-        var tempPcreafab = transform;
+        var parent = transform;
 
         try
         {
             while (level == null)
             {
-                level = tempPcreafab.GetComponentInParent<Level>();
+                level = parent.GetComponentInParent<Level>();
                 if (level == null)
                 {
-                    tempPcreafab = tempPcreafab.parent;
+                    parent = parent.parent;
                 }
             }
             myYPos = level.transform.position.y;
@@ -249,8 +249,8 @@ public class SortingComponent : MonoBehaviour
         if (root.GetComponent<Canvas>() != null)
         {
             SortingChilds.Add(new SortingComponentChild(root.GetComponent<Canvas>(), layerIndex));
-            Canvas Canvas = root.GetComponent<Canvas>();
-            Canvas.sortingOrder = SortingOffset + layerIndex + OverrideSortingOffset + extrasorting;
+            Canvas canvas = root.GetComponent<Canvas>();
+            canvas.sortingOrder = SortingOffset + layerIndex + OverrideSortingOffset + extrasorting;
         }
 
         if (root.GetComponent<Element>() != null)
@@ -310,14 +310,14 @@ public class SortingComponent : MonoBehaviour
                 if (float.IsNaN(myYPos))
                 {
                     Level level = null;
-                    var tempPcreafab = transform;
+                    var parent = transform;
                     while (level == null)
                     {
-                        level = tempPcreafab.GetComponentInParent<Level>();
+                        level = parent.GetComponentInParent<Level>();
 
                         if (level == null)
                         {
-                            tempPcreafab = tempPcreafab.parent;
+                            parent = parent.parent;
                         }
                     }
                     myYPos = level.transform.position.y;
