@@ -67,13 +67,13 @@ public class SortingComponentManager : MonoBehaviour
             // Higher PivotY comes first, so components lower on screen get larger offsets.
             Sorted = SortingComponents.OrderByDescending(x => x.PivotY).ToList();
 
-            int OffsetByManager = 0;
+            int offset = 0;
             foreach (var item in Sorted)
             {
                 // Each item reserves 1 + MaxOffsetForManager steps from 100. With max offsets 2
                 // then 0, the offsets are 100 and 103.
-                item.OffsetByManager = OffsetByManager + 100;
-                OffsetByManager += 1 + item.MaxOffsetForManager;
+                item.OffsetByManager = offset + 100;
+                offset += 1 + item.MaxOffsetForManager;
             }
         }
     }
