@@ -122,9 +122,9 @@ public class BadezusatzUI : ItemUIChild, IPointerClickHandler, IDraggable, IMult
 
         GameObject draggable = Instantiate(config.PrefabIcon, transform);
 
-        BadezusatzUI bezeggeschmack = draggable.GetComponent<BadezusatzUI>();
+        BadezusatzUI dragCopy = draggable.GetComponent<BadezusatzUI>();
         // Hands the current state to the drag copy, whose Init never runs.
-        bezeggeschmack.PrepareForDrag(variantsConfig);
+        dragCopy.PrepareForDrag(variantsConfig);
         return draggable;
     }
 
