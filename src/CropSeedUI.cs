@@ -28,10 +28,10 @@ public class CropSeedUI : ItemUIChild, IDraggable
         ActiveSeed = UnityEngine.Random.Range(0, cropSeedContext.SeedType.Count);
         cropSeedContext.Next += GoNext;
         
-        SetActiveFood(ActiveSeed);
+        SetActiveSeed(ActiveSeed);
     }
 
-    private void SetActiveFood(int activeSeed)
+    private void SetActiveSeed(int activeSeed)
     {
         cropSeedContext.ActiveSeed = activeSeed;
         cropSeedContext.ActiveType = cropSeedContext.SeedType[activeSeed];
@@ -47,7 +47,7 @@ public class CropSeedUI : ItemUIChild, IDraggable
 
     public override GameObject GetPrefab()
     {
-        // Uses the local index, which SetActiveFood keeps equal to the context's ActiveSeed.
+        // Uses the local index, which SetActiveSeed keeps equal to the context's ActiveSeed.
         return cropSeedContext.Prefabs[ActiveSeed];
     }
 
@@ -69,7 +69,7 @@ public class CropSeedUI : ItemUIChild, IDraggable
             ActiveSeed = 0;
         }
 
-        SetActiveFood(ActiveSeed);
+        SetActiveSeed(ActiveSeed);
     }
 
     void GoNext()
