@@ -40,9 +40,9 @@ public class CropSeedUI : ItemUIChild, IDraggable
 
     public GameObject CreateDraggable(ItemConfig config)
     {
-        var obj = Instantiate(config.PrefabIcon, transform);
-        obj.GetComponentInChildren<Image>().sprite = GetComponent<Image>().sprite;
-        return obj;
+        var draggable = Instantiate(config.PrefabIcon, transform);
+        draggable.GetComponentInChildren<Image>().sprite = GetComponent<Image>().sprite;
+        return draggable;
     }
 
     public override GameObject GetPrefab()

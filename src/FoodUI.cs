@@ -18,9 +18,9 @@ public class FoodUI : ItemUIChild, IDraggable
     public int ActiveFood;
     public GameObject CreateDraggable(ItemConfig config)
     {
-        var obj = Instantiate(config.PrefabIcon, transform);
-        obj.GetComponentInChildren<Image>().sprite = GetComponent<Image>().sprite;
-        return obj;
+        var draggable = Instantiate(config.PrefabIcon, transform);
+        draggable.GetComponentInChildren<Image>().sprite = GetComponent<Image>().sprite;
+        return draggable;
     }
 
     public override IContext Get()

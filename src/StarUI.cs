@@ -62,8 +62,8 @@ public class StarUI : ItemUIChild, IDraggable
     /// </summary>
     public GameObject CreateDraggable(ItemConfig config)
     {
-        var obj = Instantiate(config.PrefabIcon, transform);
-        obj.GetComponentInChildren<Image>().sprite = GetComponent<Image>().sprite;
-        return obj;
+        var draggable = Instantiate(config.PrefabIcon, transform);
+        draggable.GetComponentInChildren<Image>().sprite = GetComponent<Image>().sprite;
+        return draggable;
     }
 }
