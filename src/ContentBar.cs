@@ -329,9 +329,8 @@ public class ContentBar : MonoBehaviour
 
     public ItemUI GetItemUi(ItemConfig itemConfig)
     {
-        var itemUi = itemDictionary.Where(i => i.Value == itemConfig).FirstOrDefault();
-        ItemUI itemUi2 = itemUi.Key;
-        return itemUi2;
+        var entry = itemDictionary.Where(i => i.Value == itemConfig).FirstOrDefault();
+        return entry.Key;
     }
     #endregion
 
