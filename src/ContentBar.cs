@@ -106,8 +106,8 @@ public class ContentBar : MonoBehaviour
     private float calcLastDuration(float start, float ende)
     {
         float total = max - min;
-        float _d = ende - start;
-        return AnimationDuration / total * _d;
+        float distance = ende - start;
+        return AnimationDuration / total * distance;
     }
 
     public float GetPossibleCameraPosition(Vector3 pos)
@@ -296,9 +296,9 @@ public class ContentBar : MonoBehaviour
         Singleton<AudioEffectManager>.Instance.PlayAudioEffect(Singleton<AudioEffectManager>.Instance.AssetDisapper, false, true);
     }
 
-    public ItemUI GetItemSlot(ItemUI Config)
+    public ItemUI GetItemSlot(ItemUI itemUi)
     {
-        if (Config == null)
+        if (itemUi == null)
         {
            /* CAN ONLY result from restoring a level that was finished and locked again, 
             I tried a lot to prevent this issue, because in this case restoring can't register the items correctly, 
@@ -308,8 +308,8 @@ public class ContentBar : MonoBehaviour
             return null;
         }
 
-        if (itemDictionary.ContainsKey(Config))
-            return Config;
+        if (itemDictionary.ContainsKey(itemUi))
+            return itemUi;
         else
             return null;
     }
