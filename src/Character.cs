@@ -687,8 +687,7 @@ public class Character : PlaceableElement {
             Debug.LogWarning("no audio reference available for character " + CharacterName);
             return null;
         }
-        AudioClip clip = audioReference.GetAudioClip(soundKey);
-        return clip;
+        return audioReference.GetAudioClip(soundKey);
     }
 
     public static AudioReference GetCharacterAudioReference(Character.CharacterNames CharacterName) {

@@ -93,8 +93,7 @@ public class CharacterStateSound : StateMachineBehaviour
             return null;
         }
 
-        Character character = characterModel.GetCharacter();
-        return character;
+        return characterModel.GetCharacter();
     }
 
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
