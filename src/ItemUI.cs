@@ -281,8 +281,7 @@ public class ItemUI : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
         this.ItemConfig = item;
         GetComponent<RectTransform>().localScale = new Vector3(item.BaseScale, item.BaseScale);
         // The shader must expose _LerpValue; 1 means full colour.
-        Material mat = new Material(Shader.Find("Shader Forge/GrayscaleSprite"));
-        this.GetComponent<Image>().material = mat;
+        this.GetComponent<Image>().material = new Material(Shader.Find("Shader Forge/GrayscaleSprite"));
         this.GetComponent<Image>().material.SetFloat("_LerpValue", 1);
         this.Create(pos);
     }

@@ -88,8 +88,7 @@ public class UISimpleSwitchBtn : MonoBehaviour
     }
 
     private Color GetStateColor(Image image, bool transparentState) {
-        Color color= new Color(image.color.r, image.color.g, image.color.b, transparentState ?
+        return new Color(image.color.r, image.color.g, image.color.b, transparentState ?
             0.5f:1f);
-        return color;
     }
 }
