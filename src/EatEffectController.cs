@@ -9,23 +9,23 @@ public class EatEffectController : StateMachineBehaviour
         CharacterModel cm = animator.GetComponent<CharacterModel>();
         if (cm != null)
         {
-            string effect = string.Empty;
+            string offsetName = string.Empty;
             // Facing from the y angle: above 180 gives EatR, exactly 180 gives EatC, below gives
             // EatL.
             if (cm.transform.eulerAngles.y > 180)
             {
-                effect = "EatR";
+                offsetName = "EatR";
             }
             else if (cm.transform.eulerAngles.y == 180)
             {
-                effect = "EatC";
+                offsetName = "EatC";
             }
             else if (cm.transform.eulerAngles.y < 180)
             {
-                effect = "EatL";
+                offsetName = "EatL";
             }
 
-            cm.GetCharacter().SetEatEffect(EatEffect, effect);
+            cm.GetCharacter().SetEatEffect(EatEffect, offsetName);
         }
 
     }
