@@ -13,13 +13,13 @@ public class Armchair : StaticElement
     Character character;
     public Vector3 Rotation;
 
-    public override void OnDrop(Element gameObject)
+    public override void OnDrop(Element element)
     {
-        if (gameObject is Character && !hasCharacter)
+        if (element is Character && !hasCharacter)
         {
-            SetCharacter((Character)gameObject);
+            SetCharacter((Character)element);
         }
-        base.OnDrop(gameObject);
+        base.OnDrop(element);
     }
     private void SetCharacter(Character character)
     {

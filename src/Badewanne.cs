@@ -99,15 +99,15 @@ public class Badewanne : Element
     /// <summary>
     /// drop character to badwanne
     /// </summary>
-    /// <param name="gameObject"></param>
-    public override void OnDrop(Element gameObject)
+    /// <param name="element"></param>
+    public override void OnDrop(Element element)
     {
         // Other element types fall through to the base drop handling without being seated.
-        if (gameObject is Character)        
-            SetCharacter((Character)gameObject);
+        if (element is Character)        
+            SetCharacter((Character)element);
         
 
-        base.OnDrop(gameObject);
+        base.OnDrop(element);
     }
 
     private static int k = 0;

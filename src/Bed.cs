@@ -51,16 +51,16 @@ public class Bed : Element
     /// <summary>
     /// Only a Character starts sleeping; any other element just gets the base drop handling.
     /// </summary>
-    public override void OnDrop(Element gameObject)
+    public override void OnDrop(Element element)
     {
         Debug.Log("on drop");
-        if (gameObject is Character)
+        if (element is Character)
         {
-            SetCharacter((Character)gameObject);
+            SetCharacter((Character)element);
             SetTutorialElementUsed();
         }
 
-        base.OnDrop(gameObject);
+        base.OnDrop(element);
 
     }
     /// <param name="toSleepMusic">in case music is disabled this param is not used</param>

@@ -79,14 +79,14 @@ public class Bucket : Element
         _pauseClicking = false;
     }
 
-    public override void OnDrop(Element gameObject)
+    public override void OnDrop(Element element)
     {
-        if (gameObject is IDropOnBucket)
+        if (element is IDropOnBucket)
         {
             // The item frees its bar slot itself when it is destroyed (Food.OnDestroy), so it is
             // not freed here a second time.
-            Destroy(gameObject.gameObject);
+            Destroy(element.gameObject);
         }
-        base.OnDrop(gameObject);
+        base.OnDrop(element);
     }
 }

@@ -121,13 +121,13 @@ public class Caterpillar : Element
         base.OnClick(position);
     }
 
-    public override void OnDrop(Element gameObject)
+    public override void OnDrop(Element element)
     {
-        if (gameObject is IamEatable)
+        if (element is IamEatable)
         {
-            ((IamEatable) gameObject).BeginEat();
-            FoodType.FoodTaste Taste = ((IamEatable) gameObject).GetTaste();
-            if (Taste == FoodType.FoodTaste.delicious)
+            ((IamEatable) element).BeginEat();
+            FoodType.FoodTaste taste = ((IamEatable) element).GetTaste();
+            if (taste == FoodType.FoodTaste.delicious)
             {
                 SetColor(Hot);
             }
@@ -139,7 +139,7 @@ public class Caterpillar : Element
 
             
         } 
-        base.OnDrop(gameObject);
+        base.OnDrop(element);
     }
 
     private void SetColor(Color color)

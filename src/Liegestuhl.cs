@@ -56,14 +56,14 @@ public class Liegestuhl : Element
 
     private bool originalRotationSaved;
 
-    public override void OnDrop(Element gameObject)
+    public override void OnDrop(Element element)
     {
-        if (gameObject is Character)
+        if (element is Character)
         {
-            SetCharacter((Character)gameObject);
+            SetCharacter((Character)element);
         }
 
-        base.OnDrop(gameObject);
+        base.OnDrop(element);
     }
 
     // input by ui (user dragged character window into the chair game object)

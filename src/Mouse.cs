@@ -39,32 +39,32 @@ public class Mouse : Element
     /// Eatable items start eating and the mouse plays its eat animation; the tutorial step is
     /// marked used when a TutorialManager is found here or on a parent.
     /// </summary>
-    public override void OnDrop(Element gameObject)
+    public override void OnDrop(Element element)
     {
-        if (gameObject is IamEatable)
+        if (element is IamEatable)
         {
-            var gameObjectTutorial = GetComponent<TutorialManager>();
-            if (gameObjectTutorial == null)
+            var tutorialManager = GetComponent<TutorialManager>();
+            if (tutorialManager == null)
             {
-                Debug.LogWarning("no tutorial manager for " + gameObject.name + " , can't save tutorial completed");
+                Debug.LogWarning("no tutorial manager for " + element.name + " , can't save tutorial completed");
             }
-            if (gameObjectTutorial == null)
+            if (tutorialManager == null)
             {
-                gameObjectTutorial = GetComponentInParent<TutorialManager>();
+                tutorialManager = GetComponentInParent<TutorialManager>();
             }
-            if (gameObjectTutorial != null)
+            if (tutorialManager != null)
             {//with respect to lounge tutorial, don't allow to feed animals from level 1 or 2 ...
-                gameObjectTutorial.UseTutorialElement(tutorialType);
+                tutorialManager.UseTutorialElement(tutorialType);
                 // Assumes Tutorial is set whenever a TutorialManager is found.
                 this.Tutorial.gameObject.SetActive(false);
             }
 
-            ((IamEatable)gameObject).BeginEat();
+            ((IamEatable)element).BeginEat();
             GetComponent<Animator>().SetTrigger("Eat");
 
         }
 
-        base.OnDrop(gameObject);
+        base.OnDrop(element);
     }
 
     private void OnDestroy()

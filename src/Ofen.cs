@@ -4,8 +4,8 @@ public class Ofen : Element {
 	public Animator Fire;
 	public Animator Egg;
 
-	public override void OnDrop(Element gameObject) {
-		base.OnDrop(gameObject);
+	public override void OnDrop(Element element) {
+		base.OnDrop(element);
 	}
 
 	/// <summary>
