@@ -59,7 +59,7 @@ public class Badewanne : Element
 
     private bool isBusy = false;
     private bool originalRotationSaved = false;
-    private Quaternion orignalCharcterModelRotation;
+    private Quaternion originalCharacterModelRotation;
 
 
     [Tooltip("remember current color, changeable with 'Badezusatz'")]
@@ -110,7 +110,7 @@ public class Badewanne : Element
         base.OnDrop(element);
     }
 
-    private static int k = 0;
+    private static int startLevelCount = 0;
     private void Awake()
     {
         // The colour of the first water sprite becomes the default, and the fade back later
@@ -315,10 +315,10 @@ public class Badewanne : Element
             {
                 if (epicParticlesList[i] != null)
                 {
-                    var ad = epicParticlesList[i].GetComponent<AutoDestroy>();
-                    if (ad != null)
+                    var autoDestroy = epicParticlesList[i].GetComponent<AutoDestroy>();
+                    if (autoDestroy != null)
                     {
-                        ad.KillNow();
+                        autoDestroy.KillNow();
                     }
                     else
                     {
@@ -411,13 +411,13 @@ public class Badewanne : Element
     private void SetWashOfFoam(bool washOff)
     {
         // It throws if character is null; the callers only reach it after HasCharacter is set.
-        var s = character.transform.GetComponentInChildren<Seifenschaum>();
-        if (s != null)
-            s.SetInRain(washOff);
+        var foam = character.transform.GetComponentInChildren<Seifenschaum>();
+        if (foam != null)
+            foam.SetInRain(washOff);
     }
     private void OnStartLevel()
     {
-        Debug.Log("Start Level Badewann: " + k++);
+        Debug.Log("Start Level Badewann: " + startLevelCount++);
         if (changeClothToBathStuff)
         {
             // This local shadows the seated character field; clothes go to the level's active
@@ -515,7 +515,7 @@ public class Badewanne : Element
         if (!originalRotationSaved)
         {
             originalRotationSaved = true;
-            orignalCharcterModelRotation = character.CharacterModel.transform.rotation;
+            originalCharacterModelRotation = character.CharacterModel.transform.rotation;
         }
         
         character.CharacterModel.SittingBathtube(true);
@@ -524,9 +524,9 @@ public class Badewanne : Element
         // rain starts washing.
         InvalidateByFassRain();
 
-        Seifenschaum s = character.transform.GetComponentInChildren<Seifenschaum>();
-        if (s != null)
-            s.OnSitInBathTube(true);
+        Seifenschaum foam = character.transform.GetComponentInChildren<Seifenschaum>();
+        if (foam != null)
+            foam.OnSitInBathTube(true);
 
         if (soundPlaceDoodyIntoWaterSplash != null && soundPlaceDoodyIntoWaterSplash.Length > 0)
             Singleton<AudioEffectManager>.Instance.PlayAudioEffectRnd(soundPlaceDoodyIntoWaterSplash, false, true);
@@ -602,9 +602,9 @@ public class Badewanne : Element
             Debug.LogWarning("character is missing state listener, can't listen for shale animation enter venet, can't show shake particles");
         }
 
-        Seifenschaum s = character.transform.GetComponentInChildren<Seifenschaum>();
-        if (s != null)
-            s.OnSitInBathTube(false);
+        Seifenschaum foam = character.transform.GetComponentInChildren<Seifenschaum>();
+        if (foam != null)
+            foam.OnSitInBathTube(false);
 
         SetBusy(false);
     }
@@ -643,9 +643,9 @@ public class Badewanne : Element
 
     public void InvalidateSortOrder()
     {
-        SortingComponent s = gameObject.GetComponent<SortingComponent>();
-        if (s != null)
-            s.SetDirty();
+        SortingComponent sorting = gameObject.GetComponent<SortingComponent>();
+        if (sorting != null)
+            sorting.SetDirty();
     }
 
     public override void OnPointerDown(Vector2 position)

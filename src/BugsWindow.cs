@@ -6,7 +6,7 @@ public class BugsWindow : Element {
 	private Animator anim;
 	public Animator Bug;
 	public SpriteRenderer BugSprite;
-	bool tmp;
+	bool wasOpen;
 	public List<Color> Colors=new List<Color>();
 	// Use this for initialization
 	void Start () {
@@ -14,8 +14,8 @@ public class BugsWindow : Element {
 	}
 
 	public override void OnClick(Vector2 position) {
-		tmp = anim.GetBool ("open");
-		anim.SetBool ("open", !tmp);
+		wasOpen = anim.GetBool ("open");
+		anim.SetBool ("open", !wasOpen);
 		GetComponent<PlayAudio> ().AudioPlay ();
 		if (anim.GetBool ("open")) {
 			// Colors must not be empty, or this index throws.

@@ -60,7 +60,7 @@ public class CuckooClock : Element
         kuckuckBusy = false;
     }
 
-    private int lasRnd = -1;
+    private int lastAnimalId = -1;
     public int Minutes;
     bool played = false;
 
@@ -76,9 +76,9 @@ public class CuckooClock : Element
         do
         {
             id = Random.Range(0, Animals.Count);
-        } while (id == lasRnd && Animals.Count > 1);
+        } while (id == lastAnimalId && Animals.Count > 1);
 
-        lasRnd = id;
+        lastAnimalId = id;
 
         for (int i = 0; i < Animals.Count; i++)
         {

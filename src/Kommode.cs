@@ -36,7 +36,7 @@ public class Kommode : Element
         }
     }
 
-    void FinishAUdio(AudioClip clip, bool loop)
+    void FinishAudio(AudioClip clip, bool loop)
     {
        
             Bug.StopAnimation();

@@ -19,20 +19,20 @@ public class Picture : Element
 
     int spriteID = 0;
 
-    Sprite GetRandomSprite()
+    Sprite GetCurrentSprite()
     {        
         return PictureSprites[spriteID];
     }
 
     public override void OnClick(Vector2 position)
     {
-        // Cycles in order despite the GetRandomSprite name; after the last index it wraps to 0.
+        // Cycles in order; after the last index it wraps to 0.
         spriteID++;
         if(spriteID > PictureSprites.Count-1)
         {
             spriteID = 0;
         }
-        Sprite.sprite = GetRandomSprite();
+        Sprite.sprite = GetCurrentSprite();
         PlayAudio audio = this.GetOrAddComponent<PlayAudio>();
         audio.AudioClip = AudioClip;
         audio.AudioPlay();

@@ -19,7 +19,7 @@ public class Telefon : Element {
     /// CloudAnimationIsFinish set them back.
     /// </summary>
     private bool SequenzisFinish = true;
-    private bool cloudAniamtionIsFinish = true;
+    private bool cloudAnimationIsFinish = true;
     [Space]
     public AudioClip AudioRing;
     public AudioClip AUdioRingRing;
@@ -58,7 +58,7 @@ public class Telefon : Element {
     }
 
     // called by buttons inside telefon:
-    public void StartCalling(Character.CharacterNames squenz) {
+    public void StartCalling(Character.CharacterNames calledCharacter) {
         //starte Audio 
         PlayAudio audio = this.GetComponent<PlayAudio>();
         audio.AudioClip = this.AudioRing;
@@ -72,13 +72,13 @@ public class Telefon : Element {
             // them again from each button's EnableButton.
             but.gameObject.SetActive(false);
         }
-        visitorName = squenz;
+        visitorName = calledCharacter;
         // Someone is already visiting, so the called character is not home and no visitor is set.
         if (Level.Visitor != null) {
             isCalling = true;
             
             // find phone sequenz
-            this.activeSequenz = this.AllSequenzs.FirstOrDefault(x => x.Character == squenz).SequenzNotHome;
+            this.activeSequenz = this.AllSequenzs.FirstOrDefault(x => x.Character == calledCharacter).SequenzNotHome;
             // With no not-home object only the sequence is left out; the ring and the close still run.
             if (this.activeSequenz != null) { this.activeSequenz.gameObject.SetActive(true); }
             //Ruf der nicht abgenommen wird und dann das telefon ausklappt
@@ -93,9 +93,9 @@ public class Telefon : Element {
         }
         else {
             isCalling = true;
-            PlayCallBlaBla(squenz);
+            PlayCallBlaBla(calledCharacter);
             // find phone sequenz
-            this.activeSequenz = this.AllSequenzs.FirstOrDefault(x => x.Character == squenz).SequenzCall;
+            this.activeSequenz = this.AllSequenzs.FirstOrDefault(x => x.Character == calledCharacter).SequenzCall;
             this.activeSequenz.gameObject.SetActive(true);
             
             // The delay uses the AUdioRingRing length even though AudioRing was the clip played in
@@ -152,7 +152,7 @@ public class Telefon : Element {
     }
 
     public void CloudAnimationIsFinish() {
-        this.cloudAniamtionIsFinish = true;
+        this.cloudAnimationIsFinish = true;
 
     }
     public void SetSequenzFinish() {
@@ -163,10 +163,10 @@ public class Telefon : Element {
     /// A tap is ignored while a call sequence or the cloud animation is still running.
     /// </summary>
     public void ClickOnTelefon() {
-        if(cloudAniamtionIsFinish && SequenzisFinish) {
+        if(cloudAnimationIsFinish && SequenzisFinish) {
             // Animation Telefon schließt sich:
             animator.SetBool(animName, !animator.GetBool(animName));
-            this.cloudAniamtionIsFinish = false;
+            this.cloudAnimationIsFinish = false;
         }
     }
     #endregion

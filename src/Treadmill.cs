@@ -133,9 +133,9 @@ public class Treadmill : Element
     /// This is a counter, not a flag: every Lock(true) needs a matching Lock(false), and the belt
     /// moves only at zero.
     /// </summary>
-    public void Lock(bool isLocked )
+    public void Lock(bool locked)
     {
-        if (isLocked)
+        if (locked)
         {
             this.isLocked++;
         }
