@@ -292,7 +292,7 @@ public class Bush : Element
 
             // Clearing the contact time makes the next cut start removing children from the first
             // segment again.
-            elappsedTime = 0;
+            elapsedTime = 0;
 
             activeMotive = null;
            
@@ -361,7 +361,7 @@ public class Bush : Element
         }
     }
 
-    private float elappsedTime;
+    private float elapsedTime;
     private void OnTriggerStay2D(Collider2D collision)
     {
         if (Elements == null)
@@ -379,7 +379,7 @@ public class Bush : Element
                     // The total cut time MaxHits is split evenly across the special children. With
                     // MaxHits 6 and 3 children, one child is removed after 0, 2 and 4 seconds of
                     // contact.
-                    var segemntDuration = (float)MaxHits / SpecialElement.childCount;
+                    var segmentDuration = (float)MaxHits / SpecialElement.childCount;
                     List<GameObject> activeSpecialElements = new List<GameObject>();
                     foreach (Transform special in SpecialElement)
                     {
@@ -392,16 +392,16 @@ public class Bush : Element
                     int amount = (SpecialElement.childCount - activeSpecialElements.Count);
                     // amount is how many children are already gone, so the next child is removed
                     // only once the time passes that segment's boundary.
-                    if (elappsedTime > segemntDuration * amount && activeSpecialElements.Count > 0)
+                    if (elapsedTime > segmentDuration * amount && activeSpecialElements.Count > 0)
                     {
                    
                         RemoveRandom(activeSpecialElements[UnityEngine.Random.Range(0, activeSpecialElements.Count)]);
                     }
 
-                    elappsedTime += Time.deltaTime;
+                    elapsedTime += Time.deltaTime;
 
                     // The completion runs once, on the frame the contact time passes MaxHits.
-                    if (elappsedTime > MaxHits && !cuttingIsFinish)
+                    if (elapsedTime > MaxHits && !cuttingIsFinish)
                     {
                         OnElementDisable();
                         
@@ -414,8 +414,8 @@ public class Bush : Element
         }
     }
 
-    private void RemoveRandom(GameObject index)
+    private void RemoveRandom(GameObject element)
     {
-        index.SetActive(false);
+        element.SetActive(false);
     }
 }

@@ -29,7 +29,7 @@ public class BushElement : MonoBehaviour
     }
 
     private bool countTime;
-    private float elappsedTime;
+    private float elapsedTime;
 
     private Vector3 originPos;
     private Quaternion origRot;
@@ -49,7 +49,7 @@ public class BushElement : MonoBehaviour
         Rigidbody2D rb = this.GetOrAddComponent<Rigidbody2D>();
         rb.gravityScale = 0;
         GetComponent<Collider2D>().enabled = true;
-        elappsedTime = 0;
+        elapsedTime = 0;
     }
 
     private void OnTriggerEnter2D(Collider2D collision)
@@ -68,7 +68,7 @@ public class BushElement : MonoBehaviour
         if (countTime)
         {
             // Contact time builds up across touches; it is cleared only in Reset.
-            elappsedTime += Time.deltaTime;
+            elapsedTime += Time.deltaTime;
         }
     }
 
@@ -95,7 +95,7 @@ public class BushElement : MonoBehaviour
 
             bush.OnCuttinStarted();
 
-            if (elappsedTime > MaxHits)
+            if (elapsedTime > MaxHits)
             {
                 AddForce();
                 // The collider is turned off at once so that this element reports to the bush only

@@ -349,7 +349,7 @@ public class MowingMachine : PLaceableItem {
 
     }
 
-    ParticleSystem ps;
+    ParticleSystem confirmationParticle;
 
     void FinishConfirmation()
     {
@@ -358,14 +358,14 @@ public class MowingMachine : PLaceableItem {
             go.gameObject.SetActive(false);
         }
 
-        // ps is only set once and is destroyed after 0.8s, after which Unity's overloaded null
-        // check treats it as null again so a later celebration spawns a new one.
-        if (ps == null)
+        // confirmationParticle is only set once and is destroyed after 0.8s, after which Unity's
+        // overloaded null check treats it as null again so a later celebration spawns a new one.
+        if (confirmationParticle == null)
         {
-            ps = Instantiate(Level.GetConfirmationParticle(), transform);
-            ps.transform.position = transform.position;
-            ps.Play();
-            Destroy(ps.gameObject, 0.8f);
+            confirmationParticle = Instantiate(Level.GetConfirmationParticle(), transform);
+            confirmationParticle.transform.position = transform.position;
+            confirmationParticle.Play();
+            Destroy(confirmationParticle.gameObject, 0.8f);
         }
         // Re-arms the celebration after the fill elements are cleared, so the next round starts
         // from zero.

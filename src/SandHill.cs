@@ -104,14 +104,14 @@ public class SandHill : PLaceableItem, IWaterable, IMowing
         // This is read after the sprite is restored, so a hill saved at full size does not play
         // the grow sound again.
         _wasMaxAtStart = IsMax;
-        InvaldiateBoxCollider();
+        InvalidateBoxCollider();
         if (GetComponent<PivotPoint>() != null)
         {
             GetComponent<PivotPoint>().SetDirty();
         }
     }
 
-    void InvaldiateBoxCollider(){
+    void InvalidateBoxCollider(){
         // Sizes and offsets are read at the same index, so both arrays need one entry per sprite.
         // An index outside the sizes array leaves the collider unchanged.
         if(boxCollider2d != null && this.colliderSizesYBuilded != null && this.colliderSizesYBuilded.Length > 0 && curretnSpriteIndex >= 0 && curretnSpriteIndex < this.colliderSizesYBuilded.Length){
@@ -147,7 +147,7 @@ public class SandHill : PLaceableItem, IWaterable, IMowing
             // collider.
             if ((!_isRestoringTillStart && lastIndex != i))
             {
-                InvaldiateBoxCollider();
+                InvalidateBoxCollider();
                 // With the sound limited to the last phase, it plays only on reaching the last
                 // sprite, and not for a hill that was already full when restored.
                 if ( !playGrowSoundOnlyInLastPhase || (IsMax && !_wasMaxAtStart))
@@ -314,8 +314,8 @@ public class SandHill : PLaceableItem, IWaterable, IMowing
         // This casts along the view axis from the hill's position, and only the first Shovel found
         // is asked to resolve the overlap.
         var results = Physics2D.RaycastAll(transform.position,  Vector3.forward);
-        foreach (var e in results) { 
-            Shovel shovel = e.collider.gameObject.GetComponent<Shovel>();
+        foreach (var hit in results) { 
+            Shovel shovel = hit.collider.gameObject.GetComponent<Shovel>();
             if (shovel != null)
             {
                 shovel.CheckForSandhillIssue(this);
@@ -510,10 +510,10 @@ public class SandHill : PLaceableItem, IWaterable, IMowing
 
     public override void AddItemContext(IItemContext context)
     {
-        IContext olCont = context.Get();
-        if (olCont is IItemContext)
+        IContext innerContext = context.Get();
+        if (innerContext is IItemContext)
         {
-            myContext = (IItemContext)olCont;
+            myContext = (IItemContext)innerContext;
         }
         base.AddItemContext(context);
     }

@@ -134,8 +134,8 @@ public class Seed : PLaceableItem, IWaterable, IMowing
             {
                 if (transform.childCount > 0)
                 {
-                    var transform1 = transform.GetChild(0);
-                    transform1.gameObject.SetActive(false);
+                    var flower = transform.GetChild(0);
+                    flower.gameObject.SetActive(false);
                 }
             }
             // Reaching the last step stops growth. The confirmation particle appears at the flower
@@ -206,8 +206,8 @@ public class Seed : PLaceableItem, IWaterable, IMowing
             
 
             if (colorId >= 0 && colorId < this.Colors.Count){
-                var ss = transform.GetChild(0).GetComponent<SpriteRenderer>();
-                ss.color = this.Colors[colorId];
+                var flowerSprite = transform.GetChild(0).GetComponent<SpriteRenderer>();
+                flowerSprite.color = this.Colors[colorId];
             }else{
                 Debug.LogWarning("UpdateColor failed, colorId is out of bounds, colorId= "+ colorId);
             }
@@ -435,11 +435,11 @@ public class Seed : PLaceableItem, IWaterable, IMowing
 
     public override void AddItemContext(IItemContext context)
     {
-        IContext olCont = context.Get();
+        IContext innerContext = context.Get();
         // Only a CropSeedContext is kept for CreateItem.
-        if (olCont is CropSeedUI.CropSeedContext)
+        if (innerContext is CropSeedUI.CropSeedContext)
         {
-            myContext = (CropSeedUI.CropSeedContext)olCont;
+            myContext = (CropSeedUI.CropSeedContext)innerContext;
         }
         base.AddItemContext(context);
     }
