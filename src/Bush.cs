@@ -59,7 +59,7 @@ public class Bush : Element
         // Random.Range(int, int) excludes the upper bound, so this yields 1..childCount and the -1
         // gives a valid index 0..childCount-1. With 3 motives, rand is 0, 1 or 2. An empty Motives
         // container would give -1 and GetChild would throw.
-        int rand = Mathf.RoundToInt(UnityEngine.Random.Range(1, Motives.childCount + 1)) - 1;
+        int rand = UnityEngine.Random.Range(1, Motives.childCount + 1) - 1;
    
         activeMotive = Motives.GetChild(rand).gameObject;
         activeMotive.SetActive(true);

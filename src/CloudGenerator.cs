@@ -96,17 +96,16 @@ public class CloudGenerator : MonoBehaviour
         }
         
         
-        var c = go.GetComponent<Cloud>();
         // Init and SetPosition need the generator reference, so they run after the component
         // exists and before positioning.
-        c.OffsetPivotPoint = new Vector3(0, 1, 0);
-        c.Init(this);
-        Clouds.Add(c);
+        cloud.OffsetPivotPoint = new Vector3(0, 1, 0);
+        cloud.Init(this);
+        Clouds.Add(cloud);
         go.transform.SetParent(transform);
         
         var randomY = RandomY();
         var randomX = pos;
-        c.SetPosition(randomX, randomY);
+        cloud.SetPosition(randomX, randomY);
 
         if (invalidateOrderOnCloudSpawn)
         {

@@ -92,7 +92,7 @@ public class LetterBox : MonoBehaviour
 
     public void SetParticle()
     {
-        particle = (ParticleSystem)Instantiate(le.HeartParticle, Singleton<GameManager>.Instance.ActiveCharacter.transform.position, Quaternion.identity, this.transform.parent);
+        particle = Instantiate(le.HeartParticle, Singleton<GameManager>.Instance.ActiveCharacter.transform.position, Quaternion.identity, this.transform.parent);
         ParticleSystemRenderer particleRenderer = particle.GetComponent<ParticleSystemRenderer>();
 
         particleRenderer.sortingLayerName = "Foreground";

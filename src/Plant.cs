@@ -5,10 +5,10 @@ using UnityEngine.Serialization;
 [ExecuteInEditMode]
 public class Plant : Element, IWaterable, IMowing {
 	/// <summary>
-	/// Hides Element.Play; the trigger is skipped while the grass animation is already playing, so
-	/// repeated taps do not queue it again.
+	/// The trigger is skipped while the grass animation is already playing, so repeated taps do not
+	/// queue it again.
 	/// </summary>
-	new private void Play() {
+	private void Play() {
 		var animator = GetComponent<Animator>();
 		if (!animator.GetCurrentAnimatorStateInfo(0).IsName("anim_gras")) {
 			animator.SetTrigger("Tab");

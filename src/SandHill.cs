@@ -167,7 +167,7 @@ public class SandHill : PLaceableItem, IWaterable, IMowing
                     // second, and Level.ConfirmationEffect fires at most once per hill.
                     if (ConfirmationParticle == null)
                     {
-                        ConfirmationParticle = Instantiate(Level.GetConfirmationParticle(), transform.position + ParticleOffset, Quaternion.Euler(+-90f, 0f, 0f), transform.parent);
+                        ConfirmationParticle = Instantiate(Level.GetConfirmationParticle(), transform.position + ParticleOffset, Quaternion.Euler(-90f, 0f, 0f), transform.parent);
                     }
                     Invoke("deleteParticle", 1f);
                     if (!confirmation)

@@ -148,10 +148,10 @@ public class Seed : PLaceableItem, IWaterable, IMowing
                     {
                         if (Flower != null)
                         {
-                            ConfirmationParticle = Instantiate(Level.GetConfirmationParticle(), new Vector3(Flower.transform.position.x,Flower.transform.position.y,Flower.transform.position.z), Quaternion.Euler(+-90f, 0f, 0f), transform.parent);
+                            ConfirmationParticle = Instantiate(Level.GetConfirmationParticle(), new Vector3(Flower.transform.position.x,Flower.transform.position.y,Flower.transform.position.z), Quaternion.Euler(-90f, 0f, 0f), transform.parent);
                         }
                         else{
-                            ConfirmationParticle = Instantiate(Level.GetConfirmationParticle(), transform.position + ParticleOffset, Quaternion.Euler(+-90f, 0f, 0f), transform.parent);
+                            ConfirmationParticle = Instantiate(Level.GetConfirmationParticle(), transform.position + ParticleOffset, Quaternion.Euler(-90f, 0f, 0f), transform.parent);
                         }
                     }
                     Invoke("deleteParticle", 1f);
