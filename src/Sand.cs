@@ -57,7 +57,7 @@ public class Sand : MonoBehaviour, IWaterable
             {
                 int value = UnityEngine.Random.Range(0, 101);
 
-                // Only 101 and 100 out of 0..100 pass, so roughly 2 in 101 frames of watering try
+                // Only 99 and 100 out of 0..100 pass, so roughly 2 in 101 frames of watering try
                 // to sprout.
                 if (value > 98)
                 {
